@@ -37,6 +37,8 @@ public class UI_WeightSelect : MonoBehaviour, IDragHandler, IEndDragHandler
     Coroutine m_Coroutine;
 
     public bool m_bInit = false;
+    // Value of tick 0 (UI_HeightSelect starts elsewhere).
+    public int m_startData = 30;
 
 	void Start ()
     {
@@ -89,7 +91,7 @@ public class UI_WeightSelect : MonoBehaviour, IDragHandler, IEndDragHandler
 
         // Tick i stands for weight startData + i. Its name holds that value, which Aim copies to
         // the centre text.
-        int startData = 30;
+        int startData = m_startData;
 
         m_btns = new UI_CardUnit[101];
         m_distances = new float[101];
@@ -230,9 +232,9 @@ public class UI_WeightSelect : MonoBehaviour, IDragHandler, IEndDragHandler
     {
         int zWeight = 0;
 
-        if (weight >= 30)
+        if (weight >= m_startData)
         {
-            zWeight = (int)(360 - m_btns[weight - 30].transform.localEulerAngles.z);
+            zWeight = (int)(360 - m_btns[weight - m_startData].transform.localEulerAngles.z);
         }
 
         Vector3 targetVect = new Vector3(0, 0, zWeight);

@@ -1,0 +1,8 @@
+/// <summary>
+/// Scroll direction of DregSnapperTofu3.
+/// </summary>
+public enum DIRECTION
+{
+	HORIZONTAL,
+	VERTICAL
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Scroll direction of DragSnapperTofu.
+/// </summary>
+public enum SnapDirection
+{
+	Horizontal,
+	Vertical
+}
