@@ -38,7 +38,8 @@ namespace Host
             Root("DebugLog").AddComponent<DebugLog>().m_ConsoleText = Txt("Console", s_roots[0], "", false);
 
             var cheat = Root("CheatObj").AddComponent<VertionTool>();
-            cheat.m_DomainProduction = cheat.m_DomainDev = cheat.m_Domain = s_url;
+            cheat.m_DomainProduction = cheat.m_Domain = s_url;
+            cheat.m_DomainDev = s_url.Replace("127.0.0.1", "localhost");   // the same service, told apart by name
 
             var canvas = Root("LogoCanvas");
             canvas.AddComponent<Canvas>();
@@ -48,6 +49,7 @@ namespace Host
             logo.m_LogPanel = Go("LogPanel", canvas);
             logo.m_LogPanel.AddComponent<CanvasGroup>();
             logo.m_errPanel = Go("ErrorPanel", canvas);
+            logo.m_Closets_UI = Go("ClosetCover", canvas, false);
 
             var bar = Go<UI_SceneLoadAsync>("LoadingBar", canvas);
             bar.m_canvas = bar.gameObject.AddComponent<CanvasGroup>();
@@ -256,6 +258,8 @@ namespace Host
             setting.m_InputField_Address = Field("Address", pp);
             setting.m_InputField_Height = Field("HeightInput", pp);
             setting.m_InputField_Weight = Field("WeightInput", pp);
+            setting.m_InputField_Height.gameObject.SetActive(false);   // the dials are used instead
+            setting.m_InputField_Weight.gameObject.SetActive(false);
             setting.m_BtnSave = Btn("BtnSave", pp);
             var fp = Page("PanelUserFeedback", settingObj, CUI_STATE.UN_USE);
             setting.m_PanelUserFeedback = fp;
@@ -273,7 +277,11 @@ namespace Host
             var scanObj = Go("ScanProgressUI", canvas);
             UpDown(scanObj);
             main.ScanProgressUI = scanObj;
-            var roomPanel = Go("ScanRoomPanel", scanObj);
+            // The three steps' contents: room search, getting ready, scanning.
+            var step1 = Go("Process1", scanObj);
+            var step2 = Go("Process2", scanObj);
+            var step3 = Go("Process3", scanObj);
+            var roomPanel = Go("ScanRoomPanel", step1);
             roomPanel.AddComponent<ScrollRect>();
             Anim(roomPanel, "MainUI_GoRight", "MainUI_RightToCenter", "MainUI_GoLeft", "MainUI_GoRight");
             var snapper = roomPanel.AddComponent<DregSnapperTofu3>();
@@ -287,13 +295,20 @@ namespace Host
             rooms.m_roomTemp = Room("Room1", rooms.gameObject, 0);
             rooms.m_roomTemp2 = Room("Room2", rooms.gameObject, 1);
             var scan = scanObj.AddComponent<UI_ScanFlowControl>();
+            scan.m_Process1 = step1;
+            scan.m_Process2 = step2;
+            scan.m_Process3 = step3;
             scan.m_ScanRoomPanel = snapper;
             scan.m_Icon_Voice = Btn("BtnVoice", scanObj).GetComponent<Image>();
             scan.m_Icon_VoiceClose = Btn("BtnVoiceMuted", scanObj).GetComponent<Image>();
             scan.m_Icon_VoiceRepeat = Btn("BtnVoiceRepeat", scanObj).GetComponent<Image>();
-            scan.m_TextDetect = Anime(scanObj, "TextDetect");
-            scan.m_TextDetectFail = Anime(scanObj, "TextDetectFail");
-            var cd = Go<UI_CountDown>("10SecCD", scanObj);
+            scan.m_TextDetect = Anime(step1, "TextDetect");
+            scan.m_TextDetectFail = Anime(step1, "TextDetectFail");
+            scan.m_DetectFail = Txt("DetectFail", step1);
+            scan.m_RoomDetectAnime = Go("RoomDetectAnime", step1);
+            scan.m_BtnInitScanner = Btn("BtnInitScanner", step1).gameObject;
+            scan.m_BtnRefindScanner = Btn("BtnRefindScanner", step1).gameObject;
+            var cd = Go<UI_CountDown>("10SecCD", step2);
             cd.gameObject.AddComponent<Text>();
             scan.m_10SecCD = cd.gameObject;
             var progress = Go("ScanProgress", scanObj);
@@ -305,11 +320,18 @@ namespace Host
             roller.gameObject.AddComponent<CanvasGroup>();
             scan.m_ScanProgress.m_cdPart = roller;
             scan.m_ScanProgress.m_PercentageText = Txt("Percentage", progress);
-            scan.m_Phone_FootAnime = Anim(Img("PhoneFootAnime", scanObj).gameObject, null, "setPhone", "footOn2", "footOnOut2");
-            scan.m_PullHandleAnime = Anim(Go("PullHandleAnime", scanObj), null, "pullingHandle_tut_000").gameObject;
-            scan.m_BtnIamReady = Btn("BtnIamReady", scanObj);
+            scan.m_Phone_FootAnime = Anim(Img("PhoneFootAnime", step2).gameObject, null, "setPhone", "footOn2", "footOnOut2");
+            scan.m_PullHandleAnime = Anim(Go("PullHandleAnime", step2), null, "pullingHandle_tut_000").gameObject;
+            scan.m_FootOnObj = Go("FootOnObj", step2);
+            scan.m_WomanStandBy = Img("WomanStandBy", step2);
+            scan.m_ManStandBy = Img("ManStandBy", step2);
+            scan.m_Ponytail = Img("Ponytail", step2);
+            scan.m_BtnIamReady = Btn("BtnIamReady", step2);
+            scan.m_BtnStartScan = Btn("BtnStartScan", step2).gameObject;
             var succeed = Go<UI_ScanSucceedAnime>("ScanFinish Anime", scanObj);
-            succeed.m_AnimeObject = Anim(succeed.gameObject, null, "Scan_Succeed");
+            // The success clip ends by sliding the scan panel out to the 3-D loading view.
+            succeed.m_AnimeObject = Anim(succeed.gameObject, null);
+            succeed.m_AnimeObject.AddState("Scan_Succeed", 1.5f, "Finish_GotoResultScene");
             succeed.m_AnimeObject.AddState("Scan_SucceedFinish", 1f, "Finish_GotoResultScene");
             scan.m_ScanSucceedAnime = succeed;
             scan.m_ScanSucceedAnimeBG = succeed.m_ScanSucceedAnimeBG = Img("ScanSucceedAnimeBG", scanObj);
@@ -319,7 +341,7 @@ namespace Host
             viewLoading.Line_3 = Line("Line_3", viewLoading.gameObject); viewLoading.Line_3b = Line("Line_3b", viewLoading.gameObject);
             scan.m_ScanViewLoadingAnime = viewLoading.gameObject;
             scan.m_ScanViewLoadingPanel = Go("ScanViewLoadingPanel", scanObj, false);
-            foreach (var b in new[] { "BtnNextStep", "BtnInitScanner", "BtnRefindScanner", "BtnStartScan", "BtnScanFinish", "BtnReScan" })
+            foreach (var b in new[] { "BtnNextStep", "BtnScanFinish", "BtnReScan" })
                 typeof(UI_ScanFlowControl).GetField("m_" + b).SetValue(scan, Btn(b, scanObj).gameObject);
             Btn("BtnCancel", scanObj);
             var subtitles = Go<UI_SubtitleController>("SubtitlePanel", scanObj);
@@ -374,7 +396,10 @@ namespace Host
             // Rows in hierarchy order 0-5 match the body points and measure lines; 04 and 08 get no value.
             var rows = new Dictionary<string, UI_MeasurementUnit>();
             foreach (var n in new[] { "01_Neck", "02_Chest", "03_Waist", "05_Hip", "06_UpperArm", "07_Thigh", "04", "08" })
-                rows[n.Substring(0, 2)] = Go<UI_MeasurementUnit>(n, grid.gameObject);
+            {
+                var row = rows[n.Substring(0, 2)] = Go<UI_MeasurementUnit>(n, grid.gameObject);
+                row.m_SelectedMark = Txt("Selected", row.gameObject, "◀", false).gameObject;
+            }
             for (int i = 1; i <= 8; i++)
                 typeof(UI_ScanBodyViewer).GetField("m_MeasurementUnit0" + i).SetValue(viewer, rows["0" + i]);
             viewer.m_BtnMeasurementUnit = new List<UI_MeasurementUnit>(rows.Values).ToArray();
@@ -423,11 +448,15 @@ namespace Host
             canvas3d.renderMode = RenderMode.ScreenSpaceCamera;
             canvas3d.worldCamera = cam;
             var hints = Go<BodyHintGroup>("BodyHintGroup", canvas3d.gameObject);
+            // The lines sit where ObjLoader puts the model: turned 180 degrees about Y, scaled by 10.
             var lines = Root("MeasureLines").AddComponent<ModelMeasureLines>();
+            lines.transform.localRotation = Quaternion.Euler(0, 180, 0);
+            lines.transform.localScale = new Vector3(10, 10, 10);
             lines.m_MeasureBtnsParent = hints.gameObject;
-            // Body points (index = measurement row and line): neck, chest, waist, hip, upper arm, thigh.
-            var points = new[] { new Vector3(0, 14.8f, 0), new Vector3(0, 12.5f, 0), new Vector3(0, 10.8f, 0),
-                                 new Vector3(0, 9.2f, 0), new Vector3(2.2f, 12.4f, 0), new Vector3(1f, 7.4f, 0) };
+            // Body points (index = measurement row and line) on a 170 cm body in that frame: neck,
+            // chest, waist, hip, upper arm, thigh.
+            var points = new[] { new Vector3(0, 1420, 0), new Vector3(0, 1224, 0), new Vector3(0, 1054, 0),
+                                 new Vector3(0, 884, 0), new Vector3(215, 1190, 0), new Vector3(79, 714, 0) };
             string[] parts = { "Neck", "Chest", "Waist", "Hip", "UpperArm", "Thigh" };
             for (int i = 0; i < points.Length; i++)
             {
@@ -456,8 +485,8 @@ namespace Host
             closet.m_Manager = uiManager;
             uiManager.m_ClothesPaneAC = closet;
             uiManager.m_FakeAnimeBtn = Btn("FakeAnimeBtn", canvas, null, false).gameObject;
-            closet.m_OpenClothsetBtn = Btn("BtnOpenCloset", canvas, null, false).gameObject;
-            closet.m_BackHomeBtn = Btn("BtnBackHome", canvas).gameObject;
+            closet.m_OpenClothsetBtn = Btn("BtnOpenCloset", mainUI, null, false).gameObject;
+            closet.m_BackHomeBtn = Btn("BtnBackHome", mainUI).gameObject;
             closet.m_duration = 0.5f;
             closet._posVector1 = new Vector3(-1080, 0, 0);
             closet._posVector2 = new Vector3(1080, 0, 0);
@@ -656,7 +685,7 @@ namespace Host
         static GameObject Dial<T>(string name, GameObject parent) where T : UI_WeightSelect
         {
             var go = Go(name, parent);
-            var dial = Go<T>("Dial", go);
+            var dial = Go<T>(name.Replace("Select", "Dial"), go);
             dial.m_WeightRoot = Go("Ticks", dial.gameObject);
             dial.m_CenterNum = Txt("Value", dial.gameObject);
             dial.m_gap = 2;

@@ -24,6 +24,7 @@ namespace Host
         public readonly StringBuilder Log = new StringBuilder();
         public bool Quit { get; private set; }
 
+        const string Dead = "http://offline.invalid";
         readonly Action<string> m_echo;
         readonly object m_lock = new object();
         StringBuilder m_current;
@@ -46,8 +47,10 @@ namespace Host
                 ServiceUrl = Server.Start();
             }
             else ServiceUrl = settings.Service;
-            Engine.HostMap["api.weixin.qq.com"] = ServiceUrl;
-            Engine.HostMap["www.msftncsi.com"] = ServiceUrl;
+            // The fixed hosts the code names go to the service; offline, every host fails to resolve.
+            Engine.HostMap["api.weixin.qq.com"] = Engine.HostMap["www.msftncsi.com"] = settings.Offline ? Dead : ServiceUrl;
+            if (settings.Offline)
+                foreach (var host in new[] { new Uri(ServiceUrl).Host, "127.0.0.1", "localhost" }) Engine.HostMap[host] = Dead;
             StartApp();
         }
 
@@ -384,8 +387,7 @@ namespace Host
         {
             Engine.Reset();
             Server?.Stop();
-            Engine.HostMap.Remove("api.weixin.qq.com");
-            Engine.HostMap.Remove("www.msftncsi.com");
+            Engine.HostMap.Clear();
             Engine.Output = Console.WriteLine;
         }
     }

@@ -107,7 +107,7 @@ namespace UnityEngine
                 double period = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60);
                 next += period;
                 double wait = next - sw.Elapsed.TotalSeconds;
-                if (wait > 0) System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(System.Math.Min(wait, realSeconds - sw.Elapsed.TotalSeconds + 0.001)));
+                if (wait > 0) System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(System.Math.Max(0, System.Math.Min(wait, realSeconds - sw.Elapsed.TotalSeconds + 0.001))));
                 else if (wait < -period) next = sw.Elapsed.TotalSeconds;
             } while (sw.Elapsed.TotalSeconds < realSeconds);
         }
