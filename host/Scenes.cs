@@ -17,6 +17,7 @@ namespace Host
     {
         public const string AppVersion = "1.0.12";
         public const int BuildNumber = 12;
+        public const string DevHost = "dev.localhost";   // NetProtocol counts a domain with "dev" as the dev service
 
         static string s_url;
         static List<GameObject> s_roots;
@@ -39,7 +40,7 @@ namespace Host
 
             var cheat = Root("CheatObj").AddComponent<VertionTool>();
             cheat.m_DomainProduction = cheat.m_Domain = s_url;
-            cheat.m_DomainDev = s_url.Replace("127.0.0.1", "localhost");   // the same service, told apart by name
+            cheat.m_DomainDev = "http://" + DevHost;   // the same service (host map), named as a dev domain is
 
             var canvas = Root("LogoCanvas");
             canvas.AddComponent<Canvas>();
@@ -149,6 +150,7 @@ namespace Host
             cards.m_Center = Go("Center", cards.gameObject).transform as RectTransform;
             cards.m_ScrollPanel = Go("Content", cards.gameObject).transform as RectTransform;
             cards.m_speed = 10;
+            cards.gameObject.AddComponent<ScrollRect>().content = cards.m_ScrollPanel;   // a drag moves the cards
             panel.ProfileCardsPanel = cards;
             panel.m_card_1 = Go<UI_ProfileCardUnit>("ProfileCard", cards.m_ScrollPanel.gameObject);
             panel.m_card_1.gameObject.AddComponent<Button>();
@@ -405,6 +407,10 @@ namespace Host
             viewer.m_BtnMeasurementUnit = new List<UI_MeasurementUnit>(rows.Values).ToArray();
             var titles = Go<UI_InstScrollControl>("TitleScroll", detail.m_UI_BodyDetail);
             titles.ContentScrollPart = detail.m_DetailScrollRect;
+            // The title bar follows the measurements' title as the list scrolls up, and stops 300 higher.
+            titles.m_MeasurementsTitile = grid.gameObject;
+            titles.m_ReferencePoint = (RectTransform)Go("ReferencePoint", titles.gameObject).transform;
+            (titles.m_SuggestionPoint = (RectTransform)Go("SuggestionPoint", titles.gameObject).transform).localPosition = new Vector3(0, 300, 0);
             detail.m_TitileScrollArea = titles;
             viewer.BtnBackToMainUI = main.BtnBackToMainUI = detail.m_BtnClose = Btn("BtnClose", result, null, false).gameObject;
             detail.m_BtnReScan = Btn("BtnReScan", result, null, false);
@@ -419,8 +425,8 @@ namespace Host
             reach.m_unitAC = Anim(notice, "NetStatusOut", "NetStatusIn", "NetStatusOut");
             reach.m_unitAC.AddTransition("NetStatusOut", "GetIn", "NetStatusIn");
             reach.m_unitAC.AddTransition("NetStatusIn", "GetOut", "NetStatusOut");
-            reach.m_NoNetwork = Txt("NoNetwork", notice);
-            reach.m_ReConnect = Txt("ReConnect", notice);
+            reach.m_NoNetwork = Txt("NoNetwork", notice, "No network connection");
+            reach.m_ReConnect = Txt("ReConnect", notice, "Reconnect");
             reach.m_BtnBack = Btn("BtnBack", notice);
             main.m_devHint = Txt("DevHint", canvas, "DEV", false).gameObject;
             var debug = main.m_debugTool = Go("DebugTool", canvas, false);
@@ -434,7 +440,10 @@ namespace Host
             web.m_testText = Txt("WebTest", debug, "", false);
             Go<ShadowSwitch>("ShadowSwitch", debug);
             var zoom = Go<UI_SliderTofu>("ZoomSlider", debug);
-            zoom.gameObject.AddComponent<Slider>();
+            var zoomBar = zoom.gameObject.AddComponent<Slider>();
+            zoomBar.minValue = -30;   // the anchor's z, 30 either way
+            zoomBar.maxValue = 30;
+            zoomBar.onValueChanged.AddListener(zoom.SetZoom);
             zoom.m_mCam = anchor;
             Go<outerHaven>("outerHaven", debug);
 
@@ -520,6 +529,8 @@ namespace Host
             }
             clothes.m_Lleg = Go("LeftLeg", jill.m_Model);
             clothes.m_Rleg = Go("RightLeg", jill.m_Model);
+            clothes.m_pantsMat01 = new Material { name = "Pants01" };
+            clothes.m_pantsMat02 = new Material { name = "Pants02" };
             var physics = Root("PhysicsControl").AddComponent<PhysicsControl>();
             physics.m_switchText = Txt("PhysicsText", Btn("BtnPhysics", closet.gameObject).gameObject);
             var hair = Cloth3D("Hair", jill.m_Model, true);
@@ -532,6 +543,7 @@ namespace Host
             models.DownClothes = jill.m_downClothes01;
             var tool = Root("ScenesTool").AddComponent<ScenesTool>();
             tool.m_LogoScene = active.m_LogoGameObj;
+            if (!tool.m_LogoScene.GetComponent<CanvasGroup>()) tool.m_LogoScene.AddComponent<CanvasGroup>();   // LogoFadeOut fades it
             tool.m_Closets_UI = closet.gameObject;
             tool.m_BackHomeBtn = closet.m_BackHomeBtn;
             tool.m_UI_Manager = uiManager;
@@ -548,12 +560,41 @@ namespace Host
                                       typeof(UI_Base) })
                 Go(t.Name, rigs, false).AddComponent(t);
             rigs.GetComponentInChildren<UI_LookAtCamera>(true).SourceCamera = cam;
+            // Four cameras 10 behind and 2 above the avatar, each with the avatar as its target.
+            foreach (var t in new[] { typeof(FollowCamera), typeof(DungeonCamera), typeof(MouseAimCamera), typeof(LookAtCamera) })
+            {
+                var rig = rigs.transform.Find(t.Name);
+                rig.gameObject.AddComponent<Camera>();
+                rig.position = new Vector3(0, 2, -10);
+                t.GetField("target").SetValue(rig.GetComponent(t), jill.m_Model);
+            }
+            var angle = rigs.GetComponentInChildren<ModelControl>(true).m_slider = Go<Slider>("AngleSlider", rigs.transform.Find("ModelControl").gameObject);
+            angle.maxValue = 360;
             rigs.GetComponentInChildren<ClothMaterial>(true).gameObject.AddComponent<MeshRenderer>();
+            // A carousel of three 700-wide cards seen through a 700-wide view.
             var drag = rigs.GetComponentInChildren<DragSnapperTofu>(true);
             drag.scrollRect = drag.gameObject.AddComponent<ScrollRect>();
             drag.itemCount = 3;
-            Go<ScrollRect>("Reference", rigs.GetComponentInChildren<UI_Resize>(true).gameObject);
-            rigs.GetComponentInChildren<UI_Resize>(true).m_referencePanel = (RectTransform)rigs.GetComponentInChildren<UI_Resize>(true).transform.GetChild(0);
+            ((RectTransform)drag.transform).sizeDelta = new Vector2(700, 400);
+            drag.scrollRect.content = (RectTransform)(drag.m_Content = Go("Content", drag.gameObject)).transform;
+            drag.scrollRect.content.sizeDelta = new Vector2(2100, 400);
+            for (int i = 0; i < 3; i++) Go<UI_CardUnit>("Card" + i, drag.m_Content).transform.localPosition = new Vector3(700 * i, 0, 0);
+            var sort = rigs.GetComponentInChildren<UI_SortChildren>(true).gameObject;
+            foreach (int z in new[] { 3, 1, 2 }) Go("Z" + z, sort).transform.localPosition = new Vector3(0, 0, z);
+            // UI_Resize's grid of three cells inside its reference panel, a scroll view 0.1-0.9 of the
+            // screen wide and 900 high; UI_ResizeByContent measures the same panel.
+            var reference = (RectTransform)Go<ScrollRect>("Reference", rigs).transform;
+            reference.anchorMin = new Vector2(0.1f, 0);
+            reference.anchorMax = new Vector2(0.9f, 0);
+            reference.sizeDelta = new Vector2(0, 900);
+            var resize = rigs.GetComponentInChildren<UI_Resize>(true);
+            resize.transform.SetParent(reference, false);
+            resize.m_referencePanel = rigs.GetComponentInChildren<UI_ResizeByContent>(true).m_referencePanel = reference;
+            resize.m_GridLayout = resize.gameObject.AddComponent<GridLayoutGroup>();
+            for (int i = 0; i < 3; i++) Go("Cell" + i, resize.gameObject);
+            var nav = rigs.GetComponentInChildren<NavHoldDetect>(true);
+            nav.m_NavPanel = Go<MaterialUI.NavDrawerConfig>("NavDrawer", rigs);
+            ((RectTransform)nav.m_NavPanel.transform).sizeDelta = new Vector2(600, 1920);
             Finish();
         }
 
@@ -566,6 +607,8 @@ namespace Host
             user.m_UserName = name;
             user.m_Model = model;
             user.m_BodyPart = Go<SkinnedMeshRenderer>("Body", model).gameObject;
+            user.m_OpaqueMtl = new Material { name = "SkinOpaque" };
+            user.m_CutoutMtl = new Material { name = "SkinCutout" };
             var pants = Cloth3D("Pants04", model, false);
             var tee = Cloth3D("Tee", model, false);
             user.m_downClothes04 = pants;
@@ -691,6 +734,7 @@ namespace Host
             dial.m_gap = 2;
             dial.m_ScrollRect = dial.gameObject.AddComponent<ScrollRect>();
             dial.m_ScrollRectArea = Go("ScrollArea", dial.gameObject);
+            dial.m_ScrollRect.content = (RectTransform)dial.m_ScrollRectArea.transform;   // a drag moves it, which turns the dial
             foreach (int n in new[] { 1, 5 })
             {
                 var tick = Go<UI_CardUnit>("Tick" + n, dial.gameObject, false);

@@ -48,7 +48,7 @@ namespace Host
             }
             else ServiceUrl = settings.Service;
             // The fixed hosts the code names go to the service; offline, every host fails to resolve.
-            Engine.HostMap["api.weixin.qq.com"] = Engine.HostMap["www.msftncsi.com"] = settings.Offline ? Dead : ServiceUrl;
+            Engine.HostMap["api.weixin.qq.com"] = Engine.HostMap["www.msftncsi.com"] = Engine.HostMap[Scenes.DevHost] = settings.Offline ? Dead : ServiceUrl;
             if (settings.Offline)
                 foreach (var host in new[] { new Uri(ServiceUrl).Host, "127.0.0.1", "localhost" }) Engine.HostMap[host] = Dead;
             StartApp();
@@ -205,6 +205,10 @@ namespace Host
             object target = targets.FirstOrDefault();
             var flags = BindingFlags.Public | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0);
             var methods = type.GetMethods(flags).Where(m => m.Name == method).ToList();
+            // A public field or property named instead of a method: its value is printed.
+            var member = type.GetField(method, flags) ?? (MemberInfo)type.GetProperty(method, flags);
+            if (methods.Count == 0 && member != null && args.Count == 0)
+            { Write("= " + Format(member is FieldInfo fi ? fi.GetValue(target) : ((PropertyInfo)member).GetValue(target))); return; }
             if (methods.Count == 0)
                 throw new CommandException(target == null && typeof(Component).IsAssignableFrom(type)
                     ? "no " + selector + " in the scene" : "no public method " + type.Name + "." + method);
@@ -270,6 +274,9 @@ namespace Host
             if (t == typeof(bool)) return s == "1" || s.Equals("yes", StringComparison.OrdinalIgnoreCase) || (s != "0" && bool.Parse(s));
             if (t.IsEnum) return Enum.Parse(t, s, true);
             if (t == typeof(DateTime)) return DateTime.Parse(s, inv);
+            // A drag event: its pointer delta ("dx,dy").
+            if (t == typeof(UnityEngine.EventSystems.PointerEventData))
+                return new UnityEngine.EventSystems.PointerEventData(null) { delta = (Vector2)Convert(s, typeof(Vector2)) };
             if (t == typeof(Vector3) || t == typeof(Vector2))
             {
                 var n = s.Split(',').Select(x => float.Parse(x, inv)).ToArray();
@@ -288,6 +295,8 @@ namespace Host
             null => "null",
             string s => "\"" + s + "\"",
             float f => f.ToString(CultureInfo.InvariantCulture),
+            IDictionary d => "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + ": " + Format(d[k]))) + "}",
+            IList l => "[" + string.Join(", ", l.Cast<object>().Select(Format)) + "]",
             _ => o.ToString()
         };
 
@@ -300,6 +309,7 @@ namespace Host
             bool quoted = false, any = false;
             foreach (char c in line)
             {
+                if (c == '"' && quoted && w.Length > 0 && w[w.Length - 1] == '\\') { w[w.Length - 1] = c; continue; }   // \" in quotes
                 if (c == '"') { quoted = !quoted; any = true; continue; }
                 if (char.IsWhiteSpace(c) && !quoted)
                 {

@@ -500,7 +500,7 @@ public class ObjLoader : SingletonMonoBehaviour<ObjLoader>
 		main.GetComponent<CameraWork>().m_OringinalCamAnchorPos = GameObject.Find("CamAnchor").transform.position;
 		main.GetComponent<CameraWork>().ResetCam();
 
-		SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>掃描的模型座標: "+ m_loaderObj[0].transform.position +"</color>", 0);
+		SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>掃描的模型座標: "+ (wwwLoading ? objData.gameObjects[0] : m_loaderObj[0]).transform.position +"</color>", 0);
 
 
 		SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);

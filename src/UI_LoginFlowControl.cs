@@ -23,6 +23,7 @@ public class UI_LoginFlowControl : SingletonMonoBehaviour<UI_LoginFlowControl>
 	public Button[] m_NetButtons;
 
 	// Pages in UI_CUIFlowControl's list.
+	public int m_PhoneCodePage = 1;
 	public int m_SetPasswordPage = 2;
 	public int m_ProfilePage = 3;
 
@@ -184,10 +185,12 @@ public class UI_LoginFlowControl : SingletonMonoBehaviour<UI_LoginFlowControl>
 	}
 
 	/// <summary>
-	/// The resend button stays off while the cooldown counts; -1 = m_PhoneCodeCD seconds.
+	/// The SMS code was sent: the code page shows, and the resend button stays off while the
+	/// cooldown counts; -1 = m_PhoneCodeCD seconds.
 	/// </summary>
 	public void StartPhoneCodeCD_Time(int _seconds)
 	{
+		GoToPage(m_PhoneCodePage);
 		if (_seconds < 0)
 		{
 			_seconds = m_PhoneCodeCD;

@@ -54,9 +54,9 @@ public class UI_ProfileCardUnit : UI_CardUnit
         // if get last scaned record , continue to get model
         if (SingletonMonoBehaviour<NetProtocol>.Instance.m_records == null)
         {
-            // Records are not loaded yet, so request them instead of deciding now; true keeps the
-            // loading panel up while the reply is awaited.
-            SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_301();
+            // Records are not loaded yet, so request them as a card click (the reply decides again,
+            // a failure opens the newest local model); true keeps the loading panel up meanwhile.
+            SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_301(true);
             return true;
         }
         
@@ -84,8 +84,6 @@ public class UI_ProfileCardUnit : UI_CardUnit
                 {
                     SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>server has new model: </color>" + SingletonMonoBehaviour<NetProtocol>.Instance.m_currRecordID);
                     SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_302((string)SingletonMonoBehaviour<NetProtocol>.Instance.m_records[0]["id"]);
-                    // Flag set so the scene reloads the model once the download arrives.
-                    SingletonMonoBehaviour<MainControl>.Instance.m_reloadRecordScanModel = true;
                 }
                 else
                 {

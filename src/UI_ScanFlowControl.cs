@@ -586,6 +586,9 @@ public class UI_ScanFlowControl : SingletonMonoBehaviour<UI_ScanFlowControl>
         SingletonMonoBehaviour<UI_SubtitleController>.Instance.CancelSubtitle();
 
         m_ScanRoomPanel.enabled = false;
+        // The panel slides out as in Leave_Scanning, and the 10 s countdown stops with its object.
+        this.GetComponent<Animator>().Play("CommonPanel_Up_Down_GetOut");
+        m_10SecCD.SetActive(false);
 
         SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_12(string.Empty, string.Empty);
         SingletonMonoBehaviour<BluetoothtLE_tool>.Instance.StopScan();

@@ -71,6 +71,8 @@ public class UI_ScanRoom : SingletonMonoBehaviour<UI_ScanRoom>
             _roomUnit.GetComponent<UI_ScanRoomUnit>().m_ScannerID = _ScannerID;
             _roomUnit.GetComponent<UI_ScanRoomUnit>().m_ScannerName = _name;
             _roomUnit.GetComponent<UI_ScanRoomUnit>().m_ScannerSessionKey = _ScannerSessionKey;
+            // The copy's index is its place in m_roomList (a copy would keep the second card's 1).
+            _roomUnit.GetComponent<UI_ScanRoomUnit>().m_RoomIndex = m_RommCount;
             // Cards are spaced evenly by the second card's x offset; if that offset is 500, the
             // card added at count 2 sits at x = 1000 and the next at x = 1500.
             _roomUnit.transform.localPosition = new Vector3((m_RommCount) * m_roomTemp2.transform.localPosition.x, 0f, 0f);
@@ -97,7 +99,7 @@ public class UI_ScanRoom : SingletonMonoBehaviour<UI_ScanRoom>
     }
 
     /// <summary>
-    /// Only indexes 0 and 1 are looked up; any other index returns an empty string.
+    /// Indexes 0 and 1 are the scene cards; later ones are looked up in m_roomList.
     /// </summary>
     public string CurrScannerID()
     {
@@ -109,6 +111,10 @@ public class UI_ScanRoom : SingletonMonoBehaviour<UI_ScanRoom>
         else if(m_currentRoomIndex == 1)
         {
             _ScannerID = m_roomTemp2.GetComponent<UI_ScanRoomUnit>().m_ScannerID;
+        }
+        else if (m_currentRoomIndex < m_roomList.Count)
+        {
+            _ScannerID = m_roomList[m_currentRoomIndex].GetComponent<UI_ScanRoomUnit>().m_ScannerID;
         }
         SingletonMonoBehaviour<DebugLog>.Instance.Print("對 "  + m_currentRoomIndex +": " + _ScannerID + " 送訊息" , (int)DebugLog.InfoType.scanDebug);
         return _ScannerID;

@@ -19,6 +19,6 @@ public class outerHaven : MonoBehaviour
 
     public void test()
     {
-        ObjLoader.Instance.DownloadObj(Application.persistentDataPath + "/obj/" + m_objFileName);
+        ObjLoader.Instance.OpenConverObj(Application.persistentDataPath + "/obj/" + m_objFileName);
     }
 }

@@ -299,6 +299,7 @@ namespace UnityEngine
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
         public bool IsName(string name) => name != null && this.name != null && (name == this.name || name == "Base Layer." + this.name);
+        public override string ToString() => name + " " + Fmt.F(normalizedTime, "F2");
     }
 
     // Clip data (length, end event) comes from the scene builder through AddState; transitions from

@@ -117,7 +117,8 @@ namespace UnityEngine
         {
             foreach (var go in s_objects.ToArray())
                 if (!go.m_destroyed && go.transform.m_parent == null) DestroyNow(go);
-            foreach (var go in s_objects) go.m_destroyed = true;
+            // Objects made meanwhile (a singleton fetched in an OnDisable) go too, their components with them.
+            foreach (var go in s_objects) { go.m_destroyed = true; foreach (var c in go.m_components) c.m_destroyed = true; }
             s_objects.Clear();
             s_components.Clear();
             foreach (var co in s_coroutines) co.m_done = true;

@@ -1,0 +1,275 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+using SUser = ScanService.User;
+
+// Jobs 1-6: start-up, email and phone registration, sign-in, social sign-in and the main cards,
+// driven through the host's scenes and the in-process service with the commands a person types.
+public class AccountTests
+{
+	static AppRun App(params string[] args)
+	{
+		return new AppRun(new[] { "--timescale", "5" }.Concat(args).ToArray());
+	}
+
+	static SUser AddUser(AppRun app, SUser u)
+	{
+		lock (app.Session.Server.Sync) app.Session.Server.Users[u.Username] = u;
+		return u;
+	}
+
+	static JSONNode UserData(AppRun app)
+	{
+		return JSONNode.LoadFromFile(Path.Combine(app.Data, "User.data"));
+	}
+
+	static bool Active(string name)
+	{
+		return Engine.Objects.First(g => g.name == name && g.transform.parent.name == "MainCanvas").activeSelf;
+	}
+
+	// ---- job 1: start-up ----
+
+	[Fact]
+	public void NewerBuildShowsTheUpdateAlertAndOkOpensTheStore()
+	{
+		using var app = App("--latest-build", "13");
+		app.Do("call UI_Logo CheckVer");
+		app.Until("[alert]");
+		Assert.Contains("OpenURL: market://details?id=com.example.mtm", app.Do("alert OK"));
+		app.Do("wait 1");
+		Assert.DoesNotContain(Engine.Objects, g => g.name == "MainControl");   // no loading into the main scene
+	}
+
+	[Fact]
+	public void FirstStartOpensRegistrationInTheSystemLanguage()
+	{
+		using var app = App("--lang", "zh-TW");
+		app.Start();
+		string screen = app.Do("show");
+		Assert.Contains("檢查過了，沒這個檔案", app.Log);
+		Assert.Contains("RegisterUI/Pages/Start/TitleC: \"您好\"", screen);
+		Assert.Contains("EulaTW/Term: \"服務條款\"", screen);
+		Assert.Contains("WorldLogin/BtnSignIn", screen);
+		Assert.DoesNotContain("ChinaLogin", screen);
+		Assert.DoesNotContain("MainUI/", screen);
+		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
+	}
+
+	// ---- job 2: email registration ----
+
+	[Fact]
+	public void EmailRegistrationReachesTheMainScreenWithTheFirstUseCard()
+	{
+		using var app = App("--lang", "en");
+		app.Start();
+		app.Do("call NetProtocol SendMessage_91 ann@example.com secret1");
+		app.Until("LoginUI Goto 3");
+		app.Until("初次使用本軟體");
+		Assert.Contains("RegisterUI/Pages/Profile/BtnSubmit", app.Do("show"));
+		Assert.Equal("ann@example.com", (string)UserData(app)["username"]);
+		app.Do("set UI_LoginFlowControl.m_InputName Ann", "set UI_LoginFlowControl.m_ToggleMan false",
+			"set UI_LoginFlowControl.m_InputHeight 165", "set UI_LoginFlowControl.m_InputWeight 55",
+			"call UI_LoginFlowControl ProfileSubmit");
+		app.Until("saved (height 165, weight 55)");
+		app.Do("wait 1");
+		string screen = app.Do("show");
+		Assert.Contains("MainUI/FirstUseCard/BtnScan", screen);
+		Assert.DoesNotContain("RegisterUI", screen);
+		Assert.False(Active("LoadingPanel"));
+		var data = UserData(app);
+		Assert.Equal("Ann", (string)data["nick_name"]);
+		Assert.Equal(165, data["height"].AsInt);
+		Assert.Equal(2, data["gender"].AsInt);
+		lock (app.Session.Server.Sync)
+		{
+			var u = app.Session.Server.Users["ann@example.com"];
+			Assert.Equal("Ann", u.NickName);
+			Assert.Equal(55, u.Weight);
+		}
+	}
+
+	[Fact]
+	public void ATakenEmailShowsItsAlertAndRegistersNothing()
+	{
+		using var app = App("--lang", "en");
+		AddUser(app, new SUser { Username = "bo@example.com", Password = "x", Email = "bo@example.com" });
+		app.Start();
+		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_91 bo@example.com other");
+		app.Until("is taken");
+		app.Do("wait 0.5");
+		Assert.Contains("alert:  | This email address is already registered. | [OK]", app.Do("show"));
+		Assert.False(Active("LoadingPanel"));
+		Assert.DoesNotContain("register_email", app.Log);
+		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
+		lock (app.Session.Server.Sync) Assert.Equal("x", app.Session.Server.Users["bo@example.com"].Password);
+	}
+
+	// ---- job 3: phone registration ----
+
+	[Fact]
+	public void PhoneRegistrationGoesThroughTheSmsCode()
+	{
+		using var app = App("--lang", "zh-CN");
+		app.Start();
+		Assert.Contains("ChinaLogin/BtnPhoneSignUp", app.Do("show"));
+		app.Do("set UI_LoginFlowControl.m_LoginFlag false", "call NetProtocol SendMessage_92 13800000001");
+		app.Until("LoginUI Goto 1");   // the code was sent: on to the code page, resend cooling down
+		Assert.Matches("PhoneCode/BtnResendCode: \\[button disabled \"\\d+s\"\\]", app.Do("show"));
+		string code;
+		lock (app.Session.Server.Sync) code = app.Session.Server.SmsCodes["+8613800000001"].Code;
+
+		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_94 x" + code);
+		app.Until("wrong confirmation code");
+		app.Do("wait 1");
+		Assert.Contains("PhoneCode/CodeErrorHint/Text: \"验证码错误\"", app.Do("show"));
+		Assert.False(Active("LoadingPanel"));
+
+		app.Do("call NetProtocol SendMessage_94 " + code);
+		app.Until("LoginUI Goto 2");
+		Assert.Contains("SetPassword/BtnSetPassword", app.Do("show"));
+		app.Do("call NetProtocol SendMessage_95 pass95");
+		app.Until("signed in +8613800000001");
+		app.Until("LoginUI Goto 3");
+		Assert.Equal("+8613800000001", (string)UserData(app)["username"]);
+		lock (app.Session.Server.Sync) Assert.Equal("pass95", app.Session.Server.Users["+8613800000001"].Password);
+	}
+
+	[Fact]
+	public void AMalformedPhoneNumberIsNotSupported()
+	{
+		using var app = App("--lang", "zh-CN");
+		app.Start();
+		app.Do("set UI_LoginFlowControl.m_LoginFlag false", "call NetProtocol SendMessage_92 12345");
+		app.Until("40001");
+		app.Do("wait 0.5");
+		Assert.Contains("alert: 提示 | 不支援此号码格式 | [OK]", app.Do("show"));
+		Assert.DoesNotContain("req_confirmation_token", app.Log);
+		lock (app.Session.Server.Sync) Assert.Empty(app.Session.Server.SmsCodes);
+	}
+
+	// ---- job 4: sign-in ----
+
+	[Fact]
+	public void EmailSignInAfterAWrongPasswordAndTheNextStartSignsInFromUserData()
+	{
+		using var app = App("--lang", "en");
+		AddUser(app, new SUser { Username = "cy@example.com", Password = "right", Email = "cy@example.com", NickName = "Cy", Height = 180, Weight = 80 });
+		app.Start();
+		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_101 cy@example.com wrong");
+		app.Until("40100");
+		app.Do("wait 2");   // the hint types itself out a letter a frame or two
+		Assert.Contains("EmailOrPasswordErrorHint/Text: \"The email or password is incorrect.\"", app.Do("show"));
+		Assert.False(Active("LoadingPanel"));
+		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
+
+		app.Do("call NetProtocol SendMessage_101 cy@example.com right");
+		app.Until("0 records of cy@example.com");
+		app.Do("wait 1");
+		string screen = app.Do("show");
+		Assert.Contains("MainUI/FirstUseCard", screen);
+		Assert.DoesNotContain("RegisterUI", screen);
+
+		app.Do("restart", "call UI_Logo CheckVer");
+		app.Until("Login from User.data: cy@example.com");
+		app.Until("0 records of cy@example.com");
+		app.Do("wait 1");
+		screen = app.Do("show");
+		Assert.Contains("MainUI/FirstUseCard", screen);
+		Assert.DoesNotContain("RegisterUI", screen);
+	}
+
+	[Fact]
+	public void PhoneSignInInLoginMode()
+	{
+		using var app = App("--lang", "zh-CN");
+		AddUser(app, new SUser { Username = "+8613800000009", Password = "pw9", MobilePhone = "+8613800000009", Height = 170, Weight = 60 });
+		app.Start();
+		app.Do("set UI_LoginFlowControl.m_LoginFlag true", "set NetProtocol.m_password pw9", "call NetProtocol SendMessage_92 13800000009");
+		app.Until("signed in +8613800000009");
+		app.Until("0 records of +8613800000009");
+		app.Do("wait 1");
+		Assert.Contains("MainUI/FirstUseCard", app.Do("show"));
+		Assert.Equal("+8613800000009", (string)UserData(app)["username"]);
+	}
+
+	// ---- job 5: social sign-in ----
+
+	[Fact]
+	public void FacebookAndWeChatSignIn()
+	{
+		using var app = App("--lang", "en");
+		app.Start();
+		app.Do("call WeChatTool WeChatCodeGet \"\"");   // an empty code: OAuth refuses, nobody signs in
+		app.Until("WeChat: empty code");
+		app.Do("wait 0.5");
+		Assert.DoesNotContain("signin_sns", app.Log);
+
+		app.Do("set NetProtocol.m_FB_token fb-token-1", "call NetProtocol SendMessage_2");
+		app.Until("LoginUI Goto 3");
+		Assert.Equal("1", (string)UserData(app)["provider"]);
+		Assert.StartsWith("fb_", (string)UserData(app)["username"]);
+
+		app.Do("call WeChatTool WeChatCodeGet wxcode-9");
+		string seen = app.Until("access token for wx_");
+		string openid = seen.Split("-> openid ")[1].Split('\n')[0].Trim();
+		Assert.Contains("created and signed in wx_" + openid, seen);
+		Assert.Equal("3", (string)UserData(app)["provider"]);
+		Assert.Equal("wx_" + openid, (string)UserData(app)["username"]);
+		lock (app.Session.Server.Sync) Assert.Equal(3, app.Session.Server.Users["wx_" + openid].Provider);
+	}
+
+	// ---- job 6: main cards ----
+
+	[Fact]
+	public void ProfileCardsShowTheLastScanDate()
+	{
+		using var app = App("--lang", "en");
+		AddUser(app, new SUser { Username = "di@example.com", Password = "pw", NickName = "Di", Height = 158, Weight = 50 });
+		lock (app.Session.Server.Sync)
+		{
+			app.Session.Server.Records.Add(new ScanService.ScanRecord { Id = "r1", Tid = "t1", Username = "di@example.com", UpdatedAt = new DateTime(2026, 3, 5, 12, 0, 0) });
+			app.Session.Server.Records.Add(new ScanService.ScanRecord { Id = "r2", Tid = "t2", Username = "di@example.com", UpdatedAt = new DateTime(2026, 4, 7, 12, 0, 0) });
+		}
+		app.Start();
+		app.Do("call NetProtocol SendMessage_101 di@example.com pw");
+		app.Until("取得最後一次的掃描檔id: r2");
+		app.Do("wait 1");
+		string screen = app.Do("show");
+		Assert.Contains("ProfileCardsPanel/Content/ProfileCard: [button \"Di\" \"158\" \"cm\" \"50\" \"kg\" \"April 07, 2026\"]", screen);
+		Assert.DoesNotContain("FirstUseCard", screen);
+	}
+
+	[Fact]
+	public void WithTheServiceDownTheCardsFollowTheLocalModelFolder()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		using var app = App("--lang", "en", "--service", "http://127.0.0.1:" + port);
+		File.WriteAllText(Path.Combine(app.Data, "User.data"), "{\"username\":\"ed@example.com\",\"auth_token\":\"abc\",\"provider\":\"0\",\"Language\":\"English\"}");
+		Directory.CreateDirectory(Path.Combine(app.Data, "TGSModel"));
+		File.WriteAllText(Path.Combine(app.Data, "TGSModel", "old.tgs"), "x");
+		app.Start();
+		app.Do("wait 1");
+		string screen = app.Do("show");
+		Assert.Contains("Login from User.data: ed@example.com", app.Log);
+		Assert.Contains("MainUI/ProfileCardsPanel/Content/ProfileCard", screen);
+		Assert.DoesNotContain("FirstUseCard", screen);
+		Assert.Contains("Errors/Panel/ErrorText", screen);
+
+		app.Do("restart");
+		File.Delete(Path.Combine(app.Data, "TGSModel", "old.tgs"));
+		app.Start();
+		app.Do("wait 1");
+		screen = app.Do("show");
+		Assert.Contains("MainUI/FirstUseCard", screen);
+		Assert.DoesNotContain("ProfileCardsPanel", screen);
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// Test helper: one run of the app through the host's Session (scene builder, in-process service),
+// in a temporary data folder, driven by the commands a person types.
+public sealed class AppRun : IDisposable
+{
+	public readonly string Data;
+	public readonly Host.Session Session;
+	int m_mark;
+
+	public AppRun(params string[] args)
+	{
+		Data = Path.Combine(Path.GetTempPath(), "apprun-" + Guid.NewGuid().ToString("N"));
+		Session = new Host.Session(new[] { "--data", Data }.Concat(args).ToArray());
+	}
+
+	public string Log { get { return Session.Log.ToString(); } }
+
+	/// <summary>Runs the command lines in order and returns what they printed.</summary>
+	public string Do(params string[] lines)
+	{
+		return string.Concat(lines.Select(Session.Execute));
+	}
+
+	/// <summary>Runs frames until the text is printed after the previous Until (or fails).</summary>
+	public string Until(string text, float seconds = 30)
+	{
+		for (float t = 0; t < seconds; t += 0.25f)
+		{
+			int at = Log.IndexOf(text, m_mark, StringComparison.Ordinal);
+			if (at >= 0)
+			{
+				string seen = Log.Substring(m_mark, at + text.Length - m_mark);
+				m_mark = at + text.Length;
+				return seen;
+			}
+			Session.Execute("wait 0.25");
+		}
+		Assert.Fail("not printed within " + seconds + " s: " + text + "\n--- log since the last mark ---\n" + Log.Substring(m_mark));
+		return null;
+	}
+
+	/// <summary>The logo scene's native permission answer, then on into the main scene.</summary>
+	public void Start()
+	{
+		Do("call UI_Logo CheckVer");
+		Until("關掉Init Loading Bar");
+	}
+
+	public void Dispose()
+	{
+		Session.Dispose();
+		if (Directory.Exists(Data)) Directory.Delete(Data, true);
+	}
+}

@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+using ScanService;
+
+// Job 7: the body scan, from the scan button over the Bluetooth room search, the reservation, the
+// voice-guided steps and the scan to the model with its six measurements, driven through the host's
+// scenes and the in-process service with the commands a person types.
+public class ScanTests
+{
+	const string Email = "a@b.example";
+	static readonly string[] Six = { "36.6", "92.8", "75.8", "97.2", "29.1", "56.0" };   // 172 cm, 65 kg
+
+	// A scanners file with these rows ("<id> <name> <session_key>").
+	static string Rooms(params string[] rows)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "rooms-" + Guid.NewGuid().ToString("N") + ".txt");
+		File.WriteAllLines(path, rows);
+		return path;
+	}
+
+	// Registered by email with a 172 cm, 65 kg profile, on the main screen.
+	static AppRun SignedIn(string rooms, params string[] args)
+	{
+		var app = new AppRun(new[] { "--timescale", "10", "--scan-seconds", "0.3", "--lang", "en", "--scanners", rooms }.Concat(args).ToArray());
+		app.Start();
+		app.Do("call NetProtocol SendMessage_91 " + Email + " Passw0rd1");
+		app.Until("GET /api/v1/scan_records");
+		app.Do("set UI_LoginFlowControl.m_InputName Ann", "set UI_LoginFlowControl.m_InputHeight 172",
+			"set UI_LoginFlowControl.m_InputWeight 65", "call UI_LoginFlowControl ProfileSubmit");
+		app.Until("saved (height 172, weight 65)");
+		app.Do("wait 0.2");
+		return app;
+	}
+
+	// From the reserved room (step 3) through the voice steps to the countdown (step 5).
+	static void ToCountdown(AppRun app)
+	{
+		app.Do("call UI_ScanFlowControl NextStep", "call UI_ScanFlowControl Step_04_Iam_Ready_3");
+		app.Until("Voice 6");
+	}
+
+	static Transaction[] Held(AppRun app)
+	{
+		lock (app.Session.Server.Sync) return app.Session.Server.Transactions.Values.Where(t => t.Username == Email).ToArray();
+	}
+
+	static void AssertSix(string screen)
+	{
+		string[] rows = { "01_Neck", "02_Chest", "03_Waist", "05_Hip", "06_UpperArm", "07_Thigh" };
+		for (int i = 0; i < 6; i++) Assert.Contains("Measurements/" + rows[i] + "/ValueText: \"" + Six[i] + "\"", screen);
+	}
+
+	[Fact]
+	public void ScanButtonToTheModelWithSixMeasurementsThenRescan()
+	{
+		string rooms = Rooms("aLBxW2M NORMEDOR-Demo1 FFF1");
+		try
+		{
+			using var app = SignedIn(rooms);
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("只有一台掃描機");   // one room: straight on to the room card
+			string screen = app.Do("wait 0.1", "show");
+			Assert.Contains("Rooms/Room1/Name: \"NORMEDOR-Demo1\"", screen);
+			Assert.DoesNotContain("Rooms/Room2", screen);
+			Assert.Contains("Process1/BtnInitScanner", screen);
+			Assert.False(UnityEngine.Object.FindObjectOfType<DregSnapperTofu3>().enabled);
+
+			app.Do("call UI_ScanRoom ClickInitScanner");
+			app.Until("reserved NORMEDOR-Demo1 for " + Email);
+			Assert.Contains("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"", app.Do("wait 0.05", "show"));
+			Assert.Contains("BtnVoiceMuted", app.Do("call UI_ScanFlowControl ClickMute", "show"));
+			Assert.Contains("Voice 1 (muted)", app.Do("call UI_ScanFlowControl RepeatVoice"));
+			app.Do("call UI_ScanFlowControl ClickMute");
+			ToCountdown(app);
+			Assert.Contains("Process2/10SecCD: \"", app.Do("show"));
+			app.Until("/start -> 200");
+			app.Until("計數器還沒結束");   // the service finished before the roller
+			app.Until("wait_finish -> 200");
+			app.Until("GET /lan/");      // the room's LAN copy
+			app.Until("1 records of " + Email);
+			app.Until("掃描的模型座標");
+			screen = app.Do("wait 0.1", "show");
+			AssertSix(screen);
+			Assert.DoesNotContain("ScanProgressUI/", screen);
+
+			string tid = Held(app).Single().Tid;
+			var flag = JSONNode.LoadFromFile(Path.Combine(app.Data, "Scanflag.scanC"));
+			Assert.Equal(tid, (string)flag["m_Transaction_ID"]);
+			Assert.Equal("true", (string)flag["Finish"]);
+			Assert.True(File.Exists(Path.Combine(app.Data, "TGSModel", tid + ".tgs")));
+			var saved = JSONNode.LoadFromFile(Path.Combine(app.Data, "catch_MeasurementData.msd"));
+			Assert.Equal("36.6", (string)saved["Value"]["Collar Circumference"]);
+			Assert.True(GameObject.Find("Main Camera").transform.localPosition.z < -1000);   // framed on the body
+			Assert.True(GameObject.Find("CamAnchor").transform.position.y > 500);
+
+			app.Do("call UI_ScanBodyViewer ReScan");
+			app.Until("reserved NORMEDOR-Demo1 for " + Email);
+			Assert.Contains("Subtitle_02/Text", app.Do("wait 0.05", "show"));
+			Assert.Equal(2, Held(app).Length);
+		}
+		finally { File.Delete(rooms); }
+	}
+
+	[Fact]
+	public void NoRoomThenSearchAgainFindsTheListedRoomsAndTheChosenOneIsScanned()
+	{
+		string rooms = Rooms();
+		try
+		{
+			using var app = SignedIn(rooms);
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("No scanning room was found nearby.");
+			string screen = app.Do("wait 0.3", "show");
+			Assert.Contains("TextDetectFail/Text: \"No scan", screen);   // typed letter by letter
+			Assert.Contains("Process1/BtnRefindScanner", screen);
+
+			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1", "bbbbbbb Room-B KB2", "ccccccc Room-C KC3" });
+			app.Do("call UI_ScanFlowControl Step_01_ReScanScanner");
+			app.Until("有2台掃描機");   // two or more: the carousel
+			screen = app.Do("wait 0.1", "show");
+			foreach (var n in new[] { "Room1/Name: \"Room-A\"", "Room2/Name: \"Room-B\"", "Room2(Clone)/Name: \"Room-C\"" }) Assert.Contains(n, screen);
+			Assert.True(UnityEngine.Object.FindObjectOfType<DregSnapperTofu3>().enabled);
+
+			// Swiped to the third card: that room is reserved, started and waited on.
+			app.Do("set DregSnapperTofu3.m_ScrollPanel.anchoredPosition -1400,0", "wait 0.1", "call UI_ScanRoom ClickInitScanner");
+			app.Until("reserved Room-C for " + Email);
+			ToCountdown(app);
+			app.Until("ccccccc/" + Held(app).Single().Tid + "/start -> 200");
+			app.Until("ccccccc/" + Held(app).Single().Tid + "/wait_scan -> 200");
+		}
+		finally { File.Delete(rooms); }
+	}
+
+	[Fact]
+	public void BusyAndUnknownRoomsShowTheirErrorsAndReserveNothing()
+	{
+		string rooms = Rooms("aaaaaaa Room-A KA1", "bbbbbbb Room-B KB2");
+		try
+		{
+			using var app = SignedIn(rooms);
+			var server = app.Session.Server;
+			lock (server.Sync)
+				server.Transactions["other1"] = new Transaction
+				{
+					Tid = "other1", ScannerId = "aaaaaaa", Username = "someone@else.example", State = TxState.Reserved,
+					ReservedAt = DateTime.UtcNow, LastActivity = DateTime.UtcNow
+				};
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("有2台掃描機");
+			app.Do("wait 0.1", "call UI_ScanRoom ClickInitScanner");
+			app.Until("40303");
+			Assert.Contains("ErrorText: \"The scanner is in use. Please try again later.", app.Do("wait 0.1", "show"));
+			string screen = app.Do("call ErrorPanel Close", "show");
+			Assert.DoesNotContain("ScanProgressUI/LoadingPanel", screen);
+			Assert.Contains("Process1/BtnInitScanner", screen);   // back to the room choice
+
+			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1" });   // Room-B is gone from the service
+			app.Do("set DregSnapperTofu3.m_ScrollPanel.anchoredPosition -700,0", "wait 0.1", "call UI_ScanRoom ClickInitScanner");
+			app.Until("40003");
+			Assert.Contains("ErrorText: \"This scanning room is not activated yet. Please contact the staff.", app.Do("wait 0.1", "show"));
+			Assert.Empty(Held(app));
+		}
+		finally { File.Delete(rooms); }
+	}
+
+	[Fact]
+	public void BluetoothAnswersThenCancelAtTheCountdownFreesTheRoomAndGoesHome()
+	{
+		string rooms = Rooms("aLBxW2M NORMEDOR-Demo1 FFF1");
+		try
+		{
+			using var app = SignedIn(rooms, "--bluetooth-off");
+			Assert.Contains("AndroidJavaObject.Call: EnableBluetooth", app.Do("call MainControl BlutoothCheck"));
+			Assert.Contains("需開啟藍芽功能，才能進行掃描。", app.Do("call MainControl BluetoothCheckCallback 0"));
+			app.Do("alert OK", "call MainControl BluetoothCheckCallback 1");
+			app.Until("Bluetooth LE not enabled");   // still off: the loading panel goes, no scan
+			Assert.DoesNotContain("ScanProgressUI/", app.Do("show"));
+			app.Do("set BluetoothLEHardwareInterface.BluetoothOff false", "call MainControl BluetoothCheckCallback 2");
+			app.Until("只有一台掃描機");
+
+			app.Do("call UI_ScanRoom ClickInitScanner");
+			app.Until("reserved NORMEDOR-Demo1");
+			ToCountdown(app);
+			app.Do("call UI_ScanFlowControl Cancel_Scanning");
+			app.Until("cancelled, room aLBxW2M free");
+			string screen = app.Do("wait 0.1", "show");
+			Assert.Contains("MainUI/BtnScan", screen);
+			Assert.DoesNotContain("ScanProgressUI/", screen);
+			Assert.Equal(TxState.Cancelled, Held(app).Single().State);
+			Assert.Empty(app.Session.Server.Reservations);
+			Assert.DoesNotContain("/start", app.Do("wait 1.5"));   // the countdown stopped with the flow
+
+			app.Do("call MainControl BlutoothCheck");   // a new scan starts afresh
+			app.Until("只有一台掃描機");
+			Assert.Contains("Rooms/Room1/Name", app.Do("wait 0.1", "show"));
+		}
+		finally { File.Delete(rooms); }
+	}
+
+	[Fact]
+	public void ModelComesFromTheCloudCopyWhenTheLanCopyFails()
+	{
+		string rooms = Rooms("aLBxW2M NORMEDOR-Demo1 FFF1");
+		try
+		{
+			using var app = SignedIn(rooms, "--lan-down");
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("只有一台掃描機");
+			app.Do("call UI_ScanRoom ClickInitScanner");
+			app.Until("reserved");
+			ToCountdown(app);
+			app.Until("LAN copy is down");
+			app.Until("cloud copy of");
+			app.Until("掃描的模型座標");
+			AssertSix(app.Do("wait 0.1", "show"));
+		}
+		finally { File.Delete(rooms); }
+	}
+}
