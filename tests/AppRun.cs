@@ -43,6 +43,19 @@ public sealed class AppRun : IDisposable
 		return null;
 	}
 
+	/// <summary>Runs frames until each text is printed after the previous Until, in any order.</summary>
+	public void UntilAll(params string[] texts)
+	{
+		int start = m_mark, end = start;
+		foreach (string text in texts)
+		{
+			m_mark = start;
+			Until(text);
+			end = Math.Max(end, m_mark);
+		}
+		m_mark = end;
+	}
+
 	/// <summary>The logo scene's native permission answer, then on into the main scene.</summary>
 	public void Start()
 	{

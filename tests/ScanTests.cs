@@ -80,9 +80,8 @@ public class ScanTests
 			app.Until("/start -> 200");
 			app.Until("計數器還沒結束");   // the service finished before the roller
 			app.Until("wait_finish -> 200");
-			app.Until("GET /lan/");      // the room's LAN copy
-			app.Until("1 records of " + Email);
-			app.Until("掃描的模型座標");
+			// the model from the room's LAN copy and the records refreshed, in either order
+			app.UntilAll("GET /lan/", "1 records of " + Email, "掃描的模型座標");
 			screen = app.Do("wait 0.1", "show");
 			AssertSix(screen);
 			Assert.DoesNotContain("ScanProgressUI/", screen);

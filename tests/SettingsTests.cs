@@ -220,7 +220,7 @@ public class SettingsTests
 	[Fact]
 	public void ARequestHeldPastItsWatchRunsTheNetworkCheckAndShowsTheError()
 	{
-		using var app = SignedIn("--timescale", "10", "--scan-seconds", "3");
+		using var app = SignedIn("--timescale", "10", "--scan-seconds", "30");
 		app.Do("call MainControl BlutoothCheck");
 		app.Until("只有一台掃描機");
 		app.Do("call UI_ScanFlowControl Step_02_InitScanner");
