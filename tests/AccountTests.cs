@@ -126,8 +126,7 @@ public class AccountTests
 
 		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_94 x" + code);
 		app.Until("wrong confirmation code");
-		app.Do("wait 1");
-		Assert.Contains("PhoneCode/CodeErrorHint/Text: \"验证码错误\"", app.Do("show"));
+		app.Shows("PhoneCode/CodeErrorHint/Text: \"验证码错误\"");
 		Assert.False(Active("LoadingPanel"));
 
 		app.Do("call NetProtocol SendMessage_94 " + code);
@@ -163,8 +162,7 @@ public class AccountTests
 		app.Start();
 		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_101 cy@example.com wrong");
 		app.Until("40100");
-		app.Do("wait 2");   // the hint types itself out a letter a frame or two
-		Assert.Contains("EmailOrPasswordErrorHint/Text: \"The email or password is incorrect.\"", app.Do("show"));
+		app.Shows("EmailOrPasswordErrorHint/Text: \"The email or password is incorrect.\"");
 		Assert.False(Active("LoadingPanel"));
 		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
 

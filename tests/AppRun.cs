@@ -56,6 +56,20 @@ public sealed class AppRun : IDisposable
 		m_mark = end;
 	}
 
+	/// <summary>Runs frames until `show` lists the text (a hint types itself out over frames).</summary>
+	public string Shows(string text, float seconds = 10)
+	{
+		string screen = "";
+		for (float t = 0; t < seconds; t += 0.25f)
+		{
+			screen = Session.Execute("show");
+			if (screen.Contains(text)) return screen;
+			Session.Execute("wait 0.25");
+		}
+		Assert.Fail("not shown within " + seconds + " s: " + text + "\n" + screen);
+		return null;
+	}
+
 	/// <summary>The logo scene's native permission answer, then on into the main scene.</summary>
 	public void Start()
 	{

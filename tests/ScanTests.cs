@@ -25,7 +25,7 @@ public class ScanTests
 	// Registered by email with a 172 cm, 65 kg profile, on the main screen.
 	static AppRun SignedIn(string rooms, params string[] args)
 	{
-		var app = new AppRun(new[] { "--timescale", "10", "--scan-seconds", "0.3", "--lang", "en", "--scanners", rooms }.Concat(args).ToArray());
+		var app = new AppRun(new[] { "--timescale", "5", "--scan-seconds", "0.3", "--lang", "en", "--scanners", rooms }.Concat(args).ToArray());
 		app.Start();
 		app.Do("call NetProtocol SendMessage_91 " + Email + " Passw0rd1");
 		app.Until("GET /api/v1/scan_records");
@@ -113,8 +113,7 @@ public class ScanTests
 			using var app = SignedIn(rooms);
 			app.Do("call MainControl BlutoothCheck");
 			app.Until("No scanning room was found nearby.");
-			string screen = app.Do("wait 0.3", "show");
-			Assert.Contains("TextDetectFail/Text: \"No scan", screen);   // typed letter by letter
+			string screen = app.Shows("TextDetectFail/Text: \"No scan");   // typed letter by letter
 			Assert.Contains("Process1/BtnRefindScanner", screen);
 
 			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1", "bbbbbbb Room-B KB2", "ccccccc Room-C KC3" });
