@@ -255,10 +255,8 @@ public class AccountTests
 		Directory.CreateDirectory(Path.Combine(app.Data, "TGSModel"));
 		File.WriteAllText(Path.Combine(app.Data, "TGSModel", "old.tgs"), "x");
 		app.Start();
-		app.Do("wait 1");
-		string screen = app.Do("show");
+		string screen = app.Shows("MainUI/ProfileCardsPanel/Content/ProfileCard");
 		Assert.Contains("Login from User.data: ed@example.com", app.Log);
-		Assert.Contains("MainUI/ProfileCardsPanel/Content/ProfileCard", screen);
 		Assert.DoesNotContain("FirstUseCard", screen);
 		Assert.Contains("Errors/Panel/ErrorText", screen);
 

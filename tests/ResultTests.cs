@@ -79,10 +79,9 @@ public class ResultTests
 		File.WriteAllText(Path.Combine(app.Data, "TGSModel", "0a0a0a0a0a0a.tgs"), "an older scan");
 
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
-		app.Until("掃描的模型座標");
+		app.UntilAll("掃描的模型座標", "/size_xt -> 200");
 		string screen = app.Do("wait 1", "show");
 		Assert.Equal(rec.Tgs, File.ReadAllBytes(Path.Combine(app.Data, "TGSModel", rec.Tid + ".tgs")));
-		Assert.Contains("/size_xt -> 200", app.Log);
 		AssertRows(screen, rec, false);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
 

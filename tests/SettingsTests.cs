@@ -245,8 +245,8 @@ public class SettingsTests
 			userData = File.ReadAllText(Path.Combine(app.Data, "User.data"));
 		using (var app = StartWith(userData))   // a service that never saw this session
 		{
+			app.Shows("Errors/Panel/ErrorText: \"40102");
 			Assert.Contains("POST /api/v1/users/auth -> 401 error 40102", app.Log);
-			Assert.Contains("Errors/Panel/ErrorText: \"40102", app.Do("show"));
 			app.Do("call ErrorPanel Close");
 			string screen = app.Do("show");
 			Assert.DoesNotContain("Errors/", screen);
