@@ -130,7 +130,11 @@ public class ResultTests
 	[Fact]
 	public void ProfileCardOpensTheNewestLocalModelWhenTheServiceIsDown()
 	{
-		using var app = new AppRun("--timescale", "5");
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		using var app = new AppRun("--timescale", "5", "--service", "http://127.0.0.1:" + port);   // no service
 		app.Start();
 		var older = Record("111111111111", 150);
 		var newest = Record("222222222222", 180);
@@ -139,7 +143,6 @@ public class ResultTests
 		File.SetLastWriteTime(Path.Combine(dir, older.Tid + ".tgs"), DateTime.Now.AddDays(-1));
 		File.WriteAllBytes(Path.Combine(dir, newest.Tid + ".tgs"), newest.Tgs);
 		File.WriteAllText(Path.Combine(app.Data, "catch_MeasurementData.msd"), newest.MeasurementJson);
-		app.Session.Server.Stop();
 
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
 		app.Until("掃描的模型座標");
