@@ -263,9 +263,7 @@ public class AccountTests
 		app.Do("restart");
 		File.Delete(Path.Combine(app.Data, "TGSModel", "old.tgs"));
 		app.Start();
-		app.Do("wait 1");
-		screen = app.Do("show");
-		Assert.Contains("MainUI/FirstUseCard", screen);
+		screen = app.Shows("MainUI/FirstUseCard");
 		Assert.DoesNotContain("ProfileCardsPanel", screen);
 	}
 }

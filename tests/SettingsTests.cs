@@ -208,11 +208,10 @@ public class SettingsTests
 		}
 		using (var app = StartWith(userData, "--offline"))
 		{
-			Assert.Contains("Errors/Panel/ErrorText: \"No network connection. Please check your network settings.", app.Do("show"));
+			app.Shows("Errors/Panel/ErrorText: \"No network connection. Please check your network settings.");
 			app.Do("call ErrorPanel Close", "call NetReachability LoginNetworkCheck");
 			app.Until("網路檢查 time out! net fail");
-			app.Do("wait 0.3");
-			Assert.Contains("NetNotice/NoNetwork: \"No network connection\"", app.Do("show"));
+			app.Shows("NetNotice/NoNetwork: \"No network connection\"");
 			Assert.DoesNotContain("ncsi.txt", app.Log);
 		}
 	}
