@@ -246,11 +246,7 @@ public class AccountTests
 	[Fact]
 	public void WithTheServiceDownTheCardsFollowTheLocalModelFolder()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		using var app = App("--lang", "en", "--service", "http://127.0.0.1:" + port);
+		using var app = App("--lang", "en", "--service", AppRun.NoService());
 		File.WriteAllText(Path.Combine(app.Data, "User.data"), "{\"username\":\"ed@example.com\",\"auth_token\":\"abc\",\"provider\":\"0\",\"Language\":\"English\"}");
 		Directory.CreateDirectory(Path.Combine(app.Data, "TGSModel"));
 		File.WriteAllText(Path.Combine(app.Data, "TGSModel", "old.tgs"), "x");

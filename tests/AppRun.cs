@@ -17,6 +17,16 @@ public sealed class AppRun : IDisposable
 		Session = new Host.Session(new[] { "--data", Data }.Concat(args).ToArray());
 	}
 
+	/// <summary>A loopback URL where nothing listens: the service is down.</summary>
+	public static string NoService()
+	{
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return "http://127.0.0.1:" + port;
+	}
+
 	public string Log { get { return Session.Log.ToString(); } }
 
 	/// <summary>Runs the command lines in order and returns what they printed.</summary>

@@ -130,11 +130,7 @@ public class ResultTests
 	[Fact]
 	public void ProfileCardOpensTheNewestLocalModelWhenTheServiceIsDown()
 	{
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		using var app = new AppRun("--timescale", "5", "--service", "http://127.0.0.1:" + port);   // no service
+		using var app = new AppRun("--timescale", "5", "--service", AppRun.NoService());
 		app.Start();
 		var older = Record("111111111111", 150);
 		var newest = Record("222222222222", 180);
