@@ -183,37 +183,39 @@ namespace Host
             loc.m_PasswordInputField = LoginField("Password", world);
             loc.m_PasswordAgainInputField = LoginField("PasswordAgain", world);
             loc.m_emailErrorHint = Anime(world, "EmailErrorHint");
-            loc.m_passwordErrorHint = Anime(world, "PasswordErrorHint");
+            loc.m_passwordErrorHint = Anime(pages, "PasswordErrorHint");   // sign-up and set-password pages
             loc.m_passwordAgainErrorHint = Anime(world, "PasswordAgainErrorHint");
             loc.m_noPasswordAgainErrorHint = Anime(world, "NoPasswordAgainErrorHint");
             loc.m_email_or_passwordErrorHint = Anime(world, "EmailOrPasswordErrorHint");
             var china = Go("ChinaLogin", start, false);
             login.m_ChinaLogin = china;
-            Field("Phone", china);
+            login.m_InputPhone = Field("Phone", china);
+            login.m_InputPhonePassword = Field("Password", china);
             login.m_NetButtons = new[]
             {
-                Btn("BtnSignIn", world), Btn("BtnSignUp", world), Btn("BtnFacebook", world),
-                Btn("BtnPhoneSignIn", china), Btn("BtnPhoneSignUp", china), Btn("BtnWeChat", china)
+                On(Btn("BtnSignIn", world), login.EmailSignIn), On(Btn("BtnSignUp", world), login.EmailSignUp), Btn("BtnFacebook", world),
+                On(Btn("BtnPhoneSignIn", china), login.PhoneSignIn), On(Btn("BtnPhoneSignUp", china), login.PhoneSignUp),
+                On(Btn("BtnWeChat", china), () => SingletonMonoBehaviour<WeChatTool>.Instance.LoginWeChat())
             };
             (loc.m_eulaEN, loc.m_checkBoxEN, loc.m_eulaEN_Term, loc.m_eulaEN_Privacy) = Eula("EulaEN", start, "I agree to the", "Terms of Service", "Privacy Policy");
             (loc.m_eulaTW, loc.m_checkBoxTW, loc.m_eulaTW_Term, loc.m_eulaTW_Privacy) = Eula("EulaTW", start, "我同意", "服務條款", "隱私權政策");
             (loc.m_eulaCN, loc.m_checkBoxCN, loc.m_eulaCN_Term, loc.m_eulaCN_Privacy) = Eula("EulaCN", start, "我同意", "服务条款", "隐私政策");
             var code = Page("PhoneCode", pages, CUI_STATE.UN_USE);
-            Field("Code", code);
-            login.m_BtnResendCode = Btn("BtnResendCode", code);
+            login.m_InputCode = Field("Code", code);
+            login.m_BtnResendCode = On(Btn("BtnResendCode", code), login.ResendCode);
             login.m_ResendCDText = Txt("CD", login.m_BtnResendCode.gameObject);
             login.m_PhoneCodeErrorHint = Anime(code, "CodeErrorHint");
             login.m_PhoneCodeErrorHint.m_HintString = "验证码错误";
-            Btn("BtnConfirmCode", code);
+            On(Btn("BtnConfirmCode", code), login.ConfirmCode);
             var setPassword = Page("SetPassword", pages, CUI_STATE.UN_USE);
-            Field("NewPassword", setPassword);
-            Btn("BtnSetPassword", setPassword);
+            login.m_InputNewPassword = Field("NewPassword", setPassword);
+            On(Btn("BtnSetPassword", setPassword), login.PasswordSubmit);
             var profile = Page("Profile", pages, CUI_STATE.UN_USE);
             login.m_InputName = Field("Name", profile);
             login.m_ToggleMan = Go<Toggle>("ToggleMan", profile);
             login.m_InputHeight = Field("Height", profile);
             login.m_InputWeight = Field("Weight", profile);
-            Btn("BtnSubmit", profile);
+            On(Btn("BtnSubmit", profile), login.ProfileSubmit);
 
             // Settings: profile edit, feedback, language, logout.
             var settingObj = Go("SettingUI", canvas);
@@ -787,6 +789,13 @@ namespace Host
             go.AddComponent<Image>();
             if (label != null) Txt("Label", go, label);
             return go.AddComponent<Button>();
+        }
+
+        // The scene's onClick entry: the button calls its handler when pressed.
+        static Button On(Button b, UnityEngine.Events.UnityAction handler)
+        {
+            b.onClick.AddListener(handler);
+            return b;
         }
 
         static InputField Field(string name, GameObject parent)

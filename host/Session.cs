@@ -131,6 +131,12 @@ namespace Host
                     if (sp < 0) throw new CommandException("set <Type>.<field> <value>");
                     Set(rest.Substring(0, sp), Unquote(rest.Substring(sp + 1).Trim()));
                     break;
+                case "press":
+                    // A tap on a button: the scene's on-screen one of that name first; a disabled one does nothing.
+                    var button = Targets("Button@" + rest, out _).Cast<Button>().FirstOrDefault() ?? throw new CommandException("no button " + rest);
+                    if (button.gameObject.activeInHierarchy && button.interactable) button.onClick.Invoke();
+                    else Write("(" + rest + " is " + (button.interactable ? "not shown" : "disabled") + ")");
+                    break;
                 case "alert":
                     if (AndroidNativeAlert.Open == null) throw new CommandException("no alert is open");
                     if (rest == "cancel") AndroidNativeAlert.Cancel(); else AndroidNativeAlert.Answer(Unquote(rest));
@@ -152,7 +158,7 @@ namespace Host
                     Quit = true;
                     return;
                 default:
-                    throw new CommandException("unknown command " + words[0] + " (call, set, alert, key, wait, show, restart, quit)");
+                    throw new CommandException("unknown command " + words[0] + " (call, set, press, alert, key, wait, show, restart, quit)");
             }
             Engine.Run(0.1f);   // let the effects show
         }

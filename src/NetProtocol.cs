@@ -481,6 +481,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     }
                 } else if (_errCode == "40001") {
                     SingletonMonoBehaviour<DebugLog>.Instance.Print("提示,不支援此号码格式", 0);
+                    SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
                     AndroidNativeAlert.ShowAlert("提示", "不支援此号码格式", "OK");
                 } else {
                     _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System.Text.RegularExpressions;
 using SimpleJSON;
 
 /// <summary>
@@ -32,6 +33,12 @@ public class UI_LoginFlowControl : SingletonMonoBehaviour<UI_LoginFlowControl>
 	public Text m_ResendCDText;
 	public int m_PhoneCodeCD = 60;
 	public TextAnime m_PhoneCodeErrorHint;
+
+	// Phone sign-up and sign-in (China page), SMS code page, set-password page.
+	public InputField m_InputPhone;
+	public InputField m_InputPhonePassword;
+	public InputField m_InputCode;
+	public InputField m_InputNewPassword;
 
 	// Profile entry page.
 	public InputField m_InputName;
@@ -102,6 +109,116 @@ public class UI_LoginFlowControl : SingletonMonoBehaviour<UI_LoginFlowControl>
 		m_InRegisterFlow = true;
 		m_LoadingPanel.SetActive(false);
 		GoToPage(m_ProfilePage);
+	}
+
+	/// <summary>
+	/// Email sign-up: the first entry that is wrong shows its hint and nothing is sent, and an
+	/// unticked EULA box sends nothing; else the email check (91) goes on to registration.
+	/// </summary>
+	public void EmailSignUp()
+	{
+		LocalizationFunction _loc = SingletonMonoBehaviour<MainControl>.Instance.GetComponent<LocalizationFunction>();
+		string _email = _loc.m_emailInputField.GetComponent<InputField>().text;
+		string _password = _loc.m_PasswordInputField.GetComponent<InputField>().text;
+		string _passwordAgain = _loc.m_PasswordAgainInputField.GetComponent<InputField>().text;
+		if (!Regex.IsMatch(_email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+		{
+			ShowHint(_loc.m_emailErrorHint);
+			return;
+		}
+		if (!PasswordFormatOk(_password))
+		{
+			return;
+		}
+		if (_passwordAgain == string.Empty)
+		{
+			ShowHint(_loc.m_noPasswordAgainErrorHint);
+			return;
+		}
+		if (_passwordAgain != _password)
+		{
+			ShowHint(_loc.m_passwordAgainErrorHint);
+			return;
+		}
+		if (!m_eulaCheckBox.isOn)
+		{
+			return;
+		}
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_91(_email, _password);
+	}
+
+	public void EmailSignIn()
+	{
+		LocalizationFunction _loc = SingletonMonoBehaviour<MainControl>.Instance.GetComponent<LocalizationFunction>();
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_101(_loc.m_emailInputField.GetComponent<InputField>().text,
+			_loc.m_PasswordInputField.GetComponent<InputField>().text);
+	}
+
+	/// <summary>
+	/// Phone check (92) in register mode: a free number asks for the SMS code.
+	/// </summary>
+	public void PhoneSignUp()
+	{
+		m_LoginFlag = false;
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_92(m_InputPhone.text);
+	}
+
+	/// <summary>
+	/// Phone check (92) in login mode, which signs in (101) with the password typed here.
+	/// </summary>
+	public void PhoneSignIn()
+	{
+		m_LoginFlag = true;
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.m_password = m_InputPhonePassword.text;
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_92(m_InputPhone.text);
+	}
+
+	public void ConfirmCode()
+	{
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_94(m_InputCode.text);
+	}
+
+	/// <summary>
+	/// Asks for the SMS code again (93); the button stays off while the cooldown counts.
+	/// </summary>
+	public void ResendCode()
+	{
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_93();
+	}
+
+	/// <summary>
+	/// Set-password page: the phone account is registered with this password (95), then signed in.
+	/// </summary>
+	public void PasswordSubmit()
+	{
+		if (!PasswordFormatOk(m_InputNewPassword.text))
+		{
+			return;
+		}
+		m_LoadingPanel.SetActive(true);
+		SingletonMonoBehaviour<NetProtocol>.Instance.SendMessage_95(m_InputNewPassword.text);
+	}
+
+	// The format that the password hint text states: 6 to 20 letters or numbers.
+	bool PasswordFormatOk(string _password)
+	{
+		if (Regex.IsMatch(_password, "^[A-Za-z0-9]{6,20}$"))
+		{
+			return true;
+		}
+		ShowHint(SingletonMonoBehaviour<MainControl>.Instance.GetComponent<LocalizationFunction>().m_passwordErrorHint);
+		return false;
+	}
+
+	static void ShowHint(TextAnime _hint)
+	{
+		_hint.SetLoadingSubtitle(_hint.m_HintString);
 	}
 
 	/// <summary>
