@@ -212,12 +212,10 @@ public class LocalizationFunction : MonoBehaviour
 			m_checkBoxEN.isOn = true;
 		}
 
-		// Appends to the existing text, so each call adds another unit suffix unless
-		// RefreshLaguageUI resets the label.
 		if ( SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 )
-			m_ScanMeasurementUnit.text += ": cm";
+			m_ScanMeasurementUnit.text = LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + ": cm";
 		else
-			m_ScanMeasurementUnit.text += ": inch";
+			m_ScanMeasurementUnit.text = LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + ": inch";
 
 
 		SingletonMonoBehaviour<UI_UserDataSetting>.Instance.RefreshLaguageUI();

@@ -2034,7 +2034,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             "Content-Type: application/zip\r\n" +
             "Content-disposition: form-data; name=\"logs\"; filename=\"logs.zip\"\r\n" +
             "\r\n";
-        byte[] _b1 = System.Text.Encoding.ASCII.GetBytes(_f01);
+        byte[] _b1 = System.Text.Encoding.UTF8.GetBytes(_f01);
         // The closing delimiter starts with CRLF to end the zip part and ends with "--" to end the
         // form.
         byte[] _b3 = System.Text.Encoding.ASCII.GetBytes("\r\n--O4vkfuIJ08pco60U1lk68jXkK3vCTOEFuTf1Oo8S--\r\n");

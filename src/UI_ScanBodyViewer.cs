@@ -58,7 +58,7 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
     // Use this for initialization
     void Start()
     {
-        m_ScanMeasurementUnit.text += SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch";
+        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch");
     }
 
     // Update is called once per frame
@@ -157,8 +157,6 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
         SingletonMonoBehaviour<ModelMeasureLines>.Instance.SetupPath(5, _Lines["Left Thigh Circumference"].AsArray, 0);
         SingletonMonoBehaviour<DebugLog>.Instance.Print("大腿圍: " + m_Right_Thigh_Circumference_Value);
 
-        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch");
-
         // Passing the stored unit (not -1) only refreshes the display and writes the unit back
         // without toggling.
         SwichUnit(SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit);
@@ -181,6 +179,7 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
             else
                 SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit = (int)USER_UNIT.CM;
         }
+        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch");
 
         ResetAllValue();
 

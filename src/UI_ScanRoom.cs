@@ -159,13 +159,14 @@ public class UI_ScanRoom : SingletonMonoBehaviour<UI_ScanRoom>
     }
 
     /// <summary>
-    /// Puts the list back to the two scene cards. Copies made earlier are dropped from the list but
-    /// remain in the scene.
+    /// Puts the list back to the two scene cards. Copies made earlier are destroyed.
     /// </summary>
     public void Reset()
     {
         m_currentRoomIndex = 0;
         m_RommCount = 0;
+        for (int i = 2; i < m_roomList.Count; i++)
+            Destroy(m_roomList[i]);
         m_roomList.Clear();
         m_roomList.Add(m_roomTemp);
         m_roomList.Add(m_roomTemp2);

@@ -123,9 +123,9 @@ public class UI_UserDataSetting : SingletonMonoBehaviour<UI_UserDataSetting> {
 			m_tempGender = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Gender;
 			
 			if(SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Gender == 1){
-				m_TextGender.text = "男";
+				m_TextGender.text = LanguageManager.Instance.GetTextValue("Cloudzet.075_Male");
 			}else{
-				m_TextGender.text = "女";
+				m_TextGender.text = LanguageManager.Instance.GetTextValue("Cloudzet.075_Female");
 			}
 		}
 

@@ -166,8 +166,8 @@ public class User : MonoBehaviour
     }
 
     /// <summary>
-    /// The dress branch uses its four fields without null checks, so they must be assigned.
-    /// m_downClothes04 is never hidden here.
+    /// The dress branch uses its first two tops and bottoms without null checks, so they must be
+    /// assigned. m_downClothes04 is never hidden here.
     /// </summary>
     void HardCodeCloseClothes(CLOTHES_TYPE _clothesType)
     {
@@ -178,6 +178,8 @@ public class User : MonoBehaviour
             m_upClothes02.SetActive(false);
             m_downClothes01.SetActive(false);
             m_downClothes02.SetActive(false);
+            if (m_upClothes03 != null) m_upClothes03.SetActive(false);
+            if (m_downClothes03 != null) m_downClothes03.SetActive(false);
         }
         // 上身
         else if (_clothesType == CLOTHES_TYPE.UP_CLOTHES)

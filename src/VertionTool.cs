@@ -61,8 +61,8 @@ public class VertionTool : MonoBehaviour
     public void cheatKey1()
     {
         m_cheatCode += "a";
-        cheatCheck();
         m_keyCount += 1;
+        cheatCheck();
     }
 
     public void cheatKey2()

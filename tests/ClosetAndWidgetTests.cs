@@ -71,6 +71,9 @@ public class ClosetAndWidgetTests
 		Assert.Contains("Tops/Dress01: [button \"1\"]", screen);
 		Assert.Contains("Tops/Top02: [button]", screen);
 		Assert.Contains("Bottoms/Bottom01: [button]", screen);
+
+		app.Do("call UI_ClothesUnit@Top03 Clicked", "call UI_ClothesUnit@Bottom03 Clicked", "call UI_ClothesUnit@Dress01 Clicked");
+		Assert.False(Go("Jill_Model/Top03").activeSelf || Go("Jill_Model/Bottom03").activeSelf);   // the dress covers the third ones too
 	}
 
 	[Fact]

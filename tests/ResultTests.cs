@@ -84,8 +84,12 @@ public class ResultTests
 		Assert.Equal(rec.Tgs, File.ReadAllBytes(Path.Combine(app.Data, "TGSModel", rec.Tid + ".tgs")));
 		AssertRows(screen, rec, false);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
+		app.Shows("MeasurementTitle: \"Unit: cm\"");
 
 		AssertRows(app.Do("call UI_ScanBodyViewer SwichUnit -1", "show"), rec, true);
+		app.Shows("MeasurementTitle: \"Unit: inch\"");
+		app.Do("call LocalizationFunction SwitchLanguage zh-TW");
+		app.Shows("MeasurementTitle: \"單位: inch\"");
 		Assert.Equal("1", JsonNode.Parse(File.ReadAllText(Path.Combine(app.Data, "User.data")))["Unit"].ToString());
 
 		var lines = ModelMeasureLines.Instance;
@@ -121,6 +125,7 @@ public class ResultTests
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
 		app.Until("掃描的模型座標");
 		AssertRows(app.Do("wait 1", "show"), rec, true);
+		app.Shows("MeasurementTitle: \"Unit: inch\"");
 		Assert.Contains("local has last model", app.Log.Substring(mark));
 		Assert.DoesNotContain("/tgs ->", app.Log.Substring(mark));
 	}

@@ -129,6 +129,14 @@ public class ScanTests
 			ToCountdown(app);
 			app.Until("ccccccc/" + Held(app).Single().Tid + "/start -> 200");
 			app.Until("ccccccc/" + Held(app).Single().Tid + "/wait_scan -> 200");
+
+			// Cancelled, then two rooms found: the third card is gone.
+			app.Do("call UI_ScanFlowControl Cancel_Scanning");
+			app.Until("room ccccccc free");
+			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1", "bbbbbbb Room-B KB2" });
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("有2台掃描機");
+			Assert.DoesNotContain("Room2(Clone)", app.Shows("Room2/Name: \"Room-B\""));
 		}
 		finally { File.Delete(rooms); }
 	}

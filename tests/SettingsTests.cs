@@ -71,8 +71,9 @@ public class SettingsTests
 	public void ProfileEditThroughTheDialsIsSavedOnTheServiceInUserDataAndOnTheCards()
 	{
 		using var app = SignedIn();
-		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel",
-			"set UI_UserDataSetting.m_InputField_Name Bob",
+		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
+		app.Shows("BtnGender: [button \"Female\"]");   // the stored gender, in the page's language
+		app.Do("set UI_UserDataSetting.m_InputField_Name Bob",
 			"call UI_UserDataSetting GednderClick", "call UI_UserDataSetting GenderMan",
 			"call UI_UserDataSetting HeightClick", "call UI_WeightSelect@HeightDial OnDrag -20,0", "call UI_UserDataSetting HeightConfirm",
 			"call UI_UserDataSetting WeightClick", "call UI_WeightSelect@WeightDial OnDrag 10,0", "call UI_UserDataSetting WeightConfirm",
@@ -154,7 +155,7 @@ public class SettingsTests
 	{
 		using var app = SignedIn();
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenFeedbackPanel",
-			"set UI_UserDataSetting.m_FeedbackText \"The scan was quick\"");
+			"set UI_UserDataSetting.m_FeedbackText \"掃描很快，謝謝\"");
 		Assert.Contains("[alert]  | Thank you", app.Do("call UI_UserDataSetting UserFeedbackSend"));
 		app.Until("feedback stored");
 		string log = File.ReadAllText(Path.Combine(app.Data, "log.txt"));
@@ -163,7 +164,7 @@ public class SettingsTests
 			Assert.Equal("log.txt", zip.Entries.Single().FullName);
 		ScanService.Feedback fb;
 		lock (app.Session.Server.Sync) fb = app.Session.Server.Feedbacks.Single();
-		Assert.Equal(("cloudzet_android", "The scan was quick", Email), (fb.App, fb.Comments, fb.Username));
+		Assert.Equal(("cloudzet_android", "掃描很快，謝謝", Email), (fb.App, fb.Comments, fb.Username));
 		using var sent = new ZipArchive(new MemoryStream(fb.Zip));
 		using var reader = new StreamReader(sent.GetEntry("log.txt").Open(), Encoding.UTF8);
 		Assert.Equal(log, reader.ReadToEnd());
@@ -291,8 +292,7 @@ public class SettingsTests
 		using var app = SignedIn();
 		string marker = Path.Combine(app.Data, "_devServer");
 		app.Do("call VertionTool cheatKey1", "call VertionTool cheatKey2", "call VertionTool cheatKey1");   // a wrong code
-		Assert.False(File.Exists(marker));
-		app.Do("call VertionTool cheatReset");
+		Assert.False(File.Exists(marker));   // the next try needs no cheatReset
 		app.Do(s_cheatCode);
 		Assert.True(File.Exists(marker));
 		Assert.Contains("MainCanvas/DevHint: \"DEV\"", app.Do("show"));
