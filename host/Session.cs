@@ -181,7 +181,7 @@ namespace Host
         }
 
         // "Type" or "Type@name": the scene's objects of that type (GameObject or a component), the
-        // active ones first; with @name only those whose object name (or path end) matches.
+        // active ones first; with @name only those whose object name, path end or whole path matches.
         static List<object> Targets(string selector, out Type type)
         {
             string name = null;
@@ -192,7 +192,7 @@ namespace Host
             var list = new List<object>();
             foreach (var go in Engine.Objects)
             {
-                if (name != null && go.name != name && !PathOf(go).EndsWith("/" + name)) continue;
+                if (name != null && !("/" + PathOf(go)).EndsWith("/" + name)) continue;
                 if (type == typeof(GameObject)) list.Add(go);
                 else if (typeof(Component).IsAssignableFrom(type)) list.AddRange(go.GetComponents(type));
             }
