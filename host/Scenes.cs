@@ -186,7 +186,7 @@ namespace Host
             loc.m_passwordErrorHint = Anime(world, "PasswordErrorHint");
             loc.m_passwordAgainErrorHint = Anime(world, "PasswordAgainErrorHint");
             loc.m_noPasswordAgainErrorHint = Anime(world, "NoPasswordAgainErrorHint");
-            loc.m_email_or_passwordErrorHint = Anime(world, "EmailOrPasswordErrorHint");
+            loc.m_email_or_passwordErrorHint = Anime(start, "EmailOrPasswordErrorHint");
             var china = Go("ChinaLogin", start, false);
             login.m_ChinaLogin = china;
             Field("Phone", china);
