@@ -237,7 +237,7 @@ public class ResultTests
 		Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
 		Assert.Equal(SCENE_STATUS.MODEL_VIEW, MainControl.Instance.m_CurrScenStatus);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
-		Assert.Equal(170f, ObjLoader.Instance.m_maxSize.y, 0);
+		Assert.Equal(1700f, ObjLoader.Instance.m_maxSize.y, 0);   // the 170 cm body in the units of the converted .tgs
 		Vector3 home = CamWork.m_OringinalCamAnchorPos;
 
 		var waist = ModelMeasureLines.Instance.m_MeasureBtns[2];

@@ -106,12 +106,12 @@ namespace ScanService
             return Math.Sqrt(dx * dx + dy * dy + dz * dz);
         }
 
-        /// <summary>The same mesh as a plain OBJ text (for the web viewer).</summary>
+        /// <summary>The same mesh as a plain OBJ text (for the web viewer), in the converted model's units (mm).</summary>
         public string ToObj()
         {
             var sb = new StringBuilder();
             var c = CultureInfo.InvariantCulture;
-            foreach (var v in Vertices) sb.Append("v ").Append(v[0].ToString("F2", c)).Append(' ').Append(v[1].ToString("F2", c)).Append(' ').Append(v[2].ToString("F2", c)).Append('\n');
+            foreach (var v in Vertices) sb.Append("v ").Append((v[0] * 10).ToString("F1", c)).Append(' ').Append((v[1] * 10).ToString("F1", c)).Append(' ').Append((v[2] * 10).ToString("F1", c)).Append('\n');
             foreach (var f in Faces) sb.Append("f ").Append(f[0]).Append(' ').Append(f[1]).Append(' ').Append(f[2]).Append('\n');
             return sb.ToString();
         }
