@@ -26,7 +26,7 @@ public class ClosetAndWidgetTests
 	static AnimatorStateInfo State(string path) => Go(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
 
 	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f) =>
-		Assert.True(Vector3.Distance(expected, actual) < tolerance, "expected " + expected + ", got " + actual);
+		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
 
 	static void Near(float expected, float actual, float tolerance = 0.05f) =>
 		Assert.True(Math.Abs(expected - actual) < tolerance, "expected " + expected + ", got " + actual);
@@ -184,7 +184,7 @@ public class ClosetAndWidgetTests
 		Near(new Vector3(-6, 2, 0), follow.position);   // behind the turned avatar, 10 away
 		Near(new Vector3(4, 2, -10), dungeon.position);   // the start offset kept
 		foreach (var cam in new[] { follow, dungeon, Go("LookAtCamera").transform })
-			Near((avatar.position - cam.position).normalized, cam.forward, 0.01f);
+			Near((avatar.position - cam.position).normalized, cam.rotation * Vector3.forward, 0.01f);
 
 		app.Do("call GameObject@FollowCamera SetActive false", "call GameObject@DungeonCamera SetActive false",
 			"call GameObject@MouseAimCamera SetActive true", "call Input SetAxis \"Mouse X\" 1", "wait 0.2", "call Input SetAxis \"Mouse X\" 0");

@@ -56,7 +56,7 @@ public class ResultTests
 	static Transform Anchor => GameObject.Find("CamAnchor").transform;
 	static CameraWork CamWork => Camera.main.GetComponent<CameraWork>();
 
-	static Mesh LoadedMesh() => ObjLoader.Instance.transform.GetChild(0).GetComponent<MeshFilter>().mesh;
+	static Mesh LoadedMesh() => ObjLoader.Instance.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
 
 	static string Served(AppRun app, string path) => new HttpClient().GetStringAsync(app.Session.ServiceUrl + path).Result;
 
@@ -83,7 +83,7 @@ public class ResultTests
 		string screen = app.Do("wait 1", "show");
 		Assert.Equal(rec.Tgs, File.ReadAllBytes(Path.Combine(app.Data, "TGSModel", rec.Tid + ".tgs")));
 		AssertRows(screen, rec, false);
-		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
+		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 
 		AssertRows(app.Do("call UI_ScanBodyViewer SwichUnit -1", "show"), rec, true);
 		Assert.Equal("1", JsonNode.Parse(File.ReadAllText(Path.Combine(app.Data, "User.data")))["Unit"].ToString());
@@ -144,7 +144,7 @@ public class ResultTests
 		app.Until("掃描的模型座標");
 		string screen = app.Do("wait 1", "show");
 		AssertRows(screen, newest, false);
-		Assert.Equal(newest.VertexCount, LoadedMesh().vertexCount);
+		Assert.Equal(newest.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(1800f, ObjLoader.Instance.m_maxSize.y, 0);   // the 180 cm body, scaled by 10
 		Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
 	}
@@ -162,7 +162,7 @@ public class ResultTests
 
 		app.Do("call Tgscoverter Converter " + tgs);
 		app.Until("掃描的模型座標");
-		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
+		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(rec.FaceCount, LoadedMesh().triangles.Length / 3);
 		Assert.Contains("ScanResultUI/DetailPanel", app.Do("show"));
 
@@ -210,7 +210,7 @@ public class ResultTests
 		File.WriteAllText(Path.Combine(app.Data, "obj", "jac_AP20k.obj"), older.Obj);
 		app.Do("call outerHaven test");
 		app.Until("掃描的模型座標");
-		Assert.Equal(older.VertexCount, LoadedMesh().vertexCount);
+		Assert.Equal(older.VertexCount, LoadedMesh().vertices.Length);
 		app.Do("call ObjLoader ClearAll_II", "wait 0.5");
 		Assert.Equal(0, loader.transform.childCount);
 
@@ -236,7 +236,7 @@ public class ResultTests
 		Assert.DoesNotContain("Exception", app.Log);
 		Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
 		Assert.Equal(SCENE_STATUS.MODEL_VIEW, MainControl.Instance.m_CurrScenStatus);
-		Assert.Equal(rec.VertexCount, LoadedMesh().vertexCount);
+		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(170f, ObjLoader.Instance.m_maxSize.y, 0);
 		Vector3 home = CamWork.m_OringinalCamAnchorPos;
 

@@ -125,7 +125,7 @@ public class ObjReader
 		mesh.triangles = triangles.ToArray();
 		mesh.RecalculateBounds();
 		GameObject go = new GameObject(name);
-		go.AddComponent<MeshFilter>().mesh = mesh;
+		go.AddComponent<MeshFilter>().sharedMesh = mesh;
 		go.AddComponent<MeshRenderer>().material = material;
 		return go;
 	}

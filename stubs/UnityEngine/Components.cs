@@ -6,17 +6,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60;
-        public bool orthographic;
-        public float orthographicSize = 5;
-        public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000;
-        float m_Aspect = -1;
-        public float aspect
-        {
-            get => m_Aspect > 0 ? m_Aspect : (float)Screen.width / Screen.height;
-            set => m_Aspect = value;
-        }
-        public void ResetAspect() { m_Aspect = -1; }
+        public float aspect => (float)Screen.width / Screen.height;
 
         // The enabled camera on an active object tagged "MainCamera".
         public static Camera main
@@ -33,54 +23,29 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceCamera }
 
     public class Canvas : Behaviour
     {
         public RenderMode renderMode;
         public Camera worldCamera;
         public float planeDistance = 100;
-        public int sortingOrder;
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
-        public bool ignoreParentGroups;
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        public Shader shader;
-        public Texture mainTexture;
         internal Renderer owner;   // the renderer this copy was made for by Renderer.material
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source)
-        {
-            name = source.name;
-            shader = source.shader;
-            mainTexture = source.mainTexture;
-            m_Floats = new Dictionary<string, float>(source.m_Floats);
-            m_Colors = new Dictionary<string, Color>(source.m_Colors);
-        }
+        public Material(Material source) { name = source.name; }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var v) ? v : 0;
-        public void SetColor(string name, Color value) { m_Colors[name] = value; }
-        public Color GetColor(string name) => m_Colors.TryGetValue(name, out var v) ? v : (name == "_Color" ? Color.white : Color.clear);
-        public bool HasProperty(string name) => m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || name == "_Color";
+        public Color color { set { } }
+        public void SetFloat(string name, float value) { }
     }
 
     public class Texture : Object
@@ -122,19 +87,13 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
     public class Mesh : Object
     {
         Vector3[] m_Vertices = new Vector3[0];
         public int[] triangles = new int[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
         public Bounds bounds;
 
         // Setting the vertices recalculates the bounds, as in Unity.
@@ -142,13 +101,6 @@ namespace UnityEngine
         {
             get => (Vector3[])m_Vertices.Clone();
             set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); }
-        }
-        public int vertexCount => m_Vertices.Length;
-
-        public void Clear()
-        {
-            m_Vertices = new Vector3[0]; triangles = new int[0]; normals = new Vector3[0]; uv = new Vector2[0];
-            bounds = new Bounds();
         }
 
         public void RecalculateBounds()
@@ -158,30 +110,15 @@ namespace UnityEngine
             foreach (var v in m_Vertices) b.Encapsulate(v);
             bounds = b;
         }
-
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[m_Vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-                Vector3 f = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-                n[a] += f; n[b] += f; n[c] += f;
-            }
-            for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-            normals = n;
-        }
     }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
 
         // The first read makes a copy of the shared material for this renderer, as Unity does.
@@ -200,8 +137,6 @@ namespace UnityEngine
             }
             set => sharedMaterial = value;
         }
-
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         protected virtual Mesh BoundsMesh { get { var f = GetComponent<MeshFilter>(); return f != null ? f.sharedMesh : null; } }
 
@@ -226,15 +161,12 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-        public Transform rootBone;
         protected override Mesh BoundsMesh => sharedMesh;
     }
 
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = new Vector3[0];
-        public float startWidth = 1, endWidth = 1;
-        public Color startColor = Color.white, endColor = Color.white;
         public bool useWorldSpace = true;
         public bool loop;
         public int positionCount
@@ -242,8 +174,6 @@ namespace UnityEngine
             get => m_Positions.Length;
             set => System.Array.Resize(ref m_Positions, Mathf.Max(0, value));
         }
-        public void SetPosition(int index, Vector3 position) { m_Positions[index] = position; }
-        public Vector3 GetPosition(int index) => m_Positions[index];
         public void SetPositions(Vector3[] positions)
         {
             int n = Mathf.Min(positions.Length, m_Positions.Length);
@@ -262,42 +192,28 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length => frequency > 0 ? (float)samples / frequency : 0;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
-    // Plays nothing: isPlaying stays true for the clip's length in game time (or while looping).
+    // Plays nothing.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool mute;
-        public bool loop;
-        public bool playOnAwake = true;
-        public float volume = 1;
-        public float pitch = 1;
-        float m_Start = -1;
-        bool m_Playing;
-        public bool isPlaying => m_Playing && (loop || (clip != null && time < clip.length));
-        public float time => m_Playing ? Time.time - m_Start : 0;
-        public void Play() { m_Playing = clip != null; m_Start = Time.time; }
-        public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        public void Play() { }
+        public void Stop() { }
     }
 
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
     public struct AnimatorStateInfo
     {
         internal string name;
         public int shortNameHash { get; internal set; }
-        public int fullPathHash => Animator.StringToHash("Base Layer." + name);
         public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
         public bool IsName(string name) => name != null && this.name != null && (name == this.name || name == "Base Layer." + this.name);
         public override string ToString() => name + " " + Fmt.F(normalizedTime, "F2");
     }
@@ -312,7 +228,6 @@ namespace UnityEngine
         public float speed = 1;
         Dictionary<string, State> m_States = new Dictionary<string, State>();
         List<string[]> m_Transitions = new List<string[]>();
-        [System.NonSerialized] HashSet<string> m_Triggers = new HashSet<string>();
         string m_State;
         int m_Hash;
         float m_Time;          // normalized time
@@ -366,8 +281,6 @@ namespace UnityEngine
             Enter(stateName, StringToHash(stateName), normalizedTime);
         }
 
-        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
-        public void Play(int stateNameHash, int layer) => Play(stateNameHash, layer, float.NegativeInfinity);
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
             string name;
@@ -394,16 +307,11 @@ namespace UnityEngine
             foreach (var t in m_Transitions)
                 if (t[1] == name && (t[0] == null || t[0] == m_State))
                 {
-                    m_Triggers.Remove(name);
                     Play(t[2], 0, 0);
                     return;
                 }
-            if (m_States.ContainsKey(name)) { m_Triggers.Remove(name); Play(name, 0, 0); return; }
-            m_Triggers.Add(name);
+            if (m_States.ContainsKey(name)) Play(name, 0, 0);
         }
-
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
-        public bool IsTriggerSet(string name) => m_Triggers.Contains(name);
 
         public void StartPlayback() { m_Playback = true; }
         public void StopPlayback() { m_Playback = false; }
@@ -414,8 +322,7 @@ namespace UnityEngine
         {
             name = m_State,
             shortNameHash = m_State != null ? StringToHash(m_State) : m_Hash,
-            normalizedTime = m_Time,
-            length = Current?.length ?? 1
+            normalizedTime = m_Time
         };
 
         static void TickAll()
@@ -450,7 +357,6 @@ namespace UnityEngine
         static int s_Level = 3;
         public static string[] names { get; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
         public static int GetQualityLevel() => s_Level;
-        public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_Level = Mathf.Clamp(index, 0, names.Length - 1); }
     }
 }

@@ -59,9 +59,6 @@ namespace UnityEngine
             s_lastFrame = now;
             s_frame++;
             s_inFrame = true;
-            Time.frameCount = s_frame;
-            Time.unscaledDeltaTime = real;
-            Time.unscaledTime += real;
             Time.deltaTime = real * Time.timeScale;
             Time.time += Time.deltaTime;
             Input.BeginFrame();
@@ -126,7 +123,7 @@ namespace UnityEngine
             s_destroyQueue.Clear();
             SceneManagement.SceneManager.ResetState();
             try { OnReset?.Invoke(); } catch (System.Exception e) { LogException(e); }
-            Time.time = 0; Time.deltaTime = 0; Time.unscaledTime = 0; Time.unscaledDeltaTime = 0;
+            Time.time = 0; Time.deltaTime = 0;
             s_lastFrame = -1;
             s_inFrame = false;
             Input.ResetState();
@@ -310,18 +307,18 @@ namespace UnityEngine
             return found;
         }
 
-        internal static void Send(GameObject go, string name, object value, bool hasArg, bool require)
+        internal static void Send(GameObject go, string name, object value, bool hasArg)
         {
-            if (!SendTo(go, name, value, hasArg) && require)
+            if (!SendTo(go, name, value, hasArg))
                 Print("SendMessage " + name + " has no receiver!");
         }
 
-        internal static void Broadcast(GameObject go, string name, object value, bool hasArg, bool require)
+        internal static void Broadcast(GameObject go, string name, object value, bool hasArg)
         {
             bool found = false;
             var objs = go.activeInHierarchy ? go.Hierarchy(false) : new List<GameObject> { go };
             foreach (var g in objs) found |= SendTo(g, name, value, hasArg);
-            if (!found && require) Print("BroadcastMessage " + name + " has no receiver!");
+            if (!found) Print("BroadcastMessage " + name + " has no receiver!");
         }
 
         /// <summary>Sends OnApplicationQuit to every live component (Application.Quit).</summary>
@@ -339,18 +336,16 @@ namespace UnityEngine
                 Print("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_owner = owner, m_root = routine };
+            var co = new Coroutine { m_owner = owner };
             co.m_stack.Push(routine);
             s_coroutines.Add(co);
             Step(co);
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
         {
             if (co != null && co.m_owner == owner) co.m_done = true;
-            if (routine != null)
-                foreach (var c in s_coroutines) if (c.m_owner == owner && c.m_root == routine) c.m_done = true;
         }
 
         internal static void StopCoroutines(MonoBehaviour owner)
@@ -421,12 +416,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static int frameCount { get; internal set; }
         public static float realtimeSinceStartup => (float)Engine.RealTime;
-        public static float timeSinceLevelLoad => time;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
     }
 
     public class YieldInstruction { }
@@ -434,7 +424,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal float m_resumeAt;
@@ -457,19 +446,5 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_pred;
-        public WaitUntil(System.Func<bool> predicate) { m_pred = predicate; }
-        public override bool keepWaiting => !m_pred();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly System.Func<bool> m_pred;
-        public WaitWhile(System.Func<bool> predicate) { m_pred = predicate; }
-        public override bool keepWaiting => m_pred();
     }
 }

@@ -43,7 +43,7 @@ namespace UnityEngine
         // Creates the GameObject tree and empty components without running any lifecycle.
         static GameObject Build(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name) { tag = src.tag };
             go.m_activeSelf = src.m_activeSelf;
             map[src] = go;
             foreach (var c in src.m_components)

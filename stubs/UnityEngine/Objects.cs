@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) { if (obj) Engine.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) Engine.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object obj) { }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original);
 
@@ -49,8 +47,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => (T[])FindObjectsOfType(typeof(T));
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_components = new List<Component>();
@@ -59,14 +55,9 @@ namespace UnityEngine
         readonly RectTransform m_transform;
 
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params System.Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool asset)
         {
             this.name = name;
@@ -89,7 +80,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -122,12 +112,6 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_components) if (c.GetType().Name == type && !c.m_destroyed) return c;
-            return null;
-        }
-        public T[] GetComponents<T>() => Collect<T>(false, true, false).ToArray();
         public Component[] GetComponents(System.Type type)
         {
             var l = new List<Component>();
@@ -137,21 +121,11 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            var l = Collect<T>(includeInactive, false, true);
+            var l = Collect<T>(includeInactive, true);
             return l.Count > 0 ? l[0] : default;
         }
-        public Component GetComponentInChildren(System.Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(System.Type type, bool includeInactive)
-        {
-            foreach (var go in Hierarchy(includeInactive))
-            {
-                var c = go.GetComponent(type);
-                if (c != null) return c;
-            }
-            return null;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(includeInactive, false, false).ToArray();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect<T>(includeInactive, false).ToArray();
         public T GetComponentInParent<T>()
         {
             for (Transform t = m_transform; t != null; t = t.m_parent)
@@ -160,12 +134,6 @@ namespace UnityEngine
                 if (c != null) return (T)(object)c;
             }
             return default;
-        }
-        public T[] GetComponentsInParent<T>()
-        {
-            var l = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent) l.AddRange(t.gameObject.GetComponents<T>());
-            return l.ToArray();
         }
 
         // This object and its descendants in hierarchy order (depth first); inactive ones only if asked.
@@ -181,24 +149,18 @@ namespace UnityEngine
             Walk(this);
             return list;
         }
-        List<T> Collect<T>(bool includeInactive, bool selfOnly, bool first)
+        List<T> Collect<T>(bool includeInactive, bool first)
         {
             var l = new List<T>();
-            var objs = selfOnly ? new List<GameObject> { this } : Hierarchy(includeInactive);
-            foreach (var go in objs)
+            foreach (var go in Hierarchy(includeInactive))
                 foreach (var c in go.m_components)
                     if (c is T t && !c.m_destroyed) { l.Add(t); if (first) return l; }
             return l;
         }
 
-        public void SendMessage(string methodName) => Engine.Send(this, methodName, null, false, true);
-        public void SendMessage(string methodName, object value) => Engine.Send(this, methodName, value, true, true);
-        public void SendMessage(string methodName, SendMessageOptions o) => Engine.Send(this, methodName, null, false, o == SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions o) => Engine.Send(this, methodName, value, true, o == SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName) => Engine.Broadcast(this, methodName, null, false, true);
-        public void BroadcastMessage(string methodName, object value) => Engine.Broadcast(this, methodName, value, true, true);
-        public void BroadcastMessage(string methodName, SendMessageOptions o) => Engine.Broadcast(this, methodName, null, false, o == SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions o) => Engine.Broadcast(this, methodName, value, true, o == SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName) => Engine.Send(this, methodName, null, false);
+        public void BroadcastMessage(string methodName) => Engine.Broadcast(this, methodName, null, false);
+        public void BroadcastMessage(string methodName, object value) => Engine.Broadcast(this, methodName, value, true);
 
         public static GameObject Find(string name)
         {
@@ -221,27 +183,16 @@ namespace UnityEngine
             get => m_gameObject != null ? m_gameObject.name : base.name;
             set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; }
         }
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
-        public bool CompareTag(string t) => m_gameObject.tag == t;
 
         public Component GetComponent(System.Type type) => m_gameObject.GetComponent(type);
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-        public Component[] GetComponents(System.Type type) => m_gameObject.GetComponents(type);
         public T GetComponentInChildren<T>() => m_gameObject.GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(System.Type type) => m_gameObject.GetComponentInChildren(type);
         public T[] GetComponentsInChildren<T>() => m_gameObject.GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>() => m_gameObject.GetComponentsInParent<T>();
 
-        public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions o) => m_gameObject.SendMessage(methodName, value, o);
         public void BroadcastMessage(string methodName) => m_gameObject.BroadcastMessage(methodName);
         public void BroadcastMessage(string methodName, object value) => m_gameObject.BroadcastMessage(methodName, value);
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions o) => m_gameObject.BroadcastMessage(methodName, value, o);
     }
 
     public class Behaviour : Component
@@ -258,14 +209,12 @@ namespace UnityEngine
                 if (m_gameObject != null) Engine.Refresh(m_gameObject, false);
             }
         }
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, null, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
         public static void print(object message) => Debug.Log(message);
     }

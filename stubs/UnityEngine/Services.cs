@@ -25,8 +25,6 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string version { get; set; } = "1.0";
         public static int targetFrameRate { get; set; } = 60;
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static void OpenURL(string url) => Engine.Print("OpenURL: " + url);
         public static void ExternalCall(string functionName, params object[] args) =>
@@ -39,19 +37,16 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
+        public static int sleepTimeout { set { } }
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Input
@@ -66,10 +61,7 @@ namespace UnityEngine
         public static void SetAxis(string name, float value) { lock (s_axes) s_axes[name] = value; }
 
         public static bool GetKeyDown(KeyCode k) => s_down.Contains(k);
-        public static bool GetKey(KeyCode k) => s_down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => false;
         public static float GetAxis(string name) { lock (s_axes) return s_axes.TryGetValue(name, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string name) => GetAxis(name);
 
         internal static void BeginFrame()
         {
@@ -85,25 +77,12 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        Menu = 319, Mouse0 = 323, Mouse1 = 324
-    }
+    public enum KeyCode { Escape = 27 }
 
     public static class Debug
     {
         static string Str(object m) => m == null ? "Null" : m.ToString();
         public static void Log(object message) => Engine.Print(Str(message));
-        public static void Log(object message, Object context) => Engine.Print(Str(message));
-        public static void LogFormat(string format, params object[] args) => Engine.Print(string.Format(format, args));
-        public static void LogWarning(object message) => Engine.Print("Warning: " + Str(message));
-        public static void LogError(object message) => Engine.Print("Error: " + Str(message));
-        public static void LogError(object message, Object context) => Engine.Print("Error: " + Str(message));
-        public static void LogException(System.Exception e) => Engine.LogException(e);
     }
 
     public static class Resources
@@ -119,31 +98,24 @@ namespace UnityEngine
             s_assets[path] = go;
             return go;
         }
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     // ---- Android bridge: the phone's native side is not here; calls are printed ----
-    public class AndroidJavaObject : System.IDisposable
+    public class AndroidJavaObject
     {
-        readonly string m_name;
-        public AndroidJavaObject(string className, params object[] args) { m_name = className; }
+        public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) => Engine.Print("AndroidJavaObject.Call: " + methodName);
-        public T Call<T>(string methodName, params object[] args) { Call(methodName, args); return default; }
-        public void CallStatic(string methodName, params object[] args) => Engine.Print("AndroidJavaObject.CallStatic: " + methodName);
         public T GetStatic<T>(string fieldName)
         {
             if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(fieldName);
             return default;
         }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
@@ -151,47 +123,24 @@ namespace UnityEngine
         public AndroidJavaClass(string className) : base(className) { }
     }
 
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown
-    }
+    public enum SystemLanguage { Chinese, English, ChineseSimplified, ChineseTraditional }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     // ---- inspector attributes (no effect here) ----
     public abstract class PropertyAttribute : System.Attribute { }
     [System.AttributeUsage(System.AttributeTargets.Field)]
     public sealed class RangeAttribute : PropertyAttribute
     {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        public RangeAttribute(float min, float max) { }
     }
     [System.AttributeUsage(System.AttributeTargets.Field, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
-    }
-    [System.AttributeUsage(System.AttributeTargets.Field)]
-    public sealed class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+        public HeaderAttribute(string header) { }
     }
     [System.AttributeUsage(System.AttributeTargets.Field)]
     public sealed class SerializeField : System.Attribute { }
-    [System.AttributeUsage(System.AttributeTargets.Field)]
-    public sealed class HideInInspector : System.Attribute { }
-    [System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : System.Attribute
-    {
-        public System.Type m_Type0;
-        public RequireComponent(System.Type requiredComponent) { m_Type0 = requiredComponent; }
-    }
 }
 
 namespace UnityEngine.SceneManagement
@@ -210,7 +159,6 @@ namespace UnityEngine.SceneManagement
             Engine.StartJob(Load(sceneBuildIndex, op));
             return op;
         }
-        public static void LoadScene(int sceneBuildIndex) => Build(sceneBuildIndex);
 
         static IEnumerator Load(int index, AsyncOperation op)
         {

@@ -8,28 +8,15 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // Listeners added in code can be removed; persistent ones stand for those set in the scene (Inspector).
     public abstract class UnityEventBase<TAction> where TAction : System.Delegate
     {
-        protected readonly List<TAction> persistent = new List<TAction>();
         protected readonly List<TAction> listeners = new List<TAction>();
         public void AddListener(TAction call) { if (call != null) listeners.Add(call); }
-        public void RemoveListener(TAction call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
-        public void AddPersistentListener(TAction call) { if (call != null) persistent.Add(call); }
-        public int GetPersistentEventCount() => persistent.Count;
-        protected List<TAction> Calls()
-        {
-            var all = new List<TAction>(persistent);
-            all.AddRange(listeners);
-            return all;
-        }
+        protected List<TAction> Calls() => new List<TAction>(listeners);
     }
 
-    public class UnityEvent : UnityEventBase<UnityAction>
-    {
-        public void Invoke() { foreach (var a in Calls()) a(); }
-    }
+    public class UnityEvent : UnityEventBase<UnityAction> { }
 
     public class UnityEvent<T0> : UnityEventBase<UnityAction<T0>>
     {
@@ -41,34 +28,16 @@ namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class EventSystem : MonoBehaviour
-    {
-        public static EventSystem current => Object.FindObjectOfType(typeof(EventSystem)) as EventSystem;
-    }
+    public class EventSystem : MonoBehaviour { }
 
-    public class BaseEventData
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-        public EventSystem currentEventSystem { get; }
-        public bool used { get; private set; }
-        public void Use() { used = true; }
-    }
-
-    public class PointerEventData : BaseEventData
-    {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position;
+        public PointerEventData(EventSystem eventSystem) { }
         public Vector2 delta;
-        public Vector2 pressPosition;
-        public GameObject pointerDrag;
-        public GameObject pointerPress;
-        public bool dragging;
     }
 }
 
@@ -85,14 +54,11 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
         public float fillAmount = 1;
     }
 
@@ -109,11 +75,9 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
         public class OnChangeEvent : UnityEvent<string> { }
         public Graphic placeholder;
         public Text textComponent;
-        public SubmitEvent onEndEdit = new SubmitEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         string m_Text = "";
         public string text
@@ -164,22 +128,19 @@ namespace UnityEngine.UI
 
     // No layout or inertia: a drag moves the content by the pointer delta and shifts the normalized
     // positions by the same share of the scrollable span.
-    public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : MonoBehaviour, IDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
+        public enum MovementType { Unrestricted, Elastic }
         public RectTransform content;
         public RectTransform viewport;
         public bool horizontal = true;
         public bool vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        public Vector2 velocity;
         public Vector2 normalizedPosition;
         public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
         public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
 
-        public void StopMovement() { velocity = Vector2.zero; }
-        public virtual void OnBeginDrag(PointerEventData eventData) { velocity = Vector2.zero; }
-        public virtual void OnEndDrag(PointerEventData eventData) { }
+        public void StopMovement() { }
 
         public virtual void OnDrag(PointerEventData eventData)
         {
@@ -197,8 +158,6 @@ namespace UnityEngine.UI
                 if (movementType != MovementType.Unrestricted)
                     normalizedPosition = new Vector2(Mathf.Clamp01(normalizedPosition.x), Mathf.Clamp01(normalizedPosition.y));
             }
-            float dt = Time.deltaTime;
-            if (dt > 0) velocity = d / dt;
         }
     }
 
@@ -212,12 +171,9 @@ namespace UnityEngine.UI
     // (the end of the first frame the grid is active).
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
         public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
         public Vector2 cellSize = new Vector2(100, 100);
         public Vector2 spacing = Vector2.zero;
-        public Axis startAxis;
         public Constraint constraint;
         public int constraintCount = 2;
         bool m_LaidOut;

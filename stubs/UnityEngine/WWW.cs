@@ -5,7 +5,7 @@ using System.Net.Sockets;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, System.IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient s_client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
@@ -16,8 +16,6 @@ namespace UnityEngine
         Dictionary<string, string> m_headers = new Dictionary<string, string>();
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
@@ -27,7 +25,6 @@ namespace UnityEngine
         public string url { get; }
         public bool isDone => m_done;
         public float progress => m_done ? 1f : 0f;
-        public float uploadProgress => m_done ? 1f : 0f;
         public string error { get { lock (m_lock) return m_error; } }
         public byte[] bytes { get { lock (m_lock) return m_bytes; } }
         public string text
@@ -42,16 +39,11 @@ namespace UnityEngine
         public Dictionary<string, string> responseHeaders { get { lock (m_lock) return m_headers; } }
         public override bool keepWaiting => !m_done;
 
-        public Texture2D texture
-        {
-            get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; }
-        }
         /// <summary>Sets the texture's size from the PNG/JPEG data when it can.</summary>
         public void LoadImageIntoTexture(Texture2D tex)
         {
             if (tex != null && m_done) tex.LoadImage(bytes);
         }
-        public void Dispose() { }
 
         // Sends requests for a mapped host (Engine.HostMap) to the mapped base URL instead.
         internal static string Rewrite(string url)
@@ -135,20 +127,9 @@ namespace UnityEngine
 
     public class WWWForm
     {
-        readonly System.IO.MemoryStream m_data = new System.IO.MemoryStream();
         readonly Dictionary<string, string> m_headers = new Dictionary<string, string> { ["Content-Type"] = "application/x-www-form-urlencoded" };
 
         /// <summary>A mutable dictionary; entries may be replaced or added.</summary>
         public Dictionary<string, string> headers => m_headers;
-        public byte[] data => m_data.ToArray();
-
-        public void AddField(string fieldName, string value)
-        {
-            if (m_data.Length > 0) m_data.WriteByte((byte)'&');
-            var s = System.Uri.EscapeDataString(fieldName) + "=" + System.Uri.EscapeDataString(value ?? "");
-            var b = System.Text.Encoding.UTF8.GetBytes(s);
-            m_data.Write(b, 0, b.Length);
-        }
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
     }
 }
