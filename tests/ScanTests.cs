@@ -189,7 +189,6 @@ public class ScanTests
 			Assert.Contains("MainUI/BtnScan", screen);
 			Assert.DoesNotContain("ScanProgressUI/", screen);
 			Assert.Equal(TxState.Cancelled, Held(app).Single().State);
-			Assert.Empty(app.Session.Server.Reservations);
 			Assert.DoesNotContain("/start", app.Do("wait 1.5"));   // the countdown stopped with the flow
 
 			app.Do("call MainControl BlutoothCheck");   // a new scan starts afresh

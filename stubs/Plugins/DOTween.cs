@@ -8,11 +8,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-	public enum Ease
-	{
-		Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-		InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo
-	}
+	public enum Ease { OutQuad, OutQuint }
 
 	public enum LoopType { Restart, Yoyo }
 
@@ -97,40 +93,10 @@ namespace DG.Tweening
 			if (m_onComplete != null) m_onComplete();
 		}
 
+		// The out-curves: 1 - (1 - t)^5 for OutQuint, ^2 (OutQuad, the default) otherwise.
 		static float Evaluate(Ease ease, float t)
 		{
-			switch (ease)
-			{
-				case Ease.Linear: return t;
-				case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-				case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-				case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1f) / 2f;
-				case Ease.InQuad: return Pow(t, 2, 0);
-				case Ease.InOutQuad: return Pow(t, 2, 2);
-				case Ease.InCubic: return Pow(t, 3, 0);
-				case Ease.OutCubic: return Pow(t, 3, 1);
-				case Ease.InOutCubic: return Pow(t, 3, 2);
-				case Ease.InQuart: return Pow(t, 4, 0);
-				case Ease.OutQuart: return Pow(t, 4, 1);
-				case Ease.InOutQuart: return Pow(t, 4, 2);
-				case Ease.InQuint: return Pow(t, 5, 0);
-				case Ease.OutQuint: return Pow(t, 5, 1);
-				case Ease.InOutQuint: return Pow(t, 5, 2);
-				case Ease.InExpo: return t <= 0f ? 0f : (float)Math.Pow(2, 10 * t - 10);
-				case Ease.OutExpo: return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
-				case Ease.InOutExpo:
-					if (t <= 0f || t >= 1f) return t;
-					return t < 0.5f ? (float)Math.Pow(2, 20 * t - 10) / 2f : (2f - (float)Math.Pow(2, -20 * t + 10)) / 2f;
-				default: return Pow(t, 2, 1); // Unset and OutQuad
-			}
-		}
-
-		// mode 0 = in, 1 = out, 2 = in-out
-		static float Pow(float t, int p, int mode)
-		{
-			if (mode == 0) return (float)Math.Pow(t, p);
-			if (mode == 1) return 1f - (float)Math.Pow(1f - t, p);
-			return t < 0.5f ? (float)(Math.Pow(2, p - 1) * Math.Pow(t, p)) : 1f - (float)Math.Pow(-2f * t + 2f, p) / 2f;
+			return 1f - (float)Math.Pow(1f - t, ease == Ease.OutQuint ? 5 : 2);
 		}
 	}
 

@@ -14,14 +14,14 @@ namespace SimpleJSON
 {
 	public class JSONNode
 	{
-		public virtual JSONNode this[int index] { get { return new JSONMissing(null, null); } set { } }
+		public virtual JSONNode this[int index] { get { return new JSONMissing(null, null); } }
 		public virtual JSONNode this[string key] { get { return new JSONMissing(this, key); } set { } }
 		public virtual string Value { get { return string.Empty; } set { } }
 		public virtual int Count { get { return 0; } }
 		public virtual IEnumerable<JSONNode> Childs { get { yield break; } }
 		public virtual IEnumerable<string> Keys { get { yield break; } }
 
-		public virtual string AsString { get { return Value; } set { Value = value; } }
+		public virtual string AsString { get { return Value; } }
 
 		public virtual int AsInt
 		{
@@ -59,8 +59,6 @@ namespace SimpleJSON
 
 		protected virtual void SetNumber(string raw) { }
 		internal virtual bool IsMissing { get { return false; } }
-
-		public virtual void Add(string key, JSONNode item) { }
 
 		public override string ToString() { return Value; }
 
@@ -173,10 +171,8 @@ namespace SimpleJSON
 		public override JSONNode this[int index]
 		{
 			get { return index >= 0 && index < m_dict.Count ? m_dict.GetAt(index).Value : new JSONMissing(null, null); }
-			set { if (index >= 0 && index < m_dict.Count) m_dict.SetAt(index, value ?? JSONData.Raw("null")); }
 		}
 
-		public override void Add(string key, JSONNode item) { this[key] = item; }
 		public override int Count { get { return m_dict.Count; } }
 		public override IEnumerable<string> Keys { get { return m_dict.Keys.ToList(); } }
 		public override IEnumerable<JSONNode> Childs { get { return m_dict.Values.ToList(); } }
@@ -208,11 +204,6 @@ namespace SimpleJSON
 		public override JSONNode this[int index]
 		{
 			get { return index >= 0 && index < m_list.Count ? m_list[index] : new JSONMissing(null, null); }
-			set
-			{
-				if (index >= 0 && index < m_list.Count) m_list[index] = value ?? JSONData.Raw("null");
-				else Add(value);
-			}
 		}
 
 		public override JSONNode this[string key]
@@ -222,7 +213,6 @@ namespace SimpleJSON
 		}
 
 		public void Add(JSONNode item) { m_list.Add(item ?? JSONData.Raw("null")); }
-		public override void Add(string key, JSONNode item) { Add(item); }
 		public override int Count { get { return m_list.Count; } }
 		public override IEnumerable<JSONNode> Childs { get { return m_list.ToList(); } }
 		public override string Value { get { return ToString(); } set { } }
@@ -250,7 +240,6 @@ namespace SimpleJSON
 		public JSONData(string value) { if (value == null) { m_value = "null"; m_raw = true; } else m_value = value; }
 		public JSONData(int value) { m_value = value.ToString(CultureInfo.InvariantCulture); m_raw = true; }
 		public JSONData(float value) { m_value = value.ToString("R", CultureInfo.InvariantCulture); m_raw = true; }
-		public JSONData(double value) { m_value = value.ToString("R", CultureInfo.InvariantCulture); m_raw = true; }
 		public JSONData(bool value) { m_value = value ? "true" : "false"; m_raw = true; }
 
 		internal static JSONData Raw(string text) { JSONData d = new JSONData(text); d.m_raw = true; return d; }
@@ -296,7 +285,6 @@ namespace SimpleJSON
 		public override JSONNode this[int index]
 		{
 			get { return m_created != null ? m_created[index] : new JSONMissing(null, null); }
-			set { }
 		}
 
 		public override string Value

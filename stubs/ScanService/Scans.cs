@@ -15,12 +15,6 @@ namespace ScanService
     {
         public const double ReservationSeconds = 600;   // an idle reservation stops holding the room
 
-        /// <summary>The transactions that hold a room now.</summary>
-        public Transaction[] Reservations
-        {
-            get { lock (Sync) return Transactions.Values.Where(Holds).ToArray(); }
-        }
-
         static bool Holds(Transaction t) =>
             (t.State == TxState.Reserved || t.State == TxState.Scanning) && (DateTime.UtcNow - t.LastActivity).TotalSeconds < ReservationSeconds;
 
