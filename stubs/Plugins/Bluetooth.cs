@@ -40,12 +40,6 @@ public static class BluetoothLEHardwareInterface
 		});
 	}
 
-	public static void DeInitialize(Action action)
-	{
-		FinishDeInitialize();
-		if (action != null) action();
-	}
-
 	/// <summary>Destroys the receiver object (at the end of the frame, like any Destroy).</summary>
 	public static void FinishDeInitialize()
 	{
@@ -68,16 +62,16 @@ public static class BluetoothLEHardwareInterface
 			Debug.Log("[bluetooth] scan: Bluetooth LE not enabled");
 			return;
 		}
-		List<string[]> scanners = ReadScanners();
+		List<Scanner> scanners = ReadScanners();
 		for (int i = 0; i < scanners.Count; i++)
 		{
-			string[] s = scanners[i];
-			string address = Address(s[0]);
+			Scanner s = scanners[i];
+			string address = Address(s.Id);
 			int rssi = -50 - 5 * i;
 			receiver.Later(0.2f + 0.1f * i, () =>
 			{
-				if (onFoundWithData != null) onFoundWithData(address, s[1], rssi, Encoding.UTF8.GetBytes(s[0] + " " + s[2]));
-				else if (onFound != null) onFound(address, s[1]);
+				if (onFoundWithData != null) onFoundWithData(address, s.Name, rssi, Encoding.UTF8.GetBytes(s.Id + " " + s.SessionKey));
+				else if (onFound != null) onFound(address, s.Name);
 			}, true);
 		}
 	}
@@ -95,38 +89,12 @@ public static class BluetoothLEHardwareInterface
 		return string.Format("02:00:{0:X2}:{1:X2}:{2:X2}:{3:X2}", (h >> 24) & 255, (h >> 16) & 255, (h >> 8) & 255, h & 255);
 	}
 
-	/// <summary>Rows "id name session_key" of the scanners file, read anew at each scan.</summary>
-	static List<string[]> ReadScanners()
+	/// <summary>The rooms of the scanners file, read anew at each scan.</summary>
+	static List<Scanner> ReadScanners()
 	{
-		List<string[]> rows = new List<string[]>();
-		string path = ScannersFile ?? FindScannersFile();
-		if (path == null || !File.Exists(path))
-		{
-			Debug.Log("[bluetooth] no scanners file" + (path != null ? ": " + path : ""));
-			return rows;
-		}
-		foreach (string raw in File.ReadAllLines(path, Encoding.UTF8))
-		{
-			string line = raw;
-			int hash = line.IndexOf('#');
-			if (hash >= 0) line = line.Substring(0, hash);
-			string[] parts = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			if (parts.Length >= 3) rows.Add(parts);
-		}
-		return rows;
-	}
-
-	static string FindScannersFile()
-	{
-		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-		{
-			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
-			{
-				string p = Path.Combine(d.FullName, "stubs", "scanners.txt");
-				if (File.Exists(p)) return p;
-			}
-		}
-		return null;
+		string path = global::ScannersFile.Resolve(ScannersFile);
+		if (path == null || !File.Exists(path)) Debug.Log("[bluetooth] no scanners file" + (path != null ? ": " + path : ""));
+		return global::ScannersFile.Read(path);
 	}
 }
 

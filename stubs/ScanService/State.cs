@@ -1,8 +1,6 @@
-// Stand-in for the body-scanning web service: settings, the in-memory state it keeps, and the
-// shared scanners file (stubs/scanners.txt) that it re-reads at every request.
+// Stand-in for the body-scanning web service: settings and the in-memory state it keeps (the shared
+// scanners file it re-reads at every request is read by stubs/ScannersFile.cs).
 using System;
-using System.Collections.Generic;
-using System.IO;
 
 namespace ScanService
 {
@@ -37,11 +35,6 @@ namespace ScanService
         public bool Confirmed;
     }
 
-    public class Scanner
-    {
-        public string Id, Name, SessionKey;
-    }
-
     public enum TxState { Reserved, Scanning, Done, Cancelled }
 
     /// <summary>One reservation of a scanner room, named by its tid.</summary>
@@ -68,39 +61,5 @@ namespace ScanService
         public string Username, App, Comments, FileName;
         public byte[] Zip;
         public DateTime At;
-    }
-
-    public static class ScannersFile
-    {
-        /// <summary>The given path, else stubs/scanners.txt found walking up from the current directory.</summary>
-        public static string Resolve(string given)
-        {
-            if (!string.IsNullOrEmpty(given)) return given;
-            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-            {
-                for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
-                {
-                    string p = Path.Combine(d.FullName, "stubs", "scanners.txt");
-                    if (File.Exists(p)) return p;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>Lines "id name session_key"; '#' starts a comment; blank lines ignored.</summary>
-        public static List<Scanner> Read(string path)
-        {
-            var list = new List<Scanner>();
-            if (path == null || !File.Exists(path)) return list;
-            foreach (string raw in File.ReadAllLines(path))
-            {
-                string line = raw;
-                int hash = line.IndexOf('#');
-                if (hash >= 0) line = line.Substring(0, hash);
-                string[] f = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (f.Length >= 3) list.Add(new Scanner { Id = f[0], Name = f[1], SessionKey = f[2] });
-            }
-            return list;
-        }
     }
 }
