@@ -87,6 +87,21 @@ public sealed class AppRun : IDisposable
 		Until("關掉Init Loading Bar");
 	}
 
+	/// <summary>
+	/// Email sign-up through the registration screen's inputs and buttons (password Passw0rd1),
+	/// then the profile entry, until the main screen shows.
+	/// </summary>
+	public void SignUp(string email, string name, int height, int weight)
+	{
+		Do("set InputField@WorldLogin/Email.text " + email, "set InputField@WorldLogin/Password.text Passw0rd1",
+			"set InputField@WorldLogin/PasswordAgain.text Passw0rd1", "press BtnSignUp");
+		Until("初次使用本軟體");   // signed in, no scan records yet
+		Shows("Profile/BtnSubmit");
+		Do("set InputField@Profile/Name.text " + name, "set InputField@Profile/Height.text " + height,
+			"set InputField@Profile/Weight.text " + weight, "press BtnSubmit");
+		Shows("MainUI/FirstUseCard/BtnScan");
+	}
+
 	public void Dispose()
 	{
 		Session.Dispose();
