@@ -63,29 +63,32 @@ public class AccountTests
 
 	// ---- job 2: email registration ----
 
+	// The sign-up button's checks each show their hint and send nothing; then a good form goes on
+	// to the profile entry and the main screen.
 	[Fact]
 	public void EmailRegistrationReachesTheMainScreenWithTheFirstUseCard()
 	{
 		using var app = App("--lang", "en");
 		app.Start();
-		app.Do("call NetProtocol SendMessage_91 ann@example.com secret1");
-		app.Until("LoginUI Goto 3");
-		app.Until("初次使用本軟體");
-		Assert.Contains("RegisterUI/Pages/Profile/BtnSubmit", app.Do("show"));
-		Assert.Equal("ann@example.com", (string)UserData(app)["username"]);
-		app.Do("set UI_LoginFlowControl.m_InputName Ann", "set UI_LoginFlowControl.m_ToggleMan false",
-			"set UI_LoginFlowControl.m_InputHeight 165", "set UI_LoginFlowControl.m_InputWeight 55",
-			"call UI_LoginFlowControl ProfileSubmit");
-		app.Until("saved (height 165, weight 55)");
-		app.Do("wait 1");
-		string screen = app.Do("show");
-		Assert.Contains("MainUI/FirstUseCard/BtnScan", screen);
-		Assert.DoesNotContain("RegisterUI", screen);
+		app.Do("set InputField@WorldLogin/Email.text ann@example", "press BtnSignUp");
+		app.Shows("EmailErrorHint/Text: \"Please enter a valid email address.\"");
+		app.Do("set InputField@WorldLogin/Email.text ann@example.com", "set InputField@WorldLogin/Password.text abc12", "press BtnSignUp");
+		app.Shows("PasswordErrorHint/Text: \"The password must be 6 to 20 letters or numbers.\"");
+		app.Do("set InputField@WorldLogin/Password.text Passw0rd1", "press BtnSignUp");
+		app.Shows("NoPasswordAgainErrorHint/Text: \"Enter the password again\"");
+		app.Do("set InputField@WorldLogin/PasswordAgain.text Passw0rd2", "press BtnSignUp");
+		app.Shows("PasswordAgainErrorHint/Text: \"The passwords do not match.\"");
+		app.Do("set InputField@WorldLogin/PasswordAgain.text Passw0rd1", "set Toggle@EulaEN/CheckBox.isOn false", "press BtnSignUp",
+			"set Toggle@EulaEN/CheckBox.isOn true");
+		app.SignUp("ann@example.com", "Ann", 165, 55);
+		Assert.Single(app.Log.Split("check_account -> 200 ann@example.com is free").Skip(1));   // the wrong forms sent nothing
+		Assert.DoesNotContain("RegisterUI", app.Do("show"));
 		Assert.False(Active("LoadingPanel"));
 		var data = UserData(app);
+		Assert.Equal("ann@example.com", (string)data["username"]);
 		Assert.Equal("Ann", (string)data["nick_name"]);
 		Assert.Equal(165, data["height"].AsInt);
-		Assert.Equal(2, data["gender"].AsInt);
+		Assert.Equal(1, data["gender"].AsInt);
 		lock (app.Session.Server.Sync)
 		{
 			var u = app.Session.Server.Users["ann@example.com"];
@@ -100,10 +103,9 @@ public class AccountTests
 		using var app = App("--lang", "en");
 		AddUser(app, new SUser { Username = "bo@example.com", Password = "x", Email = "bo@example.com" });
 		app.Start();
-		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_91 bo@example.com other");
-		app.Until("is taken");
-		app.Do("wait 0.5");
-		Assert.Contains("alert:  | This email address is already registered. | [OK]", app.Do("show"));
+		app.Do("set InputField@WorldLogin/Email.text bo@example.com", "set InputField@WorldLogin/Password.text other1",
+			"set InputField@WorldLogin/PasswordAgain.text other1", "press BtnSignUp");
+		app.Shows("alert:  | This email address is already registered. | [OK]");
 		Assert.False(Active("LoadingPanel"));
 		Assert.DoesNotContain("register_email", app.Log);
 		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
@@ -117,24 +119,24 @@ public class AccountTests
 	{
 		using var app = App("--lang", "zh-CN");
 		app.Start();
-		Assert.Contains("ChinaLogin/BtnPhoneSignUp", app.Do("show"));
-		app.Do("set UI_LoginFlowControl.m_LoginFlag false", "call NetProtocol SendMessage_92 13800000001");
-		app.Until("LoginUI Goto 1");   // the code was sent: on to the code page, resend cooling down
-		Assert.Matches("PhoneCode/BtnResendCode: \\[button disabled \"\\d+s\"\\]", app.Do("show"));
+		app.Do("set UI_LoginFlowControl.m_LoginFlag true", "set InputField@ChinaLogin/Phone.text 13800000001", "press BtnPhoneSignUp");
+		string screen = app.Shows("PhoneCode/BtnResendCode: [button disabled");   // the code was sent: on to the code page, resend cooling down
+		Assert.Matches("PhoneCode/BtnResendCode: \\[button disabled \"\\d+s\"\\]", screen);
+		Assert.Contains("(BtnResendCode is disabled)", app.Do("press BtnResendCode"));
 		string code;
 		lock (app.Session.Server.Sync) code = app.Session.Server.SmsCodes["+8613800000001"].Code;
 
-		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_94 x" + code);
-		app.Until("wrong confirmation code");
+		app.Do("set InputField@PhoneCode/Code.text x" + code, "press BtnConfirmCode");
 		app.Shows("PhoneCode/CodeErrorHint/Text: \"验证码错误\"");
 		Assert.False(Active("LoadingPanel"));
 
-		app.Do("call NetProtocol SendMessage_94 " + code);
-		app.Until("LoginUI Goto 2");
-		Assert.Contains("SetPassword/BtnSetPassword", app.Do("show"));
-		app.Do("call NetProtocol SendMessage_95 pass95");
-		app.Until("signed in +8613800000001");
-		app.Until("LoginUI Goto 3");
+		app.Do("set InputField@PhoneCode/Code.text " + code, "press BtnConfirmCode");
+		app.Shows("SetPassword/BtnSetPassword");
+		app.Do("set InputField@SetPassword/NewPassword.text pw", "press BtnSetPassword");
+		app.Shows("PasswordErrorHint/Text: \"密码须为6至20位英文或数字。\"");
+		app.Do("set InputField@SetPassword/NewPassword.text pass95", "press BtnSetPassword");
+		app.Shows("Profile/BtnSubmit");
+		Assert.Single(app.Log.Split("register_phone -> 200").Skip(1));
 		Assert.Equal("+8613800000001", (string)UserData(app)["username"]);
 		lock (app.Session.Server.Sync) Assert.Equal("pass95", app.Session.Server.Users["+8613800000001"].Password);
 	}
@@ -144,10 +146,9 @@ public class AccountTests
 	{
 		using var app = App("--lang", "zh-CN");
 		app.Start();
-		app.Do("set UI_LoginFlowControl.m_LoginFlag false", "call NetProtocol SendMessage_92 12345");
-		app.Until("40001");
-		app.Do("wait 0.5");
-		Assert.Contains("alert: 提示 | 不支援此号码格式 | [OK]", app.Do("show"));
+		app.Do("set InputField@ChinaLogin/Phone.text 12345", "press BtnPhoneSignUp");
+		app.Shows("alert: 提示 | 不支援此号码格式 | [OK]");
+		Assert.False(Active("LoadingPanel"));
 		Assert.DoesNotContain("req_confirmation_token", app.Log);
 		lock (app.Session.Server.Sync) Assert.Empty(app.Session.Server.SmsCodes);
 	}
@@ -160,26 +161,17 @@ public class AccountTests
 		using var app = App("--lang", "en");
 		AddUser(app, new SUser { Username = "cy@example.com", Password = "right", Email = "cy@example.com", NickName = "Cy", Height = 180, Weight = 80 });
 		app.Start();
-		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true", "call NetProtocol SendMessage_101 cy@example.com wrong");
-		app.Until("40100");
+		app.Do("set InputField@WorldLogin/Email.text cy@example.com", "set InputField@WorldLogin/Password.text wrong", "press BtnSignIn");
 		app.Shows("EmailOrPasswordErrorHint/Text: \"The email or password is incorrect.\"");
 		Assert.False(Active("LoadingPanel"));
 		Assert.False(File.Exists(Path.Combine(app.Data, "User.data")));
 
-		app.Do("call NetProtocol SendMessage_101 cy@example.com right");
-		app.Until("0 records of cy@example.com");
-		app.Do("wait 1");
-		string screen = app.Do("show");
-		Assert.Contains("MainUI/FirstUseCard", screen);
-		Assert.DoesNotContain("RegisterUI", screen);
+		app.Do("set InputField@WorldLogin/Password.text right", "press BtnSignIn");
+		Assert.DoesNotContain("RegisterUI", app.Shows("MainUI/FirstUseCard"));
 
 		app.Do("restart", "call UI_Logo CheckVer");
 		app.Until("Login from User.data: cy@example.com");
-		app.Until("0 records of cy@example.com");
-		app.Do("wait 1");
-		screen = app.Do("show");
-		Assert.Contains("MainUI/FirstUseCard", screen);
-		Assert.DoesNotContain("RegisterUI", screen);
+		Assert.DoesNotContain("RegisterUI", app.Shows("MainUI/FirstUseCard"));
 	}
 
 	[Fact]
@@ -188,11 +180,11 @@ public class AccountTests
 		using var app = App("--lang", "zh-CN");
 		AddUser(app, new SUser { Username = "+8613800000009", Password = "pw9", MobilePhone = "+8613800000009", Height = 170, Weight = 60 });
 		app.Start();
-		app.Do("set UI_LoginFlowControl.m_LoginFlag true", "set NetProtocol.m_password pw9", "call NetProtocol SendMessage_92 13800000009");
-		app.Until("signed in +8613800000009");
-		app.Until("0 records of +8613800000009");
-		app.Do("wait 1");
-		Assert.Contains("MainUI/FirstUseCard", app.Do("show"));
+		Assert.Contains("AndroidJavaObject.Call: LoginWeChat", app.Do("press BtnWeChat"));   // the phone's WeChat login answers later
+		app.Do("set InputField@ChinaLogin/Phone.text 13800000009", "set InputField@ChinaLogin/Password.text wrong9", "press BtnPhoneSignIn");
+		app.Shows("EmailOrPasswordErrorHint/Text: \"电子邮件或密码错误。\"");
+		app.Do("set InputField@ChinaLogin/Password.text pw9", "press BtnPhoneSignIn");
+		app.Shows("MainUI/FirstUseCard");
 		Assert.Equal("+8613800000009", (string)UserData(app)["username"]);
 	}
 
@@ -235,11 +227,8 @@ public class AccountTests
 			app.Session.Server.Records.Add(new ScanService.ScanRecord { Id = "r2", Tid = "t2", Username = "di@example.com", UpdatedAt = new DateTime(2026, 4, 7, 12, 0, 0) });
 		}
 		app.Start();
-		app.Do("call NetProtocol SendMessage_101 di@example.com pw");
-		app.Until("取得最後一次的掃描檔id: r2");
-		app.Do("wait 1");
-		string screen = app.Do("show");
-		Assert.Contains("ProfileCardsPanel/Content/ProfileCard: [button \"Di\" \"158\" \"cm\" \"50\" \"kg\" \"April 07, 2026\"]", screen);
+		app.Do("set InputField@WorldLogin/Email.text di@example.com", "set InputField@WorldLogin/Password.text pw", "press BtnSignIn");
+		string screen = app.Shows("ProfileCardsPanel/Content/ProfileCard: [button \"Di\" \"158\" \"cm\" \"50\" \"kg\" \"April 07, 2026\"]");
 		Assert.DoesNotContain("FirstUseCard", screen);
 	}
 
