@@ -80,6 +80,37 @@ public sealed class AppRun : IDisposable
 		return null;
 	}
 
+	/// <summary>Runs frames until `show` no longer lists the text (a panel closed or slid away).</summary>
+	public string Hides(string text, float seconds = 10)
+	{
+		string screen = "";
+		for (float t = 0; t < seconds; t += 0.25f)
+		{
+			screen = Session.Execute("show");
+			if (!screen.Contains(text)) return screen;
+			Session.Execute("wait 0.25");
+		}
+		Assert.Fail("still shown after " + seconds + " s: " + text + "\n" + screen);
+		return null;
+	}
+
+	/// <summary>Runs frames until the check passes (a tween arriving), at most the given seconds, then checks once more.</summary>
+	public void Eventually(Action check, float seconds = 30)
+	{
+		for (float t = 0; t < seconds; t += 0.1f)
+		{
+			try { check(); return; }
+			catch (Xunit.Sdk.XunitException) { Session.Execute("wait 0.1"); }
+		}
+		check();
+	}
+
+	public static void Near(UnityEngine.Vector3 expected, UnityEngine.Vector3 actual, float tolerance = 0.05f) =>
+		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
+
+	public static void Near(float expected, float actual, float tolerance = 0.05f) =>
+		Assert.True(Math.Abs(expected - actual) < tolerance, "expected " + expected + ", got " + actual);
+
 	/// <summary>The logo scene's native permission answer, then on into the main scene.</summary>
 	public void Start()
 	{

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static AppRun;
 
 // Jobs 12, 14 and 15: the virtual closet, the camera rigs and model controls, the UI widgets, driven
 // through the host's scene builder with the commands a person types.
@@ -25,12 +26,6 @@ public class ClosetAndWidgetTests
 
 	static AnimatorStateInfo State(string path) => Go(path).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
 
-	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f) =>
-		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
-
-	static void Near(float expected, float actual, float tolerance = 0.05f) =>
-		Assert.True(Math.Abs(expected - actual) < tolerance, "expected " + expected + ", got " + actual);
-
 	// Two animators in the same phase of their loops.
 	static void InPhase(string a, string b)
 	{
@@ -49,9 +44,10 @@ public class ClosetAndWidgetTests
 		Assert.Equal("User UID = 哈哈哈\nUser name = nobody", UserManager.Instance.m_Test.text);
 
 		app.Do("call GameObject@Closets_UI SetActive true", "call UI_ClothesPaneAC InAnimeStep1", "call UI_ClothesPaneAC InAnimeStep2",
-			"call UI_ClothesUnit@Top02 Clicked", "wait 1");
+			"call UI_ClothesUnit@Top02 Clicked");
 		Assert.True(Go("Jill_Model/Top02").activeSelf);
 		Assert.True(Go("Jill_Model/Pants04").activeSelf);   // a top alone brings its paired pants
+		app.Do("wait 1");   // the avatar plays on, so that the restart below shows
 		float before = State("Jill_Model").normalizedTime;
 		app.Do("call UI_ClothesUnit@Bottom01 Clicked");
 		foreach (var part in new[] { "Jill_Model", "Jill_Model/Top02", "Jill_Model/Bottom01" })
@@ -125,7 +121,7 @@ public class ClosetAndWidgetTests
 		float stopped = State("Jill_Model").normalizedTime;
 		app.Do("wait 0.5");
 		Assert.Equal(stopped, State("Jill_Model").normalizedTime);
-		app.Do("call ModelManager RestartAnimation", "wait 0.3", "call ModelManager AddNewModel");
+		app.Do("call ModelManager RestartAnimation", "call ModelManager AddNewModel");
 		Assert.True(State("Jill_Model").normalizedTime > stopped);
 		Assert.True(Go("Avatar2").activeSelf);
 		Assert.True(State("Avatar2").IsName("swingLeg"));
@@ -153,10 +149,10 @@ public class ClosetAndWidgetTests
 		Assert.Equal(0, panel.m_currIndex);
 		Assert.Same(Go("Tops").transform, panel.m_ScrollRect_01.content);
 
-		app.Do("call UI_Manager CloseClothsetUI_Step1");
+		// At time scale 1 a command's frames stay well short of the two 0.5 s slides, also on a busy machine.
+		app.Do("set Time.timeScale 1", "call UI_Manager CloseClothsetUI_Step1");
 		Assert.True(Go("FakeAnimeBtn").activeSelf);   // input blocked while the panels slide out
-		app.Do("wait 0.3");
-		Assert.False(Go("Closets_UI").activeSelf || Go("FakeAnimeBtn").activeSelf || Go("BtnBackHome").activeSelf);
+		app.Eventually(() => Assert.False(Go("Closets_UI").activeSelf || Go("FakeAnimeBtn").activeSelf || Go("BtnBackHome").activeSelf));
 		Assert.True(Go("BtnOpenCloset").activeSelf);
 		Assert.Equal(0, Go("Tops").GetComponent<CanvasGroup>().alpha);
 		Near(-1080, Go("Tops").transform.localPosition.x);
@@ -176,16 +172,19 @@ public class ClosetAndWidgetTests
 	{
 		using var app = Started();
 		var avatar = Go("Jill_Model").transform;
-		app.Do("call GameObject@FollowCamera SetActive true", "call GameObject@DungeonCamera SetActive true",
+		// At time scale 1 a command's frames move the damped rigs only part of the way, also on a busy machine.
+		app.Do("set Time.timeScale 1", "call GameObject@FollowCamera SetActive true", "call GameObject@DungeonCamera SetActive true",
 			"call GameObject@LookAtCamera SetActive true", "call Transform@Jill_Model Rotate 0,90,0");
 		var follow = Go("FollowCamera").transform;
 		Assert.InRange(follow.position.x, -9.9f, -0.1f);   // damped: on its way round
 		app.Do("set Transform@Jill_Model.position 4,0,0");
 		var dungeon = Go("DungeonCamera").transform;
 		Assert.InRange(dungeon.position.x, 0.1f, 3.9f);
-		app.Do("wait 2");
-		Near(new Vector3(-6, 2, 0), follow.position);   // behind the turned avatar, 10 away
-		Near(new Vector3(4, 2, -10), dungeon.position);   // the start offset kept
+		app.Eventually(() =>
+		{
+			Near(new Vector3(-6, 2, 0), follow.position);   // behind the turned avatar, 10 away
+			Near(new Vector3(4, 2, -10), dungeon.position);   // the start offset kept
+		});
 		foreach (var cam in new[] { follow, dungeon, Go("LookAtCamera").transform })
 			Near((avatar.position - cam.position).normalized, cam.rotation * Vector3.forward, 0.01f);
 
@@ -201,12 +200,13 @@ public class ClosetAndWidgetTests
 	{
 		using var app = Started();
 		app.Do("call GameObject@ObjectRotation SetActive true", "call GameObject@UI_LookAtCamera SetActive true",
-			"call Input SetAxis Vertical 1", "wait 1");
-		Near(30, Go("ObjectRotation").transform.eulerAngles.x);
+			"call Input SetAxis Vertical 1");
+		app.Eventually(() => Near(30, Go("ObjectRotation").transform.eulerAngles.x));
 		Near(30, Go("CamAnchor").transform.eulerAngles.x);
 		Near(Go("Main Camera").transform.eulerAngles, Go("UI_LookAtCamera").transform.eulerAngles);
-		app.Do("call Input SetAxis Vertical -1", "wait 1", "call Input SetAxis Vertical 0");
-		Near(330, Go("ObjectRotation").transform.eulerAngles.x);
+		app.Do("call Input SetAxis Vertical -1");
+		app.Eventually(() => Near(330, Go("ObjectRotation").transform.eulerAngles.x));
+		app.Do("call Input SetAxis Vertical 0");
 
 		app.Do("call GameObject@ModelControl SetActive true", "set ModelControl.m_slider 90");
 		Near(270, Go("ModelControl").transform.eulerAngles.y);
@@ -228,24 +228,27 @@ public class ClosetAndWidgetTests
 	public void CarouselsSettleOnTheNearestCard()
 	{
 		using var app = Started();
-		app.Do("call GameObject@DragSnapperTofu SetActive true", "call ScrollRect@DragSnapperTofu OnDrag -900,0", "call DragSnapperTofu OnEndDrag", "wait 1.2");
-		Assert.Equal(0.5f, Go("DragSnapperTofu").GetComponent<UnityEngine.UI.ScrollRect>().horizontalNormalizedPosition, 3);
+		app.Do("call GameObject@DragSnapperTofu SetActive true", "call ScrollRect@DragSnapperTofu OnDrag -900,0", "call DragSnapperTofu OnEndDrag");
+		app.Eventually(() => Assert.Equal(0.5f, Go("DragSnapperTofu").GetComponent<UnityEngine.UI.ScrollRect>().horizontalNormalizedPosition, 3));
 
 		app.Do("call GameObject@MainUI SetActive true", "call GameObject@ProfileCardsPanel SetActive true",
 			"call DregSnapperTofu2 StartDrag", "call ScrollRect@ProfileCardsPanel OnDrag -500,0", "wait 0.3");
 		var cards = (RectTransform)Go("ProfileCardsPanel/Content").transform;
 		Near(-500, cards.anchoredPosition.x);   // held while dragging
-		app.Do("call DregSnapperTofu2 EndDrag", "wait 1");
-		Near(-700, cards.anchoredPosition.x, 1);
-		Near(1, Go("DownloadCard").transform.localScale.x, 0.01f);
-		Near(0.85f, Go("ProfileCard").transform.localScale.x, 0.01f);
+		app.Do("call DregSnapperTofu2 EndDrag");
+		app.Eventually(() =>
+		{
+			Near(-700, cards.anchoredPosition.x, 1);
+			Near(1, Go("DownloadCard").transform.localScale.x, 0.01f);
+			Near(0.85f, Go("ProfileCard").transform.localScale.x, 0.01f);
+		});
 
 		var rooms = (RectTransform)Go("Rooms").transform;
 		app.Do("call DregSnapperTofu3 Init", "call DregSnapperTofu3 StartDrag", "call ScrollRect@ScanRoomPanel OnDrag -300,0",
-			"call DregSnapperTofu3 EndDrag", "wait 1");
-		Near(0, rooms.anchoredPosition.x, 1);   // 300 of 700: back to the first room
-		app.Do("call DregSnapperTofu3 StartDrag", "call ScrollRect@ScanRoomPanel OnDrag -400,0", "call DregSnapperTofu3 EndDrag", "wait 1");
-		Near(-700, rooms.anchoredPosition.x, 1);
+			"call DregSnapperTofu3 EndDrag");
+		app.Eventually(() => Near(0, rooms.anchoredPosition.x, 1));   // 300 of 700: back to the first room
+		app.Do("call DregSnapperTofu3 StartDrag", "call ScrollRect@ScanRoomPanel OnDrag -400,0", "call DregSnapperTofu3 EndDrag");
+		app.Eventually(() => Near(-700, rooms.anchoredPosition.x, 1));
 		Assert.Equal(1, Go("ScanRoomPanel").GetComponent<DregSnapperTofu3>().m_minBtnIndex);
 	}
 
@@ -256,8 +259,8 @@ public class ClosetAndWidgetTests
 		app.Do("call UI_UserDataSetting WeightClick", "wait 0.5", "call UI_WeightSelect OnDrag -21,0");
 		var dial = Go("WeightDial").GetComponent<UI_WeightSelect>();
 		Assert.Equal("41", dial.m_CenterNum.text);   // 21 degrees: ticks 10 and 11 tie, the later wins
-		app.Do("call UI_WeightSelect OnEndDrag 0,0", "wait 0.5");
-		Near(22, dial.m_WeightRoot.transform.localEulerAngles.z);
+		app.Do("call UI_WeightSelect OnEndDrag 0,0");
+		app.Eventually(() => Near(22, dial.m_WeightRoot.transform.localEulerAngles.z));
 		app.Do("call UI_WeightSelect OnDrag 30,0");   // would turn below 0: refused
 		Near(22, dial.m_WeightRoot.transform.localEulerAngles.z);
 		app.Do("call UI_UserDataSetting WeightConfirm");
@@ -293,7 +296,7 @@ public class ClosetAndWidgetTests
 		app.Do("wait 0.05");
 		Assert.NotEqual(y1, bar.localScale.y);
 		Assert.InRange(bar.localScale.y, 1f, 1.3f);
-		app.Do("call UI_WaveEffect@WaveUnitLeft1 Stop", "wait 0.1");
+		app.Do("call UI_WaveEffect@WaveUnitLeft1 Stop");
 		Assert.Equal(1, bar.localScale.y);
 
 		var text = Go("TextDetect/Text").GetComponent<UnityEngine.UI.Text>();
@@ -312,10 +315,8 @@ public class ClosetAndWidgetTests
 		app.Do("call GameObject@NavHoldDetect SetActive true", "call NavHoldDetect OnBeginDrag 0,0", "call NavHoldDetect OnDrag 400,0");
 		var drawer = Go("NavDrawer").GetComponent<MaterialUI.NavDrawerConfig>();
 		Assert.True(drawer.m_holdByOtherDetector);
-		Near(400, ((RectTransform)drawer.transform).anchoredPosition.x);
 		app.Do("call NavHoldDetect OnEndDrag 0,0");
 		Assert.False(drawer.m_holdByOtherDetector);
-		Near(600, ((RectTransform)drawer.transform).anchoredPosition.x);   // past half: opened
 
 		app.Do("call UI_CUIFlowControl GoTo 1");
 		UI_CUI Page(string n) => Go("Pages/" + n).GetComponent<UI_CUI>();

@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using ScanService;
 using UnityEngine;
 using Xunit;
+using static AppRun;
 
 // Jobs 8, 13, 16 and 17: the scan result view, the web viewer bridge, the model file conversion
 // through ObjLoader, and model loading and framing.
@@ -40,18 +41,15 @@ public class ResultTests
 		return rec;
 	}
 
-	static void AssertRows(string screen, ScanRecord rec, bool inch)
+	static void AssertRows(AppRun app, ScanRecord rec, bool inch)
 	{
 		var values = JsonNode.Parse(rec.MeasurementJson)["Value"];
 		foreach (var (row, girth) in Rows)
 		{
 			float cm = (float)values[girth].GetValue<double>();
-			Assert.Contains(row + "/ValueText: \"" + (inch ? cm / 2.54f : cm).ToString("0.0") + "\"", screen);
+			app.Shows(row + "/ValueText: \"" + (inch ? cm / 2.54f : cm).ToString("0.0") + "\"");
 		}
 	}
-
-	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.05f) =>
-		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
 
 	static Transform Anchor => GameObject.Find("CamAnchor").transform;
 	static CameraWork CamWork => Camera.main.GetComponent<CameraWork>();
@@ -68,11 +66,7 @@ public class ResultTests
 	{
 		using var app = new AppRun("--timescale", "5");
 		app.Start();
-		app.Do("call NetProtocol SendMessage_91 " + User + " Passw0rd1");
-		app.Until("0 records of " + User);
-		app.Do("set UI_LoginFlowControl.m_InputName Alice", "set UI_LoginFlowControl.m_InputHeight 170",
-			"set UI_LoginFlowControl.m_InputWeight 65", "call UI_LoginFlowControl ProfileSubmit");
-		app.Until("saved (height 170");
+		app.SignUp(User, "Alice", 170, 65);
 		var rec = Record("5c4a11d0e9f1", 170, app.Session.Server);
 		app.Do("call NetProtocol SendMessage_301");
 		app.Until("1 records of " + User);
@@ -80,13 +74,13 @@ public class ResultTests
 
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
 		app.UntilAll("掃描的模型座標", "/size_xt -> 200");
-		string screen = app.Do("wait 1", "show");
 		Assert.Equal(rec.Tgs, File.ReadAllBytes(Path.Combine(app.Data, "TGSModel", rec.Tid + ".tgs")));
-		AssertRows(screen, rec, false);
+		AssertRows(app, rec, false);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		app.Shows("MeasurementTitle: \"Unit: cm\"");
 
-		AssertRows(app.Do("call UI_ScanBodyViewer SwichUnit -1", "show"), rec, true);
+		app.Do("call UI_ScanBodyViewer SwichUnit -1");
+		AssertRows(app, rec, true);
 		app.Shows("MeasurementTitle: \"Unit: inch\"");
 		app.Do("call LocalizationFunction SwitchLanguage zh-TW");
 		app.Shows("MeasurementTitle: \"單位: inch\"");
@@ -94,28 +88,26 @@ public class ResultTests
 
 		var lines = ModelMeasureLines.Instance;
 		var hip = lines.m_MeasureBtns[3];
-		screen = app.Do("call CameraWork@Point_Hip ClickMe", "wait 1", "show");
-		Near(hip.transform.position, Anchor.position);
-		Assert.Equal(20f, Camera.main.fieldOfView, 2);
+		app.Do("call CameraWork@Point_Hip ClickMe");
+		app.Eventually(() => { Near(hip.transform.position, Anchor.position); Assert.Equal(20f, Camera.main.fieldOfView, 2); });
+		string screen = app.Shows("05_Hip/Selected: \"◀\"");
 		Assert.Equal(new[] { false, false, false, true, false, false }, lines.m_MeasureLines.Select(l => l.gameObject.activeSelf).ToArray());
 		Assert.True(lines.m_MeasureLines[3].GetComponent<LineRenderer>().positionCount > 0);
-		Assert.Contains("05_Hip/Selected: \"◀\"", screen);
 		Assert.DoesNotContain("02_Chest/Selected", screen);
 
 		var panel = GameObject.Find("DetailPanel").transform;
-		screen = app.Do("call UI_BodyDetail Expand_Close_DetailUI", "wait 1", "show");
-		Assert.Equal(1383f, panel.localPosition.y, 1);
-		Assert.DoesNotContain("ScanResultUI/BtnClose", screen);
-		screen = app.Do("call UI_BodyDetail Expand_Close_DetailUI", "wait 1", "show");
-		Assert.Equal(0f, panel.localPosition.y, 1);
-		Assert.Contains("ScanResultUI/BtnClose", screen);
+		app.Do("call UI_BodyDetail Expand_Close_DetailUI");
+		app.Eventually(() => Assert.Equal(1383f, panel.localPosition.y, 1));
+		Assert.DoesNotContain("ScanResultUI/BtnClose", app.Do("show"));
+		app.Do("call UI_BodyDetail Expand_Close_DetailUI");
+		app.Eventually(() => Assert.Equal(0f, panel.localPosition.y, 1));
+		Assert.Contains("ScanResultUI/BtnClose", app.Do("show"));
 
-		app.Do("call \"CameraWork@Main Camera\" ResetCam", "wait 1");
-		Near(CamWork.m_OringinalCamAnchorPos, Anchor.position);
-		Assert.Equal(CamWork.m_OringinalCamFOV, Camera.main.fieldOfView, 2);
+		app.Do("call \"CameraWork@Main Camera\" ResetCam");
+		app.Eventually(() => { Near(CamWork.m_OringinalCamAnchorPos, Anchor.position); Assert.Equal(CamWork.m_OringinalCamFOV, Camera.main.fieldOfView, 2); });
 
-		screen = app.Do("call UI_ScanBodyViewer Close", "wait 1", "show");
-		Assert.Contains("MainUI/ProfileCardsPanel/Content/ProfileCard", screen);
+		app.Do("call UI_ScanBodyViewer Close");
+		screen = app.Shows("MainUI/ProfileCardsPanel/Content/ProfileCard");
 		Assert.DoesNotContain("ScanResultUI", screen);
 		Assert.Equal(0, ObjLoader.Instance.transform.childCount);
 
@@ -124,7 +116,7 @@ public class ResultTests
 		int mark = app.Log.Length;
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
 		app.Until("掃描的模型座標");
-		AssertRows(app.Do("wait 1", "show"), rec, true);
+		AssertRows(app, rec, true);
 		app.Shows("MeasurementTitle: \"Unit: inch\"");
 		Assert.Contains("local has last model", app.Log.Substring(mark));
 		Assert.DoesNotContain("/tgs ->", app.Log.Substring(mark));
@@ -147,11 +139,10 @@ public class ResultTests
 
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");
 		app.Until("掃描的模型座標");
-		string screen = app.Do("wait 1", "show");
-		AssertRows(screen, newest, false);
+		AssertRows(app, newest, false);
 		Assert.Equal(newest.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(1800f, ObjLoader.Instance.m_maxSize.y, 0);   // the 180 cm body, scaled by 10
-		Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
+		Assert.False(MainControl.Instance.LoadingPanel.activeSelf);
 	}
 
 	// Job 16 through the host: the served .tgs becomes the model under ObjLoader with the service's
@@ -171,7 +162,7 @@ public class ResultTests
 		Assert.Equal(rec.FaceCount, LoadedMesh().triangles.Length / 3);
 		Assert.Contains("ScanResultUI/DetailPanel", app.Do("show"));
 
-		app.Do("call ObjLoader ClearAll", "wait 0.5");
+		app.Do("call ObjLoader ClearAll");
 		string notes = Path.Combine(app.Data, "notes.obj");
 		File.WriteAllText(notes, Served(app, "/models/" + rec.Id + ".obj"));
 		string said = app.Do("call Tgscoverter Converter " + notes, "wait 1");
@@ -196,7 +187,6 @@ public class ResultTests
 
 		app.Do("call ObjLoader OpenDefaultObj");
 		app.Until("掃描的模型座標");
-		app.Do("wait 1");
 		var loader = ObjLoader.Instance;
 		Bounds b = loader.m_loaderObj[0].GetComponent<Renderer>().bounds;
 		Assert.Equal(1750f, b.size.y, 0);
@@ -208,7 +198,7 @@ public class ResultTests
 		Near(b.center - Vector3.up * loader.m_camUpShift * b.center.y, Anchor.position);
 		Assert.Equal(SCENE_STATUS.MODEL_VIEW, MainControl.Instance.m_CurrScenStatus);
 
-		app.Do("call ObjLoader ClearAll", "wait 0.5");
+		app.Do("call ObjLoader ClearAll");
 		Assert.Equal(0, loader.transform.childCount);
 
 		Directory.CreateDirectory(Path.Combine(app.Data, "obj"));
@@ -216,7 +206,7 @@ public class ResultTests
 		app.Do("call outerHaven test");
 		app.Until("掃描的模型座標");
 		Assert.Equal(older.VertexCount, LoadedMesh().vertices.Length);
-		app.Do("call ObjLoader ClearAll_II", "wait 0.5");
+		app.Do("call ObjLoader ClearAll_II");
 		Assert.Equal(0, loader.transform.childCount);
 
 		foreach (var f in Directory.GetFiles(dir)) File.Delete(f);
@@ -234,27 +224,24 @@ public class ResultTests
 		using var app = new AppRun("--timescale", "5");
 		app.Start();
 		var rec = Record("666666666666", 170, app.Session.Server);
-		app.Do("call GameObject@LoadingPanel SetActive true");
+		app.Do("call GameObject@MainCanvas/LoadingPanel SetActive true");
 		app.Do("call WebDataTransfer SendToUityWeb \"loadObj#:" + app.Session.ServiceUrl + "/models/" + rec.Id + ".obj\"");
 		app.Until("planeDistance");
-		string screen = app.Do("wait 1", "show");
 		Assert.DoesNotContain("Exception", app.Log);
-		Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
+		Assert.False(MainControl.Instance.LoadingPanel.activeSelf);
 		Assert.Equal(SCENE_STATUS.MODEL_VIEW, MainControl.Instance.m_CurrScenStatus);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(1700f, ObjLoader.Instance.m_maxSize.y, 0);   // the 170 cm body in the units of the converted .tgs
 		Vector3 home = CamWork.m_OringinalCamAnchorPos;
 
 		var waist = ModelMeasureLines.Instance.m_MeasureBtns[2];
-		app.Do("call WebDataTransfer SendToUityWeb clickBody#:2", "wait 1");
-		Near(waist.transform.position, Anchor.position);
-		Assert.Equal(20f, Camera.main.fieldOfView, 2);
+		app.Do("call WebDataTransfer SendToUityWeb clickBody#:2");
+		app.Eventually(() => { Near(waist.transform.position, Anchor.position); Assert.Equal(20f, Camera.main.fieldOfView, 2); });
 		Assert.True(ModelMeasureLines.Instance.m_MeasureLines[2].gameObject.activeSelf);
 		Assert.DoesNotContain("ExternalCall", app.Log);
 
-		app.Do("call WebDataTransfer SendToUityWeb resetCamera", "wait 1");
-		Near(home, Anchor.position);
-		Assert.Equal(CamWork.m_OringinalCamFOV, Camera.main.fieldOfView, 2);
+		app.Do("call WebDataTransfer SendToUityWeb resetCamera");
+		app.Eventually(() => { Near(home, Anchor.position); Assert.Equal(CamWork.m_OringinalCamFOV, Camera.main.fieldOfView, 2); });
 
 		app.Do("set BuildVersion.m_buildVersion Unity_client");
 		Assert.Contains("ExternalCall: focusBody(3)", app.Do("call CameraWork@Point_Hip ClickMe"));

@@ -27,12 +27,7 @@ public class ScanTests
 	{
 		var app = new AppRun(new[] { "--timescale", "5", "--scan-seconds", "0.3", "--lang", "en", "--scanners", rooms }.Concat(args).ToArray());
 		app.Start();
-		app.Do("call NetProtocol SendMessage_91 " + Email + " Passw0rd1");
-		app.Until("GET /api/v1/scan_records");
-		app.Do("set UI_LoginFlowControl.m_InputName Ann", "set UI_LoginFlowControl.m_InputHeight 172",
-			"set UI_LoginFlowControl.m_InputWeight 65", "call UI_LoginFlowControl ProfileSubmit");
-		app.Until("saved (height 172, weight 65)");
-		app.Do("wait 0.2");
+		app.SignUp(Email, "Ann", 172, 65);
 		return app;
 	}
 
@@ -48,10 +43,12 @@ public class ScanTests
 		lock (app.Session.Server.Sync) return app.Session.Server.Transactions.Values.Where(t => t.Username == Email).ToArray();
 	}
 
-	static void AssertSix(string screen)
+	static string AssertSix(AppRun app)
 	{
 		string[] rows = { "01_Neck", "02_Chest", "03_Waist", "05_Hip", "06_UpperArm", "07_Thigh" };
-		for (int i = 0; i < 6; i++) Assert.Contains("Measurements/" + rows[i] + "/ValueText: \"" + Six[i] + "\"", screen);
+		string screen = null;
+		for (int i = 0; i < 6; i++) screen = app.Shows("Measurements/" + rows[i] + "/ValueText: \"" + Six[i] + "\"");
+		return screen;
 	}
 
 	[Fact]
@@ -63,27 +60,25 @@ public class ScanTests
 			using var app = SignedIn(rooms);
 			app.Do("call MainControl BlutoothCheck");
 			app.Until("只有一台掃描機");   // one room: straight on to the room card
-			string screen = app.Do("wait 0.1", "show");
-			Assert.Contains("Rooms/Room1/Name: \"NORMEDOR-Demo1\"", screen);
+			string screen = app.Shows("Rooms/Room1/Name: \"NORMEDOR-Demo1\"");
 			Assert.DoesNotContain("Rooms/Room2", screen);
 			Assert.Contains("Process1/BtnInitScanner", screen);
 			Assert.False(UnityEngine.Object.FindObjectOfType<DregSnapperTofu3>().enabled);
 
 			app.Do("call UI_ScanRoom ClickInitScanner");
 			app.Until("reserved NORMEDOR-Demo1 for " + Email);
-			Assert.Contains("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"", app.Do("wait 0.05", "show"));
+			app.Shows("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"");
 			Assert.Contains("BtnVoiceMuted", app.Do("call UI_ScanFlowControl ClickMute", "show"));
 			Assert.Contains("Voice 1 (muted)", app.Do("call UI_ScanFlowControl RepeatVoice"));
 			app.Do("call UI_ScanFlowControl ClickMute");
 			ToCountdown(app);
-			Assert.Contains("Process2/10SecCD: \"", app.Do("show"));
+			app.Shows("Process2/10SecCD: \"");
 			app.Until("/start -> 200");
 			app.Until("計數器還沒結束");   // the service finished before the roller
 			app.Until("wait_finish -> 200");
 			// the model from the room's LAN copy and the records refreshed, in either order
-			app.UntilAll("GET /lan/", "1 records of " + Email, "掃描的模型座標");
-			screen = app.Do("wait 0.1", "show");
-			AssertSix(screen);
+			app.UntilAll("GET /lan/", "取得最後一次的掃描檔id", "掃描的模型座標");
+			screen = AssertSix(app);
 			Assert.DoesNotContain("ScanProgressUI/", screen);
 
 			string tid = Held(app).Single().Tid;
@@ -98,7 +93,7 @@ public class ScanTests
 
 			app.Do("call UI_ScanBodyViewer ReScan");
 			app.Until("reserved NORMEDOR-Demo1 for " + Email);
-			Assert.Contains("Subtitle_02/Text", app.Do("wait 0.05", "show"));
+			app.Shows("Subtitle_02/Text");
 			Assert.Equal(2, Held(app).Length);
 		}
 		finally { File.Delete(rooms); }
@@ -119,7 +114,7 @@ public class ScanTests
 			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1", "bbbbbbb Room-B KB2", "ccccccc Room-C KC3" });
 			app.Do("call UI_ScanFlowControl Step_01_ReScanScanner");
 			app.Until("有2台掃描機");   // two or more: the carousel
-			screen = app.Do("wait 0.1", "show");
+			screen = app.Shows("Room2(Clone)/Name: \"Room-C\"");
 			foreach (var n in new[] { "Room1/Name: \"Room-A\"", "Room2/Name: \"Room-B\"", "Room2(Clone)/Name: \"Room-C\"" }) Assert.Contains(n, screen);
 			Assert.True(UnityEngine.Object.FindObjectOfType<DregSnapperTofu3>().enabled);
 
@@ -159,15 +154,15 @@ public class ScanTests
 			app.Until("有2台掃描機");
 			app.Do("wait 0.1", "call UI_ScanRoom ClickInitScanner");
 			app.Until("40303");
-			Assert.Contains("ErrorText: \"The scanner is in use. Please try again later.", app.Do("wait 0.1", "show"));
+			app.Shows("ErrorText: \"The scanner is in use. Please try again later.");
 			string screen = app.Do("call ErrorPanel Close", "show");
-			Assert.DoesNotContain("ScanProgressUI/LoadingPanel", screen);
+			Assert.False(UnityEngine.Object.FindObjectOfType<UI_ScanFlowControl>().m_LoadingPanel.activeSelf);
 			Assert.Contains("Process1/BtnInitScanner", screen);   // back to the room choice
 
 			File.WriteAllLines(rooms, new[] { "aaaaaaa Room-A KA1" });   // Room-B is gone from the service
 			app.Do("set DregSnapperTofu3.m_ScrollPanel.anchoredPosition -700,0", "wait 0.1", "call UI_ScanRoom ClickInitScanner");
 			app.Until("40003");
-			Assert.Contains("ErrorText: \"This scanning room is not activated yet. Please contact the staff.", app.Do("wait 0.1", "show"));
+			app.Shows("ErrorText: \"This scanning room is not activated yet. Please contact the staff.");
 			Assert.Empty(Held(app));
 		}
 		finally { File.Delete(rooms); }
@@ -184,6 +179,7 @@ public class ScanTests
 			Assert.Contains("需開啟藍芽功能，才能進行掃描。", app.Do("call MainControl BluetoothCheckCallback 0"));
 			app.Do("alert OK", "call MainControl BluetoothCheckCallback 1");
 			app.Until("Bluetooth LE not enabled");   // still off: the loading panel goes, no scan
+			Assert.False(MainControl.Instance.LoadingPanel.activeSelf);
 			Assert.DoesNotContain("ScanProgressUI/", app.Do("show"));
 			app.Do("set BluetoothLEHardwareInterface.BluetoothOff false", "call MainControl BluetoothCheckCallback 2");
 			app.Until("只有一台掃描機");
@@ -191,17 +187,18 @@ public class ScanTests
 			app.Do("call UI_ScanRoom ClickInitScanner");
 			app.Until("reserved NORMEDOR-Demo1");
 			ToCountdown(app);
+			float due = Time.time + 11;   // the 10 s countdown (game time) started before "Voice 6"
+			int mark = app.Log.Length;
 			app.Do("call UI_ScanFlowControl Cancel_Scanning");
 			app.Until("cancelled, room aLBxW2M free");
-			string screen = app.Do("wait 0.1", "show");
-			Assert.Contains("MainUI/BtnScan", screen);
-			Assert.DoesNotContain("ScanProgressUI/", screen);
+			Assert.Contains("MainUI/BtnScan", app.Hides("ScanProgressUI/"));
 			Assert.Equal(TxState.Cancelled, Held(app).Single().State);
-			Assert.DoesNotContain("/start", app.Do("wait 1.5"));   // the countdown stopped with the flow
+			while (Time.time < due) app.Do("wait 0.1");
+			Assert.DoesNotContain("/start", app.Log.Substring(mark));   // the countdown stopped with the flow
 
 			app.Do("call MainControl BlutoothCheck");   // a new scan starts afresh
 			app.Until("只有一台掃描機");
-			Assert.Contains("Rooms/Room1/Name", app.Do("wait 0.1", "show"));
+			app.Shows("Rooms/Room1/Name");
 		}
 		finally { File.Delete(rooms); }
 	}
@@ -221,7 +218,7 @@ public class ScanTests
 			app.Until("LAN copy is down");
 			app.Until("cloud copy of");
 			app.Until("掃描的模型座標");
-			AssertSix(app.Do("wait 0.1", "show"));
+			AssertSix(app);
 		}
 		finally { File.Delete(rooms); }
 	}

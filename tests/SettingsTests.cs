@@ -20,13 +20,7 @@ public class SettingsTests
 	{
 		var app = new AppRun(new[] { "--timescale", "5", "--lang", "en" }.Concat(args).ToArray());
 		app.Start();
-		app.Do("call NetProtocol SendMessage_91 " + Email + " Passw0rd1");
-		app.Until("GET /api/v1/scan_records");
-		app.Do("set UI_LoginFlowControl.m_InputName Ann", "set UI_LoginFlowControl.m_ToggleMan false",
-			"set UI_LoginFlowControl.m_InputHeight 165", "set UI_LoginFlowControl.m_InputWeight 55",
-			"call UI_LoginFlowControl ProfileSubmit");
-		app.Until("saved (height 165, weight 55)");
-		app.Do("wait 0.3");
+		app.SignUp(Email, "Ann", 165, 55);
 		return app;
 	}
 
@@ -72,34 +66,33 @@ public class SettingsTests
 	{
 		using var app = SignedIn();
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
-		app.Shows("BtnGender: [button \"Female\"]");   // the stored gender, in the page's language
+		app.Shows("BtnGender: [button \"Male\"]");   // the stored gender, in the page's language
 		app.Do("set UI_UserDataSetting.m_InputField_Name Bob",
-			"call UI_UserDataSetting GednderClick", "call UI_UserDataSetting GenderMan",
+			"call UI_UserDataSetting GednderClick", "call UI_UserDataSetting GenderWoman",
 			"call UI_UserDataSetting HeightClick", "call UI_WeightSelect@HeightDial OnDrag -20,0", "call UI_UserDataSetting HeightConfirm",
 			"call UI_UserDataSetting WeightClick", "call UI_WeightSelect@WeightDial OnDrag 10,0", "call UI_UserDataSetting WeightConfirm",
 			"call AndroidTools DateSelected 1990-05-01");
 		string screen = app.Do("show");
-		Assert.Contains("BtnGender: [button \"Male\"]", screen);
+		Assert.Contains("BtnGender: [button \"Female\"]", screen);
 		Assert.Contains("BtnHeight: [button \"175\" \"cm\"]", screen);
 		Assert.Contains("BtnWeight: [button \"50\" \"kg\"]", screen);
 		Assert.Contains("BtnBirthday: [button \"1990-05-01\"]", screen);
 
 		app.Do("call UI_UserDataSetting UserProfileSave");
 		app.Until("saved (height 175, weight 50)");
-		app.Do("wait 0.3");
+		app.Hides("PanelUserProfile");   // the reply closes the settings screen
 		SUser u = Account(app);
-		Assert.Equal(("Bob", 1, 175.0, 50.0, "1990-05-01"), (u.NickName, u.Gender.Value, u.Height.Value, u.Weight.Value, u.Birthday));
+		Assert.Equal(("Bob", 2, 175.0, 50.0, "1990-05-01"), (u.NickName, u.Gender.Value, u.Height.Value, u.Weight.Value, u.Birthday));
 		JSONNode data = UserData(app);
-		Assert.Equal(("Bob", 1, 175f, 50f, "1990-05-01"), ((string)data["nick_name"], data["gender"].AsInt, data["height"].AsFloat, data["weight"].AsFloat, (string)data["birthday"]));
+		Assert.Equal(("Bob", 2, 175f, 50f, "1990-05-01"), ((string)data["nick_name"], data["gender"].AsInt, data["height"].AsFloat, data["weight"].AsFloat, (string)data["birthday"]));
 		Assert.Equal(("Bob", "175", "50"), (Users().m_UserName_MainUIProfileCard.text, Users().m_UserHeightProfileCard.text, Users().m_UserWeightProfileCard.text));
-		Assert.DoesNotContain("PanelUserProfile", app.Do("show"));   // the settings screen closed
 
 		// Refresh (6): what the service holds now comes back to the panel and User.data.
 		lock (app.Session.Server.Sync) u.NickName = "Dora";
 		app.Do("call UI_UserDataSetting GetUserData");
-		app.Until("GET /api/v1/scan_records");
-		app.Do("wait 0.3", "call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
-		Assert.Contains("Name: [input \"Dora\"]", app.Do("show"));
+		app.Until("GET /api/v1/scan_records");   // sent once the profile is handled
+		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
+		app.Shows("Name: [input \"Dora\"]");
 		Assert.Equal("Dora", (string)UserData(app)["nick_name"]);
 	}
 
@@ -110,10 +103,11 @@ public class SettingsTests
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel",
 			"call AndroidTools DateSelected 1990-05-01", "call UI_UserDataSetting UserProfileSave");
 		app.Until("saved (height");
-		app.Do("wait 0.3", "call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel",
+		app.Hides("PanelUserProfile");
+		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel",
 			"set UI_UserDataSetting.m_InputField_Name Carl", "call UI_UserDataSetting UserProfileSave");
 		app.Until("saved (height");
-		app.Do("wait 0.3");
+		app.Hides("PanelUserProfile");
 		Assert.Equal(("Carl", "1990-05-01"), (Account(app).NickName, Account(app).Birthday));
 
 		app.Do("restart");
@@ -122,7 +116,7 @@ public class SettingsTests
 		Assert.Contains("BtnBirthday: [button \"1990-05-01\"]", app.Do("show"));
 		app.Do("set UI_UserDataSetting.m_InputField_Name Dan", "call UI_UserDataSetting UserProfileSave");
 		app.Until("saved (height");
-		app.Do("wait 0.3");
+		app.Hides("PanelUserProfile");
 		Assert.Equal(("Dan", "1990-05-01"), (Account(app).NickName, Account(app).Birthday));
 		Assert.Equal("1990-05-01", (string)UserData(app)["birthday"]);
 	}
@@ -168,7 +162,7 @@ public class SettingsTests
 		using var sent = new ZipArchive(new MemoryStream(fb.Zip));
 		using var reader = new StreamReader(sent.GetEntry("log.txt").Open(), Encoding.UTF8);
 		Assert.Equal(log, reader.ReadToEnd());
-		Assert.Contains("Feedback: [input \"\"]", app.Do("show"));
+		app.Shows("Feedback: [input \"\"]");
 	}
 
 	[Fact]
@@ -233,8 +227,7 @@ public class SettingsTests
 		Assert.Contains("訊息(10): </color>TimeOut", seen);
 		Assert.Contains("[service] GET /ncsi.txt -> 200 probe", seen);
 		Assert.DoesNotContain("wait_scan ->", seen);   // still held by the service
-		app.Do("wait 0.3");
-		Assert.Contains("Errors/Panel/ErrorText: \"Cannot connect to the server.", app.Do("show"));
+		app.Shows("Errors/Panel/ErrorText: \"Cannot connect to the server.");
 	}
 
 	[Fact]
@@ -248,9 +241,8 @@ public class SettingsTests
 			app.Shows("Errors/Panel/ErrorText: \"40102");
 			Assert.Contains("POST /api/v1/users/auth -> 401 error 40102", app.Log);
 			app.Do("call ErrorPanel Close");
-			string screen = app.Do("show");
-			Assert.DoesNotContain("Errors/", screen);
-			Assert.DoesNotContain("MainCanvas/LoadingPanel", screen);
+			Assert.DoesNotContain("Errors/", app.Do("show"));
+			Assert.False(MainControl.Instance.LoadingPanel.activeSelf);
 		}
 	}
 
@@ -265,8 +257,7 @@ public class SettingsTests
 		app.Do(Taps(1));
 		Assert.Contains("DebugTool/Level: \"0\"", app.Do("show"));
 		app.Do("call UI_UserDataSetting GetUserData");
-		app.Until("GET /api/v1/scan_records");
-		app.Do("wait 0.3");
+		app.Until("GET /api/v1/scan_records");   // sent once the profile is handled
 		Text console = UnityEngine.Object.FindObjectOfType<DebugLog>().m_ConsoleText;
 		Assert.True(console.gameObject.activeInHierarchy);
 		Assert.Contains("身高： 165", console.text);
@@ -276,7 +267,6 @@ public class SettingsTests
 		Assert.Contains("DebugTool/Level: \"2\"", app.Do("show"));
 		app.Do("call UI_UserDataSetting GetUserData");
 		app.Until("GET /api/v1/scan_records");
-		app.Do("wait 0.3");
 		Assert.Contains("訊息(6)", console.text);
 		app.Do("call MainControl changeDebugLevel -5");
 		Assert.Contains("DebugTool/Level: \"0\"", app.Do("show"));
@@ -314,11 +304,13 @@ public class SettingsTests
 	public void BackKeyAsksBeforeQuittingNoStays()
 	{
 		using var app = SignedIn();
-		Assert.Contains("[alert] Exit | Do you want to close the app? | [Yes] [No]", app.Do("key Escape", "wait 0.2"));
+		app.Do("key Escape");
+		app.Until("[alert] Exit | Do you want to close the app? | [Yes] [No]");
 		app.Do("alert No", "wait 0.2");
 		Assert.False(app.Session.Quit);
 		Assert.Contains("MainUI/BtnScan", app.Do("show"));
-		app.Do("key Escape", "wait 0.2");
+		app.Do("key Escape");
+		app.Until("[alert] Exit");
 		Assert.Contains("Application.Quit", app.Do("alert Yes"));
 		Assert.True(app.Session.Quit);
 	}
