@@ -113,7 +113,7 @@ public class SettingsTests
 		app.Do("restart");
 		app.Start();
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
-		Assert.Contains("BtnBirthday: [button \"1990-05-01\"]", app.Do("show"));
+		app.Shows("BtnBirthday: [button \"1990-05-01\"]");   // once the profile (6) is back
 		app.Do("set UI_UserDataSetting.m_InputField_Name Dan", "call UI_UserDataSetting UserProfileSave");
 		app.Until("saved (height");
 		app.Hides("PanelUserProfile");
