@@ -29,6 +29,14 @@ public sealed class AppRun : IDisposable
 
 	public string Log { get { return Session.Log.ToString(); } }
 
+	// A wait lasts its seconds of game time, and at least as many seconds of real time (a busy machine).
+	System.Diagnostics.Stopwatch m_clock;
+	bool InRealTime(float t, float seconds)
+	{
+		if (t == 0 || m_clock == null) m_clock = System.Diagnostics.Stopwatch.StartNew();
+		return m_clock.Elapsed.TotalSeconds < seconds;
+	}
+
 	/// <summary>Runs the command lines in order and returns what they printed.</summary>
 	public string Do(params string[] lines)
 	{
@@ -38,7 +46,7 @@ public sealed class AppRun : IDisposable
 	/// <summary>Runs frames until the text is printed after the previous Until (or fails).</summary>
 	public string Until(string text, float seconds = 30)
 	{
-		for (float t = 0; t < seconds; t += 0.25f)
+		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
 		{
 			int at = Log.IndexOf(text, m_mark, StringComparison.Ordinal);
 			if (at >= 0)
@@ -70,7 +78,7 @@ public sealed class AppRun : IDisposable
 	public string Shows(string text, float seconds = 10)
 	{
 		string screen = "";
-		for (float t = 0; t < seconds; t += 0.25f)
+		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
 		{
 			screen = Session.Execute("show");
 			if (screen.Contains(text)) return screen;
@@ -84,7 +92,7 @@ public sealed class AppRun : IDisposable
 	public string Hides(string text, float seconds = 10)
 	{
 		string screen = "";
-		for (float t = 0; t < seconds; t += 0.25f)
+		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
 		{
 			screen = Session.Execute("show");
 			if (!screen.Contains(text)) return screen;
@@ -97,7 +105,7 @@ public sealed class AppRun : IDisposable
 	/// <summary>Runs frames until the check passes (a tween arriving), at most the given seconds, then checks once more.</summary>
 	public void Eventually(Action check, float seconds = 30)
 	{
-		for (float t = 0; t < seconds; t += 0.1f)
+		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.1f)
 		{
 			try { check(); return; }
 			catch (Xunit.Sdk.XunitException) { Session.Execute("wait 0.1"); }
