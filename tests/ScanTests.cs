@@ -175,7 +175,8 @@ public class ScanTests
 		try
 		{
 			using var app = SignedIn(rooms, "--bluetooth-off");
-			Assert.Contains("AndroidJavaObject.Call: EnableBluetooth", app.Do("call MainControl BlutoothCheck"));
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("AndroidJavaObject.Call: EnableBluetooth");   // the plug-in reports the error on a later frame
 			Assert.Contains("需開啟藍芽功能，才能進行掃描。", app.Do("call MainControl BluetoothCheckCallback 0"));
 			app.Do("alert OK", "call MainControl BluetoothCheckCallback 1");
 			app.Until("Bluetooth LE not enabled");   // still off: the loading panel goes, no scan
