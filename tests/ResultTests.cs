@@ -69,7 +69,7 @@ public class ResultTests
 		app.SignUp(User, "Alice", 170, 65);
 		var rec = Record("5c4a11d0e9f1", 170, app.Session.Server);
 		app.Do("call NetProtocol SendMessage_301");
-		app.Until("1 records of " + User);
+		app.Until("取得最後一次的掃描檔id");   // the app has the record
 		File.WriteAllText(Path.Combine(app.Data, "TGSModel", "0a0a0a0a0a0a.tgs"), "an older scan");
 
 		app.Do("call UI_ProfileCardUnit@ProfileCard OpenBodyDetailScene");

@@ -72,7 +72,7 @@ public class SettingsTests
 			"call UI_UserDataSetting HeightClick", "call UI_WeightSelect@HeightDial OnDrag -20,0", "call UI_UserDataSetting HeightConfirm",
 			"call UI_UserDataSetting WeightClick", "call UI_WeightSelect@WeightDial OnDrag 10,0", "call UI_UserDataSetting WeightConfirm",
 			"call AndroidTools DateSelected 1990-05-01");
-		string screen = app.Do("show");
+		string screen = app.Shows("BtnWeight: [button \"50\" \"kg\"]");   // the dials settle over frames
 		Assert.Contains("BtnGender: [button \"Female\"]", screen);
 		Assert.Contains("BtnHeight: [button \"175\" \"cm\"]", screen);
 		Assert.Contains("BtnWeight: [button \"50\" \"kg\"]", screen);
