@@ -11,8 +11,10 @@ public class ClosetAndWidgetTests
 {
 	static AppRun Started()
 	{
-		var app = new AppRun("--timescale", "10");
+		// The start's requests at time scale 5, where the app's 10 s watch on a reply is still 2 s of real time.
+		var app = new AppRun("--timescale", "5");
 		app.Start();
+		app.Do("set Time.timeScale 10");
 		return app;
 	}
 
@@ -47,7 +49,7 @@ public class ClosetAndWidgetTests
 			"call UI_ClothesUnit@Top02 Clicked");
 		Assert.True(Go("Jill_Model/Top02").activeSelf);
 		Assert.True(Go("Jill_Model/Pants04").activeSelf);   // a top alone brings its paired pants
-		app.Do("wait 1");   // the avatar plays on, so that the restart below shows
+		app.Eventually(() => Assert.True(State("Jill_Model").normalizedTime > 10));   // the avatar plays on, so that the restart below shows
 		float before = State("Jill_Model").normalizedTime;
 		app.Do("call UI_ClothesUnit@Bottom01 Clicked");
 		foreach (var part in new[] { "Jill_Model", "Jill_Model/Top02", "Jill_Model/Bottom01" })
@@ -137,8 +139,9 @@ public class ClosetAndWidgetTests
 		Assert.True(Go("BtnOpenCloset").activeSelf);
 		Assert.False(Go("BtnBackHome").activeSelf || Go("FakeAnimeBtn").activeSelf);
 
-		app.Do("call GameObject@Closets_UI SetActive true", "call UI_ClothesPaneAC InAnimeStep1", "call UI_ClothesPaneAC InAnimeStep2", "wait 0.3",
-			"call UI_ViewBtn@BtnViewBottoms Clicked");
+		app.Do("call GameObject@Closets_UI SetActive true", "call UI_ClothesPaneAC InAnimeStep1", "call UI_ClothesPaneAC InAnimeStep2");
+		app.Eventually(() => Assert.Equal(1, Go("Bottoms").GetComponent<CanvasGroup>().alpha));   // the panels are in
+		app.Do("call UI_ViewBtn@BtnViewBottoms Clicked");
 		var panel = Go("ClothesPanel").GetComponent<UI_ClothesPanel>();
 		Assert.Equal(1, panel.m_currIndex);
 		Assert.Same(Go("Bottoms").transform, panel.m_ScrollRect_01.content);
@@ -201,9 +204,12 @@ public class ClosetAndWidgetTests
 		using var app = Started();
 		app.Do("call GameObject@ObjectRotation SetActive true", "call GameObject@UI_LookAtCamera SetActive true",
 			"call Input SetAxis Vertical 1");
-		app.Eventually(() => Near(30, Go("ObjectRotation").transform.eulerAngles.x));
-		Near(30, Go("CamAnchor").transform.eulerAngles.x);
-		Near(Go("Main Camera").transform.eulerAngles, Go("UI_LookAtCamera").transform.eulerAngles);
+		app.Eventually(() =>
+		{
+			Near(30, Go("ObjectRotation").transform.eulerAngles.x);
+			Near(30, Go("CamAnchor").transform.eulerAngles.x);
+			Near(Go("Main Camera").transform.eulerAngles, Go("UI_LookAtCamera").transform.eulerAngles);
+		});
 		app.Do("call Input SetAxis Vertical -1");
 		app.Eventually(() => Near(330, Go("ObjectRotation").transform.eulerAngles.x));
 		app.Do("call Input SetAxis Vertical 0");
@@ -256,9 +262,11 @@ public class ClosetAndWidgetTests
 	public void WeightDialShowsTheTickUnderItsCentreAndSnapsToIt()
 	{
 		using var app = Started();
-		app.Do("call UI_UserDataSetting WeightClick", "wait 0.5", "call UI_WeightSelect OnDrag -21,0");
+		app.Do("call UI_UserDataSetting WeightClick");
 		var dial = Go("WeightDial").GetComponent<UI_WeightSelect>();
-		Assert.Equal("41", dial.m_CenterNum.text);   // 21 degrees: ticks 10 and 11 tie, the later wins
+		app.Eventually(() => Near(0, dial.m_WeightRoot.transform.localEulerAngles.z, 0.001f));   // turned to the stored value
+		app.Do("call UI_WeightSelect OnDrag -21,0");
+		app.Eventually(() => Assert.Equal("41", dial.m_CenterNum.text));   // 21 degrees: ticks 10 and 11 tie, the later wins
 		app.Do("call UI_WeightSelect OnEndDrag 0,0");
 		app.Eventually(() => Near(22, dial.m_WeightRoot.transform.localEulerAngles.z));
 		app.Do("call UI_WeightSelect OnDrag 30,0");   // would turn below 0: refused

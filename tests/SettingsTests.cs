@@ -68,11 +68,20 @@ public class SettingsTests
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
 		app.Shows("BtnGender: [button \"Male\"]");   // the stored gender, in the page's language
 		app.Do("set UI_UserDataSetting.m_InputField_Name Bob",
-			"call UI_UserDataSetting GednderClick", "call UI_UserDataSetting GenderWoman",
-			"call UI_UserDataSetting HeightClick", "call UI_WeightSelect@HeightDial OnDrag -20,0", "call UI_UserDataSetting HeightConfirm",
-			"call UI_UserDataSetting WeightClick", "call UI_WeightSelect@WeightDial OnDrag 10,0", "call UI_UserDataSetting WeightConfirm",
-			"call AndroidTools DateSelected 1990-05-01");
-		string screen = app.Shows("BtnWeight: [button \"50\" \"kg\"]");   // the dials settle over frames
+			"call UI_UserDataSetting GednderClick", "call UI_UserDataSetting GenderWoman", "call UI_UserDataSetting HeightClick");
+		// A dial first turns to the stored value (0.2 s), and shows a drag's value a frame after it.
+		var dials = UnityEngine.Object.FindObjectOfType<UI_UserDataSetting>();
+		var ticks = dials.m_HeightSelect.GetComponentInChildren<UI_WeightSelect>().m_WeightRoot.transform;
+		app.Eventually(() => AppRun.Near(130, ticks.localEulerAngles.z, 0.001f));
+		app.Do("call UI_WeightSelect@HeightDial OnDrag -20,0");
+		app.Shows("HeightDial/Value: \"175\"");
+		app.Do("call UI_UserDataSetting HeightConfirm", "call UI_UserDataSetting WeightClick");
+		ticks = dials.m_WeightSelect.GetComponentInChildren<UI_WeightSelect>().m_WeightRoot.transform;
+		app.Eventually(() => AppRun.Near(50, ticks.localEulerAngles.z, 0.001f));
+		app.Do("call UI_WeightSelect@WeightDial OnDrag 10,0");
+		app.Shows("WeightDial/Value: \"50\"");
+		app.Do("call UI_UserDataSetting WeightConfirm", "call AndroidTools DateSelected 1990-05-01");
+		string screen = app.Shows("BtnBirthday: [button \"1990-05-01\"]");
 		Assert.Contains("BtnGender: [button \"Female\"]", screen);
 		Assert.Contains("BtnHeight: [button \"175\" \"cm\"]", screen);
 		Assert.Contains("BtnWeight: [button \"50\" \"kg\"]", screen);
@@ -214,14 +223,15 @@ public class SettingsTests
 	[Fact]
 	public void ARequestHeldPastItsWatchRunsTheNetworkCheckAndShowsTheError()
 	{
-		using var app = SignedIn("--timescale", "10", "--scan-seconds", "30");
+		using var app = SignedIn("--scan-seconds", "30");
 		app.Do("call MainControl BlutoothCheck");
 		app.Until("只有一台掃描機");
 		app.Do("call UI_ScanFlowControl Step_02_InitScanner");
 		app.Until("Voice 1");
 		app.Do("call UI_ScanFlowControl NextStep");
 		app.Until("Voice 3");
-		app.Do("call UI_ScanFlowControl Step_04_Iam_Ready_3");
+		// At time scale 2 the watch (10 s) and the network check (3 s) are 5 s and 1.5 s of real time.
+		app.Do("set Time.timeScale 2", "call UI_ScanFlowControl Step_04_Iam_Ready_3");
 		app.Until("訊息(10): </color>發送");
 		string seen = app.Until("ErrorPanel: Cannot connect to the server. Please try again later.");
 		Assert.Contains("訊息(10): </color>TimeOut", seen);
