@@ -23,11 +23,6 @@ public class AccountTests
 		return u;
 	}
 
-	static JSONNode UserData(AppRun app)
-	{
-		return JSONNode.LoadFromFile(Path.Combine(app.Data, "User.data"));
-	}
-
 	static bool Active(string name)
 	{
 		return Engine.Objects.First(g => g.name == name && g.transform.parent.name == "MainCanvas").activeSelf;
@@ -84,7 +79,7 @@ public class AccountTests
 		Assert.Single(app.Log.Split("check_account -> 200 ann@example.com is free").Skip(1));   // the wrong forms sent nothing
 		Assert.DoesNotContain("RegisterUI", app.Do("show"));
 		Assert.False(Active("LoadingPanel"));
-		var data = UserData(app);
+		var data = app.UserData();
 		Assert.Equal("ann@example.com", (string)data["username"]);
 		Assert.Equal("Ann", (string)data["nick_name"]);
 		Assert.Equal(165, data["height"].AsInt);
@@ -137,7 +132,7 @@ public class AccountTests
 		app.Do("set InputField@SetPassword/NewPassword.text pass95", "press BtnSetPassword");
 		app.Shows("Profile/BtnSubmit");
 		Assert.Single(app.Log.Split("register_phone -> 200").Skip(1));
-		Assert.Equal("+8613800000001", (string)UserData(app)["username"]);
+		Assert.Equal("+8613800000001", (string)app.UserData()["username"]);
 		lock (app.Session.Server.Sync) Assert.Equal("pass95", app.Session.Server.Users["+8613800000001"].Password);
 	}
 
@@ -185,7 +180,7 @@ public class AccountTests
 		app.Shows("EmailOrPasswordErrorHint/Text: \"电子邮件或密码错误。\"");
 		app.Do("set InputField@ChinaLogin/Password.text pw9", "press BtnPhoneSignIn");
 		app.Shows("MainUI/FirstUseCard");
-		Assert.Equal("+8613800000009", (string)UserData(app)["username"]);
+		Assert.Equal("+8613800000009", (string)app.UserData()["username"]);
 	}
 
 	// ---- job 5: social sign-in ----
@@ -202,15 +197,15 @@ public class AccountTests
 
 		app.Do("set NetProtocol.m_FB_token fb-token-1", "call NetProtocol SendMessage_2");
 		app.Until("LoginUI Goto 3");
-		Assert.Equal("1", (string)UserData(app)["provider"]);
-		Assert.StartsWith("fb_", (string)UserData(app)["username"]);
+		Assert.Equal("1", (string)app.UserData()["provider"]);
+		Assert.StartsWith("fb_", (string)app.UserData()["username"]);
 
 		app.Do("call WeChatTool WeChatCodeGet wxcode-9");
 		string seen = app.Until("access token for wx_");
 		string openid = seen.Split("-> openid ")[1].Split('\n')[0].Trim();
 		Assert.Contains("created and signed in wx_" + openid, seen);
-		Assert.Equal("3", (string)UserData(app)["provider"]);
-		Assert.Equal("wx_" + openid, (string)UserData(app)["username"]);
+		Assert.Equal("3", (string)app.UserData()["provider"]);
+		Assert.Equal("wx_" + openid, (string)app.UserData()["username"]);
 		lock (app.Session.Server.Sync) Assert.Equal(3, app.Session.Server.Users["wx_" + openid].Provider);
 	}
 

@@ -29,13 +29,8 @@ public sealed class AppRun : IDisposable
 
 	public string Log { get { return Session.Log.ToString(); } }
 
-	// A wait lasts its seconds of game time, and at least as many seconds of real time (a busy machine).
-	System.Diagnostics.Stopwatch m_clock;
-	bool InRealTime(float t, float seconds)
-	{
-		if (t == 0 || m_clock == null) m_clock = System.Diagnostics.Stopwatch.StartNew();
-		return m_clock.Elapsed.TotalSeconds < seconds;
-	}
+	/// <summary>The app's saved User.data.</summary>
+	public SimpleJSON.JSONNode UserData() => SimpleJSON.JSONNode.LoadFromFile(Path.Combine(Data, "User.data"));
 
 	/// <summary>Runs the command lines in order and returns what they printed.</summary>
 	public string Do(params string[] lines)
@@ -43,22 +38,27 @@ public sealed class AppRun : IDisposable
 		return string.Concat(lines.Select(Session.Execute));
 	}
 
+	// Runs frames in steps until done() holds, for the seconds of waits and at least as many of real time (a busy machine).
+	bool Poll(Func<bool> done, float seconds, float step)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (float t = 0; t < seconds || clock.Elapsed.TotalSeconds < seconds; t += step)
+		{
+			if (done()) return true;
+			Session.Execute("wait " + step.ToString(System.Globalization.CultureInfo.InvariantCulture));
+		}
+		return false;
+	}
+
 	/// <summary>Runs frames until the text is printed after the previous Until (or fails).</summary>
 	public string Until(string text, float seconds = 30)
 	{
-		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
-		{
-			int at = Log.IndexOf(text, m_mark, StringComparison.Ordinal);
-			if (at >= 0)
-			{
-				string seen = Log.Substring(m_mark, at + text.Length - m_mark);
-				m_mark = at + text.Length;
-				return seen;
-			}
-			Session.Execute("wait 0.25");
-		}
-		Assert.Fail("not printed within " + seconds + " s: " + text + "\n--- log since the last mark ---\n" + Log.Substring(m_mark));
-		return null;
+		int at = -1;
+		if (!Poll(() => (at = Log.IndexOf(text, m_mark, StringComparison.Ordinal)) >= 0, seconds, 0.25f))
+			Assert.Fail("not printed within " + seconds + " s: " + text + "\n--- log since the last mark ---\n" + Log.Substring(m_mark));
+		string seen = Log.Substring(m_mark, at + text.Length - m_mark);
+		m_mark = at + text.Length;
+		return seen;
 	}
 
 	/// <summary>Runs frames until each text is printed after the previous Until, in any order.</summary>
@@ -75,42 +75,23 @@ public sealed class AppRun : IDisposable
 	}
 
 	/// <summary>Runs frames until `show` lists the text (a hint types itself out over frames).</summary>
-	public string Shows(string text, float seconds = 10)
-	{
-		string screen = "";
-		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
-		{
-			screen = Session.Execute("show");
-			if (screen.Contains(text)) return screen;
-			Session.Execute("wait 0.25");
-		}
-		Assert.Fail("not shown within " + seconds + " s: " + text + "\n" + screen);
-		return null;
-	}
+	public string Shows(string text, float seconds = 10) => Screen(text, true, seconds);
 
 	/// <summary>Runs frames until `show` no longer lists the text (a panel closed or slid away).</summary>
-	public string Hides(string text, float seconds = 10)
+	public string Hides(string text, float seconds = 10) => Screen(text, false, seconds);
+
+	string Screen(string text, bool listed, float seconds)
 	{
 		string screen = "";
-		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.25f)
-		{
-			screen = Session.Execute("show");
-			if (!screen.Contains(text)) return screen;
-			Session.Execute("wait 0.25");
-		}
-		Assert.Fail("still shown after " + seconds + " s: " + text + "\n" + screen);
-		return null;
+		if (!Poll(() => (screen = Session.Execute("show")).Contains(text) == listed, seconds, 0.25f))
+			Assert.Fail((listed ? "not shown within " : "still shown after ") + seconds + " s: " + text + "\n" + screen);
+		return screen;
 	}
 
 	/// <summary>Runs frames until the check passes (a tween arriving), at most the given seconds, then checks once more.</summary>
 	public void Eventually(Action check, float seconds = 30)
 	{
-		for (float t = 0; InRealTime(t, seconds) || t < seconds; t += 0.1f)
-		{
-			try { check(); return; }
-			catch (Xunit.Sdk.XunitException) { Session.Execute("wait 0.1"); }
-		}
-		check();
+		if (!Poll(() => { try { check(); return true; } catch (Xunit.Sdk.XunitException) { return false; } }, seconds, 0.1f)) check();
 	}
 
 	public static void Near(UnityEngine.Vector3 expected, UnityEngine.Vector3 actual, float tolerance = 0.05f) =>

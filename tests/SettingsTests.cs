@@ -38,11 +38,6 @@ public class SettingsTests
 		lock (app.Session.Server.Sync) return app.Session.Server.Users[Email];
 	}
 
-	static JSONNode UserData(AppRun app)
-	{
-		return JSONNode.LoadFromFile(Path.Combine(app.Data, "User.data"));
-	}
-
 	static UserManager Users()
 	{
 		return UnityEngine.Object.FindObjectOfType<UserManager>();
@@ -92,7 +87,7 @@ public class SettingsTests
 		app.Hides("PanelUserProfile");   // the reply closes the settings screen
 		SUser u = Account(app);
 		Assert.Equal(("Bob", 2, 175.0, 50.0, "1990-05-01"), (u.NickName, u.Gender.Value, u.Height.Value, u.Weight.Value, u.Birthday));
-		JSONNode data = UserData(app);
+		JSONNode data = app.UserData();
 		Assert.Equal(("Bob", 2, 175f, 50f, "1990-05-01"), ((string)data["nick_name"], data["gender"].AsInt, data["height"].AsFloat, data["weight"].AsFloat, (string)data["birthday"]));
 		Assert.Equal(("Bob", "175", "50"), (Users().m_UserName_MainUIProfileCard.text, Users().m_UserHeightProfileCard.text, Users().m_UserWeightProfileCard.text));
 
@@ -102,7 +97,7 @@ public class SettingsTests
 		app.Until("GET /api/v1/scan_records");   // sent once the profile is handled
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenEditProfilePanel");
 		app.Shows("Name: [input \"Dora\"]");
-		Assert.Equal("Dora", (string)UserData(app)["nick_name"]);
+		Assert.Equal("Dora", (string)app.UserData()["nick_name"]);
 	}
 
 	[Fact]
@@ -127,7 +122,7 @@ public class SettingsTests
 		app.Until("saved (height");
 		app.Hides("PanelUserProfile");
 		Assert.Equal(("Dan", "1990-05-01"), (Account(app).NickName, Account(app).Birthday));
-		Assert.Equal("1990-05-01", (string)UserData(app)["birthday"]);
+		Assert.Equal("1990-05-01", (string)app.UserData()["birthday"]);
 	}
 
 	[Fact]
@@ -136,7 +131,7 @@ public class SettingsTests
 		using var app = SignedIn();
 		app.Do("call UI_UserDataSetting OpenSettingPanel", "call UI_UserDataSetting OpenLanguageSetting",
 			"call UI_UserDataSetting LaguageSetTW", "call UI_UserDataSetting LaguageSet");
-		Assert.Equal("ChineseTraditional", (string)UserData(app)["Language"]);
+		Assert.Equal("ChineseTraditional", (string)app.UserData()["Language"]);
 		app.Do("call UI_UserDataSetting LaguageSetCn", "call UI_UserDataSetting LaguageCancel");
 		string screen = app.Do("show");
 		Assert.Contains("BtnTW: [button \"✓ 繁體中文\"]", screen);
@@ -150,7 +145,7 @@ public class SettingsTests
 		app.Start();
 		app.Do("call UI_UserDataSetting OpenSettingPanel");
 		Assert.Contains("Version: \"版本 1.0.12\"", app.Do("show"));
-		Assert.Equal("ChineseTraditional", (string)UserData(app)["Language"]);
+		Assert.Equal("ChineseTraditional", (string)app.UserData()["Language"]);
 	}
 
 	[Fact]
