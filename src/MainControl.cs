@@ -197,7 +197,7 @@ public class MainControl : SingletonMonoBehaviour<MainControl>
 		}catch(DirectoryNotFoundException _DNFE)
 		{
 			SingletonMonoBehaviour<DebugLog>.Instance.Print ("Directory not found: " + _DNFE.Message);
-			return;
+			files = new List<FileInfo>();
 		}
 		if (files.Count > 0)
 		{
@@ -390,7 +390,7 @@ public class MainControl : SingletonMonoBehaviour<MainControl>
 		{
 			yield return null;
 			SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300>藍芽還沒好</color>",TEST_LEVEL.DEBUG);
-			StartCoroutine (BluetoothInit ());
+			m_Coroutine = StartCoroutine (BluetoothInit ());
 		}
 	}
 

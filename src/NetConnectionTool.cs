@@ -28,15 +28,13 @@ public class NetConnectionTool : MonoBehaviour
 	{
 		if ( checkFlag == false )
 			return;
-		// The stall timer runs only while progress stays at currProgress, which is never updated
-		// after StatCheck and stays 0.
+		// The stall timer runs while progress stays at currProgress; new progress restarts it.
 		if ( m_wwwRequest != null && m_wwwRequest.progress < 1 && m_wwwRequest.progress == currProgress )
 		{
 			float t = Time.deltaTime;
 			currTime += t;
 			totalTime += t;
-			// The timer is never reset, so e.g. timeOut 10 fires after 10 s in total at progress
-			// 0.
+			// Fires after timeOut seconds without progress.
 			if ( currTime > timeOut )
 			{
 				SingletonMonoBehaviour<DebugLog>.Instance.Print( "<color=#E0A026ff>訊息(" + msgIndex + "): </color>TimeOut (totalTime: " + totalTime + ")", 2 );
@@ -55,6 +53,11 @@ public class NetConnectionTool : MonoBehaviour
 			
 			SingletonMonoBehaviour<DebugLog>.Instance.Print( "<color=#E0A026ff>訊息(" + msgIndex + "): </color>完成 (totalTime: " + totalTime + ")", 2 );
 			Bye();
+		}
+		else
+		{
+			currProgress = m_wwwRequest.progress;
+			currTime = 0f;
 		}
 	}
 

@@ -94,6 +94,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         if (m_Domain.IndexOf("dev") != -1) {
             if (!File.Exists(_path)) {
                 FileStream _newFile = File.Create(_path);
+                _newFile.Close();
             }
             SingletonMonoBehaviour<MainControl>.Instance.m_devHint.SetActive(true);
         } else {
@@ -132,8 +133,13 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         //將申請訊息發送出去
         WWW request;
         if (_json != null) {
-            Debug.Log("request string: " + _json.ToString());
-            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#33FF99ff>request string: </color>" + _json.ToString(), 0);
+            // The logged copy hides the password: the log goes out with feedback.
+            JSONNode _logJson = JSON.Parse(_json.ToString());
+            if (_logJson["password"] != null) {
+                _logJson["password"] = "***";
+            }
+            Debug.Log("request string: " + _logJson.ToString());
+            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#33FF99ff>request string: </color>" + _logJson.ToString(), 0);
             var body = System.Text.Encoding.UTF8.GetBytes(_json.ToString());
             request = new WWW(_httpPath, body, postHeader);
         } else {
@@ -1376,11 +1382,12 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             if (request != null) {
                 string _errLog = request.text;
                 SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>Wait for scanning error: " + _errLog + "</color>", 0);
-                int _errCodeSTR_Index = _errLog.IndexOf("errno") + 7; // + 7 是 因為 ["errno": "] 找到n 開始切，所以要往後移7位
-                int _errCodeEnd_Index = _errLog.IndexOf(",");
+                int _errCodeSTR_Index = _errLog.IndexOf("errno");
+                int _errCodeEnd_Index = _errCodeSTR_Index == -1 ? -1 : _errLog.IndexOf(",", _errCodeSTR_Index);
                 string _errorCode = string.Empty;
                 if (_errCodeSTR_Index == -1 || _errCodeEnd_Index == -1) {
                 } else {
+                    _errCodeSTR_Index += 7; // + 7 是 因為 ["errno": "] 找到n 開始切，所以要往後移7位
                     _errorCode = _errLog.Substring(_errCodeSTR_Index, _errCodeEnd_Index - _errCodeSTR_Index);
                 }
 
@@ -1728,7 +1735,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _sortedFileList = dir.GetFiles().OrderBy(f => f.LastWriteTime).ToList();
                 } catch (DirectoryNotFoundException ex) {
                     SingletonMonoBehaviour<DebugLog>.Instance.Print("Directory not found: " + ex.Message, 0);
-                    return;
+                    _sortedFileList = new List<FileInfo>();
                 }
                 if (_sortedFileList.Count > 0) {
                     SingletonMonoBehaviour<UI_MainPanel>.Instance.AuthNormalCards();
@@ -1785,8 +1792,8 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         Action<WWW> _FC = (request) => {
             string _modelPath = Application.persistentDataPath + "/TGSModel";
             // Uses the newest local model (last by write time) while the server one is missing.
-            // GetFiles throws if TGSModel does not exist.
-            List<FileInfo> _localFileList = new DirectoryInfo(_modelPath).GetFiles().OrderBy(f => f.LastWriteTime).ToList();
+            // A missing TGSModel folder counts as no local model.
+            List<FileInfo> _localFileList = Directory.Exists(_modelPath) ? new DirectoryInfo(_modelPath).GetFiles().OrderBy(f => f.LastWriteTime).ToList() : new List<FileInfo>();
             if (_localFileList.Count > 0) {
                 string _lastModelName = _localFileList[_localFileList.Count - 1].Name;
                 SingletonMonoBehaviour<DebugLog>.Instance.Print("local has last model...", 0);
@@ -1795,9 +1802,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             }
             SingletonMonoBehaviour<ErrorPanel>.Instance.Reset();
             if (request != null) {
-                // The error body here is a fixed JSON string, not the server reply, so _errCode is
-                // always 40001.
-                JSONNode _errMsg = JSONNode.Parse("{ \"error\":{ \"errno\":40001,\"msg\":\"The phone number is not supported\"}}");
+                JSONNode _errMsg = JSONNode.Parse(request.text);
                 SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>NormalErrorHandeling error: " + request.text + "</color>", 0);
 
 
@@ -2067,7 +2072,8 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 writer.Write(str);
                 writer.Flush();
             }
-            return output;
+            // The writer has closed output; its bytes go back in a new, readable stream.
+            return new MemoryStream(output.ToArray());
         }
     }
     void ReceiveMessage_501(string _msg) {

@@ -113,7 +113,7 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 				string _url = (string)_json["url"];
 				string _comment = (string)_json["comment"];
 
-				// Only a non-empty ver_code leads to either the alert or loading.
+				// A non-empty ver_code leads to either the alert or loading; without one, loading.
 				if(_verCode != null && _verCode != string.Empty)
 				{
 					int buildNumber = m_BuildNumber;
@@ -134,6 +134,10 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 					}
 
 
+				}
+				else
+				{
+					CheckLogin();
 				}
 				
 			}

@@ -64,8 +64,8 @@ public class UI_ProfileCardUnit : UI_CardUnit
         {
             string _path = Application.persistentDataPath + "/TGSModel";
             // Sorted oldest first by write time, so the last entry is the newest model. A missing
-            // folder makes GetFiles throw.
-            List<FileInfo> _files = (from f in new DirectoryInfo(_path).GetFiles() orderby f.LastWriteTime select f).ToList();
+            // folder counts as no local file.
+            List<FileInfo> _files = Directory.Exists(_path) ? (from f in new DirectoryInfo(_path).GetFiles() orderby f.LastWriteTime select f).ToList() : new List<FileInfo>();
 
 
 
@@ -119,7 +119,7 @@ public class UI_ProfileCardUnit : UI_CardUnit
     public void UpdateFail()
     {
         string _path = Application.persistentDataPath + "/TGSModel";
-        List<FileInfo> _files = (from f in new DirectoryInfo(_path).GetFiles() orderby f.LastWriteTime select f).ToList();
+        List<FileInfo> _files = Directory.Exists(_path) ? (from f in new DirectoryInfo(_path).GetFiles() orderby f.LastWriteTime select f).ToList() : new List<FileInfo>();
 
         //check where is last model
         if (_files.Count > 0)

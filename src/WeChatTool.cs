@@ -84,7 +84,11 @@ public class WeChatTool : SingletonMonoBehaviour<WeChatTool>
 		yield return request;
 
 		var N = JSONNode.Parse(request.text);
-		if (N["errcode"] != null)
+		if (N == null)
+		{
+			DebugLog.Instance.Print("<color=#ff3300ff>request error:  " + request.error + "</color>", 0);
+		}
+		else if (N["errcode"] != null)
 		{
 			DebugLog.Instance.Print("<color=#ff3300ff>request error:  " + (string)N["errcode"] + "</color>", 0);
 			DebugLog.Instance.Print("<color=#ff3300ff>request error:  " + (string)N["errmsg"] + "</color>", 0);

@@ -41,6 +41,23 @@ public class AccountTests
 		Assert.DoesNotContain(Engine.Objects, g => g.name == "MainControl");   // no loading into the main scene
 	}
 
+	// An update reply without a version code still goes on to the main scene.
+	[Fact]
+	public void AnUpdateReplyWithoutAVersionCodeGoesOnLoading()
+	{
+		using var service = new HttpListener();
+		string url = AppRun.NoService();
+		service.Prefixes.Add(url + "/");
+		service.Start();
+		new System.Threading.Thread(() =>
+		{
+			try { while (true) service.GetContext().Response.Close(System.Text.Encoding.UTF8.GetBytes("{}"), false); }
+			catch (Exception) { }   // the listener closed
+		}) { IsBackground = true }.Start();
+		using var app = App("--service", url);
+		app.Start();
+	}
+
 	[Fact]
 	public void FirstStartOpensRegistrationInTheSystemLanguage()
 	{
@@ -77,6 +94,7 @@ public class AccountTests
 			"set Toggle@EulaEN/CheckBox.isOn true");
 		app.SignUp("ann@example.com", "Ann", 165, 55);
 		Assert.Single(app.Log.Split("check_account -> 200 ann@example.com is free").Skip(1));   // the wrong forms sent nothing
+		Assert.DoesNotContain("Passw0rd1", SingletonMonoBehaviour<DebugLog>.Instance.Log());   // the log that feedback uploads
 		Assert.DoesNotContain("RegisterUI", app.Do("show"));
 		Assert.False(Active("LoadingPanel"));
 		var data = app.UserData();
@@ -194,6 +212,10 @@ public class AccountTests
 		app.Until("WeChat: empty code");
 		app.Do("wait 0.5");
 		Assert.DoesNotContain("signin_sns", app.Log);
+		Engine.HostMap["api.weixin.qq.com"] = AppRun.NoService();   // WeChat's server unreachable
+		app.Do("call WeChatTool WeChatCodeGet wxcode-8");
+		app.Until("request error:  Cannot connect to destination host");
+		Engine.HostMap["api.weixin.qq.com"] = app.Session.ServiceUrl;
 
 		app.Do("set NetProtocol.m_FB_token fb-token-1", "call NetProtocol SendMessage_2");
 		app.Until("LoginUI Goto 3");
