@@ -290,9 +290,9 @@ public class ObjLoader : SingletonMonoBehaviour<ObjLoader>
 
             SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#4496AE>_m.Success = </color>" + _m.Success, 0);
 
-            // A non-200 answer falls back to the internet only for the local download; an internet
-            // response is saved whatever its status.
-            if (!_m.Success && _local)
+            // A non-200 answer falls back to the internet after the local download, and after the
+            // internet one reports the error; only a 200 response is saved.
+            if (!_m.Success)
             {
                 DownloadObjWWW_Zip();
             }
@@ -361,6 +361,7 @@ public class ObjLoader : SingletonMonoBehaviour<ObjLoader>
 			// Complete!
 			loadingText = "Import completed";
 
+			m_loaderObj = objData.gameObjects;
 			SetSomeTestEffect();
 
 			FocusOnObjects();
@@ -411,8 +412,8 @@ public class ObjLoader : SingletonMonoBehaviour<ObjLoader>
 			m_loaderObj[i].transform.parent = gameObject.transform;
 		}
 
-		// WWW loads are tracked in objData rather than m_loaderObj, so the first object is
-		// parented here too.
+		// WWW loads are tracked in objData too; Load puts their parts in m_loaderObj, so the loop
+		// above has turned and parented them already.
 		if(wwwLoading)
 		{
 			objData.gameObjects[0].transform.parent = gameObject.transform;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -304,7 +305,7 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
                 {
                     num[i] = BitConverter.ToSingle(uncompressedBuffer, cursor);
 
-                    fileComment += string.Format(numFormat, num[i]);
+                    fileComment += string.Format(CultureInfo.InvariantCulture, numFormat, num[i]);
 
                     cursor += 4;
 
@@ -351,7 +352,7 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
 
                         float transData = num[m] + tempInt[m] / deno;
 
-                        fileComment += string.Format(numFormat, transData);
+                        fileComment += string.Format(CultureInfo.InvariantCulture, numFormat, transData);
                     }
                 }
                 else if (deciType == "int")

@@ -37,7 +37,7 @@ public class WebDataTransfer : SingletonMonoBehaviour<WebDataTransfer>
         var data = _data.Split(stringSeparators, System.StringSplitOptions.None);
         if (data[0] == "clickBody")
         {
-            Debug.Log("從web點了：" + data[0] + " 部位");
+            Debug.Log("從web點了：" + data[1] + " 部位");
 
             BodyHintGroup.Instance.ClickByEvnet(int.Parse(data[1]));
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -156,7 +157,9 @@ public class ResultTests
 		string tgs = Path.Combine(app.Data, "served.tgs");
 		File.WriteAllBytes(tgs, new HttpClient().GetByteArrayAsync(app.Session.ServiceUrl + "/files/" + rec.Id + ".tgs").Result);
 
-		app.Do("call Tgscoverter Converter " + tgs);
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");   // a phone that writes decimals with a comma
+		try { app.Do("call Tgscoverter Converter " + tgs); } finally { CultureInfo.CurrentCulture = culture; }
 		app.Until("掃描的模型座標");
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(rec.FaceCount, LoadedMesh().triangles.Length / 3);
@@ -232,6 +235,7 @@ public class ResultTests
 		Assert.Equal(SCENE_STATUS.MODEL_VIEW, MainControl.Instance.m_CurrScenStatus);
 		Assert.Equal(rec.VertexCount, LoadedMesh().vertices.Length);
 		Assert.Equal(1700f, ObjLoader.Instance.m_maxSize.y, 0);   // the 170 cm body in the units of the converted .tgs
+		Assert.Equal(180f, ObjLoader.Instance.transform.GetChild(0).eulerAngles.y, 1);   // turned as a converted model is, to its body points
 		Vector3 home = CamWork.m_OringinalCamAnchorPos;
 
 		var waist = ModelMeasureLines.Instance.m_MeasureBtns[2];

@@ -223,4 +223,16 @@ public class ScanTests
 		}
 		finally { File.Delete(rooms); }
 	}
+
+	// The result opened as a scan opens it, with the room's and the cloud's copy both missing (404).
+	[Fact]
+	public void ModelCopiesThatBothAnswerAnErrorShowTheErrorAndSaveNothing()
+	{
+		using var app = new AppRun("--timescale", "5", "--lang", "en");
+		app.Start();
+		app.Do("set NetProtocol.m_Transaction_ID 0a0a0a0a0a0a", "set ObjLoader.m_modelLocalURL " + app.Session.ServiceUrl + "/lan/x/0a0a0a0a0a0a.tgs",
+			"set ObjLoader.m_wwwPath " + app.Session.ServiceUrl + "/files/none.tgs", "call MainControl OpenScanResultScane true false");
+		app.Shows("ErrorText: \"Cannot connect to the server. Please try again later.");
+		Assert.Empty(Directory.GetFiles(Path.Combine(app.Data, "TGSModel")));
+	}
 }
