@@ -167,7 +167,7 @@ public class User : MonoBehaviour
 
     /// <summary>
     /// The dress branch uses its first two tops and bottoms without null checks, so they must be
-    /// assigned. m_downClothes04 is never hidden here.
+    /// assigned. m_downClothes04 is hidden only by the dress.
     /// </summary>
     void HardCodeCloseClothes(CLOTHES_TYPE _clothesType)
     {
@@ -180,6 +180,7 @@ public class User : MonoBehaviour
             m_downClothes02.SetActive(false);
             if (m_upClothes03 != null) m_upClothes03.SetActive(false);
             if (m_downClothes03 != null) m_downClothes03.SetActive(false);
+            if (m_downClothes04 != null) m_downClothes04.SetActive(false);
         }
         // 上身
         else if (_clothesType == CLOTHES_TYPE.UP_CLOTHES)

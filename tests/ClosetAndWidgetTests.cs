@@ -65,6 +65,7 @@ public class ClosetAndWidgetTests
 		app.Do("call UI_ClothesUnit@Dress01 Clicked");
 		Assert.True(Go("Jill_Model/Dress01").activeSelf);
 		Assert.False(Go("Jill_Model/Top02").activeSelf || Go("Jill_Model/Bottom01").activeSelf);
+		Assert.False(Go("Jill_Model/Pants04").activeSelf);   // nor the pants that came with the top
 		screen = app.Do("show");
 		Assert.Contains("Tops/Dress01: [button \"1\"]", screen);
 		Assert.Contains("Tops/Top02: [button]", screen);
