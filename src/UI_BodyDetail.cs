@@ -200,6 +200,7 @@ public class UI_BodyDetail : SingletonMonoBehaviour<UI_BodyDetail> {
         m_ClothsetUI.SetActive(false);
         m_ScanSceneBG.gameObject.SetActive(true);
         m_BtnClose.SetActive(true);
+        m_veiwOnlyFlag = false;
     }
 
     public void ReScan()

@@ -35,8 +35,9 @@ public class UI_SubtitleController : SingletonMonoBehaviour<UI_SubtitleControlle
     public void FirstSetup()
     {
         SingletonMonoBehaviour<DebugLog>.Instance.Print("字幕set", (int)DebugLog.InfoType.scanDebug);
-        // Finds the subtitles again from the children, so they are numbered in hierarchy order.
-        m_subtitles = GetComponentsInChildren<UI_SubtitleEffect>();
+        // Finds the subtitles again from the children, inactive ones included, so they are numbered
+        // in hierarchy order.
+        m_subtitles = GetComponentsInChildren<UI_SubtitleEffect>(true);
         for (int i = 0; i < m_subtitles.Length; i++)
         {
             m_subtitles[i].SetIndex(i);

@@ -88,6 +88,8 @@ public class UI_SubtitleEffect : MonoBehaviour
     {
         if (m_Coroutine != null)
             StopCoroutine(m_Coroutine);
+        // A fade between parts would otherwise bring in the next part and start its countdown.
+        m_Text.DOKill();
     }
 
 

@@ -88,6 +88,7 @@ public class UI_WaveEffect : MonoBehaviour {
     public void Stop()
     {
         m_WaveBar.rectTransform.DOKill();
+        m_WaveBar.DOKill();
 
         m_WaveBar.rectTransform.localScale = new Vector3(1, 1, 1);
     }
@@ -97,8 +98,10 @@ public class UI_WaveEffect : MonoBehaviour {
     /// </summary>
     public void Reset()
     {
-        // Old scale tweens are killed first so the restarted loop does not stack on a running one.
+        // Old scale and fade tweens are killed first so the restarted loop does not stack on a
+        // running one.
         m_WaveBar.rectTransform.DOKill();
+        m_WaveBar.DOKill();
 
         m_WaveBar.rectTransform.localScale = new Vector3(1, 1, 1);
 

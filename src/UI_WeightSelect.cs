@@ -211,11 +211,11 @@ public class UI_WeightSelect : MonoBehaviour, IDragHandler, IEndDragHandler
     /// </summary>
     void LerpTo()
     {
-        int zWeight = 0;
+        float zWeight = 0;
         
         if (m_minBtnIndex > 0)
         {
-            zWeight = (int)(360 - m_btns[m_minBtnIndex].transform.localEulerAngles.z);
+            zWeight = 360 - m_btns[m_minBtnIndex].transform.localEulerAngles.z;
         }
 
         Vector3 targetVect = new Vector3(0, 0, zWeight);
@@ -230,11 +230,11 @@ public class UI_WeightSelect : MonoBehaviour, IDragHandler, IEndDragHandler
     /// </summary>
     public void SetTo(int weight)
     {
-        int zWeight = 0;
+        float zWeight = 0;
 
         if (weight >= m_startData)
         {
-            zWeight = (int)(360 - m_btns[weight - m_startData].transform.localEulerAngles.z);
+            zWeight = 360 - m_btns[weight - m_startData].transform.localEulerAngles.z;
         }
 
         Vector3 targetVect = new Vector3(0, 0, zWeight);

@@ -273,6 +273,46 @@ public class ClosetAndWidgetTests
 		Near(22, dial.m_WeightRoot.transform.localEulerAngles.z);
 		app.Do("call UI_UserDataSetting WeightConfirm");
 		Assert.Equal("41", Go("BtnWeight/Weight").GetComponent<UnityEngine.UI.Text>().text);
+
+		// Laid out again with a 1.5 degree gap: tick 15 sits at 22.5, and from 22.2 the snap turns up onto it.
+		app.Do("call UI_UserDataSetting WeightClick", "set UI_WeightSelect@WeightDial.m_gap 1.5", "call UI_WeightSelect@WeightDial Init",
+			"call UI_WeightSelect@WeightDial OnDrag -22.2,0");
+		app.Eventually(() => Assert.Equal("45", dial.m_CenterNum.text));
+		app.Do("call UI_WeightSelect@WeightDial OnEndDrag 0,0");
+		app.Eventually(() => Near(22.5f, dial.m_WeightRoot.transform.localEulerAngles.z));
+	}
+
+	[Fact]
+	public void WaveFadeRestartsFromOpaqueOnResetAndHaltsOnStop()
+	{
+		using var app = Started();
+		var bar = Go("WaveUnitLeft1/WaveBar").GetComponent<UnityEngine.UI.Image>();
+		// A wave that also fades (WAVE_XY) over 5 s, at time scale 1: a command's frames take little of the fade.
+		app.Do("set Time.timeScale 1", "set UI_WaveEffect@WaveUnitLeft1.m_WaveType WAVE_XY", "set UI_WaveEffect@WaveUnitLeft1.m_duration 5",
+			"call UI_WaveEffect@WaveUnitLeft1 Reset");
+		app.Eventually(() => Assert.True(bar.color.a < 0.5f));
+		app.Do("call UI_WaveEffect@WaveUnitLeft1 Reset");
+		Assert.True(bar.color.a > 0.8f, "alpha " + bar.color.a);   // the fade starts again from opaque
+		app.Do("call UI_WaveEffect@WaveUnitLeft1 Stop");
+		float alpha = bar.color.a;
+		app.Do("wait 0.3");
+		Assert.Equal(alpha, bar.color.a);
+	}
+
+	[Fact]
+	public void SubtitleLeftInItsFadeBetweenPartsStaysOut()
+	{
+		using var app = Started();
+		var first = Go("Subtitle_01").GetComponent<UI_SubtitleEffect>();
+		var next = Go("Subtitle_02").GetComponent<UI_SubtitleEffect>();
+		// Line 0's first part fades out over 0.15 s at 2.8 s; at time scale 0.5 a short wait's frames stay well inside that fade.
+		app.Do("set Time.timeScale 0.5", "call UI_SubtitleController ShowSubtitle 0");
+		app.Eventually(() => Assert.Equal(1f, first.m_Text.color.a));
+		for (int i = 0; i < 1000 && first.m_Text.color.a == 1f; i++) app.Do("wait 0.02");
+		Assert.Equal(0, first.m_currIndex);   // in the fade between its parts
+		app.Do("call UI_SubtitleController ShowSubtitle 1");
+		app.Eventually(() => Assert.Equal(1f, next.m_Text.color.a));
+		Assert.Equal((0, 0f), (first.m_currIndex, first.m_Text.color.a));   // the second part never came in
 	}
 
 	[Fact]

@@ -145,6 +145,18 @@ public class ResultTests
 		Assert.False(MainControl.Instance.LoadingPanel.activeSelf);
 	}
 
+	// Job 8: after a view-only open (no rescan), a normal open brings the rescan button back when the
+	// detail panel collapses.
+	[Fact]
+	public void NormalOpenAfterAViewOnlyOneShowsRescanOnCollapse()
+	{
+		using var app = new AppRun("--timescale", "5");
+		app.Start();
+		app.Do("call MainControl OpenBodyDetaileScen", "call UI_BodyDetail Open",
+			"call UI_BodyDetail Expand_Close_DetailUI", "call UI_BodyDetail Expand_Close_DetailUI");
+		Assert.Contains("ScanResultUI/BtnReScan", app.Do("show"));
+	}
+
 	// Job 16 through the host: the served .tgs becomes the model under ObjLoader with the service's
 	// vertex and face counts; a file that is not .tgs is refused and nothing is loaded.
 	[Fact]

@@ -204,6 +204,23 @@ public class ScanTests
 		finally { File.Delete(rooms); }
 	}
 
+	// The subtitles found again while only the first one is active keep the voice order.
+	[Fact]
+	public void SubtitlesSetUpWhileHiddenStillFollowTheVoiceOrder()
+	{
+		string rooms = Rooms("aLBxW2M NORMEDOR-Demo1 FFF1");
+		try
+		{
+			using var app = SignedIn(rooms);
+			app.Do("call MainControl BlutoothCheck");
+			app.Until("只有一台掃描機");
+			app.Do("call UI_SubtitleController FirstSetup", "call UI_ScanRoom ClickInitScanner");
+			app.Until("reserved NORMEDOR-Demo1 for " + Email);
+			app.Shows("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"");
+		}
+		finally { File.Delete(rooms); }
+	}
+
 	[Fact]
 	public void ModelComesFromTheCloudCopyWhenTheLanCopyFails()
 	{
