@@ -84,8 +84,8 @@ public class MainSceneActiveTool: SingletonMonoBehaviour<MainSceneActiveTool>
 		// Animates the underline height from 2 up to the screen height over m_duration.
 		DOTween.To(()=>_height, y =>
 			{ 
-				m_underline.rectTransform.sizeDelta = new Vector2 (m_underline.rectTransform.sizeDelta.x, _height);
 				_height = y;
+				m_underline.rectTransform.sizeDelta = new Vector2 (m_underline.rectTransform.sizeDelta.x, _height);
 			}, m_ScreenHieght, m_duration).SetEase(m_ease)
 			.OnComplete(()=>{
 				Activate();

@@ -77,9 +77,8 @@ public class UI_SceneLoadAsync : MonoBehaviour
         float _height = 2;
         transform.DOLocalMoveY(0, m_duration);
 
-        // The bar grows from 2 to the screen height. The setter writes the previous value before
-        // storing the new one, so each step applies one tween step late.
-        DOTween.To(() => _height, y => { m_underline.rectTransform.sizeDelta = new Vector2(m_underline.rectTransform.sizeDelta.x, _height); _height = y; }, m_ScreenHieght, m_duration).SetEase(m_ease).OnComplete(() =>
+        // The bar grows from 2 to the screen height.
+        DOTween.To(() => _height, y => { _height = y; m_underline.rectTransform.sizeDelta = new Vector2(m_underline.rectTransform.sizeDelta.x, _height); }, m_ScreenHieght, m_duration).SetEase(m_ease).OnComplete(() =>
           {
               // The main scene is activated only once the grow tween has finished.
               DestroyInitScene();

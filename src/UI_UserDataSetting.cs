@@ -30,6 +30,7 @@ public class UI_UserDataSetting : SingletonMonoBehaviour<UI_UserDataSetting> {
 	public Image m_UserPic;
 	public Image m_UserPic_Card;
 	public Sprite m_oriSprite;
+	Sprite m_picSprite;
 	public Button m_BtnSave;
 	public InputField m_InputField_Name;
 	public Button m_Btn_Birthday;
@@ -215,6 +216,7 @@ public class UI_UserDataSetting : SingletonMonoBehaviour<UI_UserDataSetting> {
 
         if(www.error!=null){
 			SingletonMonoBehaviour<DebugLog>.Instance.Print(www.error);
+			Destroy(texture);
 			yield break;
 		}
 
@@ -239,6 +241,9 @@ public class UI_UserDataSetting : SingletonMonoBehaviour<UI_UserDataSetting> {
 		Sprite image = Sprite.Create(texture, new Rect(oriX, oriY, edge, edge), new Vector2(0.5f, 0.5f));
         m_UserPic.sprite = image;
 		m_UserPic_Card.sprite = image;
+		// Only the newest picture is shown, so the one downloaded before goes with its texture.
+		if(m_picSprite != null){ Destroy(m_picSprite.texture); Destroy(m_picSprite); }
+		m_picSprite = image;
 
 		SingletonMonoBehaviour<DebugLog>.Instance.Print("set user pic");
 
