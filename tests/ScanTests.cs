@@ -65,7 +65,8 @@ public class ScanTests
 			Assert.Contains("Process1/BtnInitScanner", screen);
 			Assert.False(UnityEngine.Object.FindObjectOfType<DregSnapperTofu3>().enabled);
 
-			app.Do("call UI_ScanRoom ClickInitScanner");
+			// The subtitles found again while only the first one is active keep the voice order.
+			app.Do("call UI_SubtitleController FirstSetup", "call UI_ScanRoom ClickInitScanner");
 			app.Until("reserved NORMEDOR-Demo1 for " + Email);
 			app.Shows("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"");
 			Assert.Contains("BtnVoiceMuted", app.Do("call UI_ScanFlowControl ClickMute", "show"));
@@ -200,23 +201,6 @@ public class ScanTests
 			app.Do("call MainControl BlutoothCheck");   // a new scan starts afresh
 			app.Until("只有一台掃描機");
 			app.Shows("Rooms/Room1/Name");
-		}
-		finally { File.Delete(rooms); }
-	}
-
-	// The subtitles found again while only the first one is active keep the voice order.
-	[Fact]
-	public void SubtitlesSetUpWhileHiddenStillFollowTheVoiceOrder()
-	{
-		string rooms = Rooms("aLBxW2M NORMEDOR-Demo1 FFF1");
-		try
-		{
-			using var app = SignedIn(rooms);
-			app.Do("call MainControl BlutoothCheck");
-			app.Until("只有一台掃描機");
-			app.Do("call UI_SubtitleController FirstSetup", "call UI_ScanRoom ClickInitScanner");
-			app.Until("reserved NORMEDOR-Demo1 for " + Email);
-			app.Shows("Subtitle_02/Text: \"Please put your phone on the phone stand in the scanning room.\"");
 		}
 		finally { File.Delete(rooms); }
 	}
