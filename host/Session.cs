@@ -20,13 +20,13 @@ namespace Host
         public readonly Settings Settings;
         public readonly ScanService.Server Server;   // the in-process service, or null with --service
         public readonly string ServiceUrl;
-        /// <summary>Everything printed since the session started.</summary>
+        /// <summary>Everything printed since the session started; the service's threads write it, so lock it to read.</summary>
         public readonly StringBuilder Log = new StringBuilder();
         public bool Quit { get; private set; }
 
         const string Dead = "http://offline.invalid";
         readonly Action<string> m_echo;
-        readonly object m_lock = new object();
+        object m_lock => Log;
         StringBuilder m_current;
 
         public Session(string[] args, Action<string> echo = null) : this(Settings.Parse(args), echo) { }

@@ -27,7 +27,7 @@ public sealed class AppRun : IDisposable
 		return "http://127.0.0.1:" + port;
 	}
 
-	public string Log { get { return Session.Log.ToString(); } }
+	public string Log { get { lock (Session.Log) return Session.Log.ToString(); } }
 
 	/// <summary>The app's saved User.data.</summary>
 	public SimpleJSON.JSONNode UserData() => SimpleJSON.JSONNode.LoadFromFile(Path.Combine(Data, "User.data"));
