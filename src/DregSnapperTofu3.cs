@@ -148,11 +148,11 @@ public class DregSnapperTofu3 : MonoBehaviour
         int _position = (int)(_index * -m_buttDistance);
         if (m_Dir == DIRECTION.HORIZONTAL)
         {
-            _newPosition = new Vector2((int)_position, m_ScrollPanel.anchoredPosition.y);
+            _newPosition = new Vector2(_position, m_ScrollPanel.anchoredPosition.y);
         }
         else
         {
-            _newPosition = new Vector2(m_ScrollPanel.anchoredPosition.x, (int)_position);
+            _newPosition = new Vector2(m_ScrollPanel.anchoredPosition.x, _position);
         }
 
         m_ScrollPanel.anchoredPosition = _newPosition;
