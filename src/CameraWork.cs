@@ -89,9 +89,9 @@ public class CameraWork : MonoBehaviour {
 		Debug.Log (percentPos);
 
 		//卷轴转移
-		float _temp = SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect.verticalNormalizedPosition;
+		float _startPos = SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect.verticalNormalizedPosition;
 
-		DOTween.To (() => _temp, d => SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect .verticalNormalizedPosition   = d, percentPos, 0.3f);
+		DOTween.To (() => _startPos, d => SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect .verticalNormalizedPosition   = d, percentPos, 0.3f);
 		SingletonMonoBehaviour<UI_BodyDetail>.Instance.HighlightMeasurementUnit (m_index);
 	}
 
@@ -103,10 +103,10 @@ public class CameraWork : MonoBehaviour {
 		// 100, spacing 10 and content 1000 give 0.67.
 		float targetPos =  1- ((m_index*height) + (m_index*spacing)) / SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_ContentPanel.GetComponent<RectTransform>().sizeDelta.y;
 
-		float _temp = SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect.verticalNormalizedPosition;
+		float _startPos = SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect.verticalNormalizedPosition;
 		Debug.Log (targetPos);
 		// The getter returns the value captured above, so the tween starts from there.
-		DOTween.To (() => _temp, d => SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect .verticalNormalizedPosition   = d, targetPos, 0.3f);
+		DOTween.To (() => _startPos, d => SingletonMonoBehaviour<UI_BodyDetail>.Instance.m_DetailScrollRect .verticalNormalizedPosition   = d, targetPos, 0.3f);
 
 
 		SingletonMonoBehaviour<UI_BodyDetail>.Instance.HighlightMeasurementUnit (m_index);
