@@ -32,9 +32,9 @@ public class UI_SortChildren : MonoBehaviour {
                 if (_i.position.z > _j.position.z)
                 {
                     //必須先取得這兩個值，不然會出問題!
-                    int j_ = _j.GetSiblingIndex();
+                    int _jIndex = _j.GetSiblingIndex();
                     _j.SetSiblingIndex(_i.GetSiblingIndex());
-                    _i.SetSiblingIndex(j_);
+                    _i.SetSiblingIndex(_jIndex);
                 }
             }
         }
