@@ -169,9 +169,9 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         // After the request ends, only the watcher holding this exact WWW is destroyed. Watchers
         // of other requests, even with the same number, stay alive.
         NetConnectionTool[] _connectionCheckList = this.GetComponentsInChildren<NetConnectionTool>();
-        foreach (NetConnectionTool _C in _connectionCheckList) {
-            if (_C.m_wwwRequest == request) {
-                Destroy(_C.gameObject);
+        foreach (NetConnectionTool _check in _connectionCheckList) {
+            if (_check.m_wwwRequest == request) {
+                Destroy(_check.gameObject);
             }
         }
         // Editor-only test hook: forces the error callback once for the chosen message number,
@@ -795,11 +795,11 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         bool _ErrorCheck = false;
         if (_N["error"] != null) {
             _ErrorCheck = true;
-            JSONNode _Value2 = _N["error"];
-            JSONNode.Parse(_Value2);
-            string _error_id_2 = _Value2["errno"];
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error_id_2, 0);
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_Value2["msg"], 0);
+            JSONNode _error = _N["error"];
+            JSONNode.Parse(_error);
+            string _errno = _error["errno"];
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_errno, 0);
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error["msg"], 0);
             SingletonMonoBehaviour<UI_LoginFlowControl>.Instance.Email_or_PasswordError();
         } else {
 
@@ -946,11 +946,11 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         bool _ErrorCheck = false;
         if (_N["error"] != null) {
             _ErrorCheck = true;
-            JSONNode _Value2 = _N["error"];
-            JSONNode.Parse(_Value2);
-            string _error_id_2 = _Value2["errno"];
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error_id_2, 0);
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_Value2["msg"], 0);
+            JSONNode _error = _N["error"];
+            JSONNode.Parse(_error);
+            string _errno = _error["errno"];
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_errno, 0);
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error["msg"], 0);
             SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
         } else {
             //Step 2. 送出 /auth 取得取後使用的Token
@@ -979,11 +979,11 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         bool _ErrorCheck = false;
         if (_N["error"] != null) {
             _ErrorCheck = true;
-            JSONNode _Value2 = _N["error"];
-            JSONNode.Parse(_Value2);
-            string _error_id_2 = _Value2["errno"];
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error_id_2, 0);
-            SingletonMonoBehaviour<DebugLog>.Instance.Print(_Value2["msg"], 0);
+            JSONNode _error = _N["error"];
+            JSONNode.Parse(_error);
+            string _errno = _error["errno"];
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_errno, 0);
+            SingletonMonoBehaviour<DebugLog>.Instance.Print(_error["msg"], 0);
         } else {
             //Step 2. 送出 /auth 取得取後使用的Token
             ReceiveMessage_101(_msg);
@@ -1972,11 +1972,11 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
 
         string _path = Application.persistentDataPath + "/log.txt";
         string _dump = SingletonMonoBehaviour<DebugLog>.Instance.Log();
-        byte[] _b = System.Text.Encoding.UTF8.GetBytes(_dump);
+        byte[] _logBytes = System.Text.Encoding.UTF8.GetBytes(_dump);
         if (File.Exists(_path)) {
-            File.WriteAllBytes(_path, _b);
+            File.WriteAllBytes(_path, _logBytes);
         } else {
-            File.WriteAllBytes(_path, _b);
+            File.WriteAllBytes(_path, _logBytes);
         }
 
         string _httpPath2 = m_Domain + _httpPath;
@@ -1995,10 +1995,10 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             yield return null;
         }
 
-        ICSharpCode.SharpZipLib.Zip.FastZip _fZ = new ICSharpCode.SharpZipLib.Zip.FastZip();
+        ICSharpCode.SharpZipLib.Zip.FastZip _fastZip = new ICSharpCode.SharpZipLib.Zip.FastZip();
         // Only files matching the "log.txt" filter in persistent data go into the zip; the "true"
         // argument also searches subfolders.
-        _fZ.CreateZip(Application.persistentDataPath + "/log.zip", Application.persistentDataPath, true, "log.txt");
+        _fastZip.CreateZip(Application.persistentDataPath + "/log.zip", Application.persistentDataPath, true, "log.txt");
 
         while (!File.Exists(Application.persistentDataPath + "/log.zip")) {
             yield return null;
@@ -2023,10 +2023,10 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
         postHeader.Add("X-User-Access-Token", m_token);
 
         //--------- manually write the post body.------------
-        MemoryStream _m = new MemoryStream();
+        MemoryStream _postBody = new MemoryStream();
         // Each part begins with "--" and the boundary. The zip bytes are written raw between the
         // header text and the closing delimiter.
-        string _f01 = "--O4vkfuIJ08pco60U1lk68jXkK3vCTOEFuTf1Oo8S\r\n" +
+        string _partsHead = "--O4vkfuIJ08pco60U1lk68jXkK3vCTOEFuTf1Oo8S\r\n" +
             "Content-Type: text/plain; charset=utf-8\r\n" +
             "Content-disposition: form-data; name=\"app\"\r\n" +
             "\r\n" +//form1 first line
@@ -2040,19 +2040,19 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             "Content-Type: application/zip\r\n" +
             "Content-disposition: form-data; name=\"logs\"; filename=\"logs.zip\"\r\n" +
             "\r\n";
-        byte[] _b1 = System.Text.Encoding.UTF8.GetBytes(_f01);
+        byte[] _headBytes = System.Text.Encoding.UTF8.GetBytes(_partsHead);
         // The closing delimiter starts with CRLF to end the zip part and ends with "--" to end the
         // form.
-        byte[] _b3 = System.Text.Encoding.ASCII.GetBytes("\r\n--O4vkfuIJ08pco60U1lk68jXkK3vCTOEFuTf1Oo8S--\r\n");
+        byte[] _endBytes = System.Text.Encoding.ASCII.GetBytes("\r\n--O4vkfuIJ08pco60U1lk68jXkK3vCTOEFuTf1Oo8S--\r\n");
 
-        _m.Write(_b1, 0, _b1.Length);
-        _m.Write(_logZip, 0, _logZip.Length);
-        _m.Write(_b3, 0, _b3.Length);
+        _postBody.Write(_headBytes, 0, _headBytes.Length);
+        _postBody.Write(_logZip, 0, _logZip.Length);
+        _postBody.Write(_endBytes, 0, _endBytes.Length);
 
         // A copy of the full body is kept as data.zip in persistent data.
-        File.WriteAllBytes(Application.persistentDataPath + "/data.zip", _m.ToArray());
+        File.WriteAllBytes(Application.persistentDataPath + "/data.zip", _postBody.ToArray());
 
-        WWW upload = new WWW(_httpPath, _m.ToArray(), postHeader);
+        WWW upload = new WWW(_httpPath, _postBody.ToArray(), postHeader);
         yield return upload;
         if (upload.error == null) {
             SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>feedback done :" + upload.text + "</color>", 0);

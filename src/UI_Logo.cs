@@ -223,11 +223,11 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 		
 		// Watchers are matched by request reference, so only this request's watcher is destroyed.
 		NetConnectionTool[] _connectionCheckList = GetComponentsInChildren<NetConnectionTool>();
-		foreach (NetConnectionTool _C in _connectionCheckList) 
+		foreach (NetConnectionTool _check in _connectionCheckList) 
 		{
-			if (_C.m_wwwRequest == request)
+			if (_check.m_wwwRequest == request)
 			{
-				Destroy(_C.gameObject);
+				Destroy(_check.gameObject);
 				
 			}
 			
