@@ -97,7 +97,7 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 		JSONClass json = new JSONClass();
 		json["haha"] = string.Empty;
 		
-		string _path = m_Domain + path;
+		string _httpPath = m_Domain + path;
 		Action<WWW> _succeedCB = delegate (WWW request) 
 		{
 			SingletonMonoBehaviour<DebugLog>.Instance.Print("CheckVer _succeedCB", 0);
@@ -116,12 +116,11 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 				// A non-empty ver_code leads to either the alert or loading; without one, loading.
 				if(_verCode != null && _verCode != string.Empty)
 				{
-					int buildNumber = m_BuildNumber;
-					int thisVer = int.Parse(_verCode);
+					int serverVer = int.Parse(_verCode);
 
 					// An equal or older server build goes straight to loading. Only a strictly
 					// newer one shows the alert.
-					if(thisVer > buildNumber)
+					if(serverVer > m_BuildNumber)
 					{
 						// Subscribe before showing the alert so its button press reaches
 						// OnAlertFinish.
@@ -156,7 +155,7 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 		};
 		
 		// With no body and the "null" token, this is a GET with no access-token header.
-		StartCoroutine (SendMsg (601, _path, null, "null", _succeedCB, _errorCB));
+		StartCoroutine (SendMsg (601, _httpPath, null, "null", _succeedCB, _errorCB));
 		
 	}
 	
@@ -259,14 +258,14 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 			
 			var json = JSON.Parse(request.text);
 			
-			string hintSTR = string.Empty;
+			string errCode = string.Empty;
 
 			if(json == null)
 			{
 				// Without a JSON body, the code is the first three characters of the error plus
 				// "00". For example, "404 Not Found" gives "40400".
-				hintSTR = request.error.Substring( 0, 3 );
-				hintSTR+= "00";
+				errCode = request.error.Substring( 0, 3 );
+				errCode+= "00";
 			}
 			else
 			{
@@ -276,13 +275,13 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 					
 						// errno is shown as is. A status gets "00" appended, so "500" becomes
 						// "50000".
-						hintSTR = (string)json["error"]["errno"];
+						errCode = (string)json["error"]["errno"];
 					
 				}
 				else if (json["status"] != null)
 				{
-						hintSTR = (string)json["status"];
-						hintSTR += "00";
+						errCode = (string)json["status"];
+						errCode += "00";
 
 
 				}
@@ -291,8 +290,7 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 			string hint = string.Empty;
 			
 			
-			NetworkReachability internetState = Application.internetReachability;
-			if (internetState == NetworkReachability.NotReachable)
+			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
 				
 				SingletonMonoBehaviour<NetReachability>.Instance.m_netStatus = false;
@@ -310,13 +308,13 @@ public class UI_Logo : SingletonMonoBehaviour<UI_Logo> {
 
 			
 			
-			if(hintSTR == string.Empty)
+			if(errCode == string.Empty)
 			{
 				SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(hint);
 			}
 			else
 			{
-				SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(hintSTR+ ": " + hint);
+				SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(errCode+ ": " + hint);
 			}
 
 			// The raw error is added as a second, separate entry.
