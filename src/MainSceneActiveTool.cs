@@ -56,16 +56,16 @@ public class MainSceneActiveTool: SingletonMonoBehaviour<MainSceneActiveTool>
 		
 		m_LogoGameObj.SetActive (false);
 
-		GameObject _loadingTime = GameObject.Find ("CheatObj");
-		if (_loadingTime != null) 
+		GameObject _cheatObj = GameObject.Find ("CheatObj");
+		if (_cheatObj != null) 
 		{
-			if (_loadingTime.GetComponent<VertionTool> () != null) 
+			if (_cheatObj.GetComponent<VertionTool> () != null) 
 			{
-				TimeSpan temp = DateTime.Now - _loadingTime.GetComponent<VertionTool> ().startTime;
-				SingletonMonoBehaviour<DebugLog>.Instance.Print ("<color=#ff0000ff>Loading 花費時間: </color>" + ((long)temp.TotalSeconds),TEST_LEVEL.DEBUG);
+				TimeSpan _loadingTime = DateTime.Now - _cheatObj.GetComponent<VertionTool> ().startTime;
+				SingletonMonoBehaviour<DebugLog>.Instance.Print ("<color=#ff0000ff>Loading 花費時間: </color>" + ((long)_loadingTime.TotalSeconds),TEST_LEVEL.DEBUG);
 				// TotalSeconds is cut to whole seconds before the multiply, so timing is reported
 				// in steps of 1000 ms; for example, 2.7 s is logged as 2000.
-				googleAnalytics.LogTiming ("Response", (long)temp.TotalSeconds*1000,"cold_start", "cold_start");
+				googleAnalytics.LogTiming ("Response", (long)_loadingTime.TotalSeconds*1000,"cold_start", "cold_start");
 			}
 		}
 
