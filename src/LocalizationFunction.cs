@@ -75,8 +75,7 @@ public class LocalizationFunction : MonoBehaviour
 	/// <returns>The system language.</returns>
 	public static SystemLanguage GetSystemLanguage()
 	{
-		var sysLanguage = Application.systemLanguage;
-		return sysLanguage;
+		return Application.systemLanguage;
 	}
 
 	/// <summary> 檢查本機語系 / 已存入語系後取用 </summary>
@@ -111,15 +110,15 @@ public class LocalizationFunction : MonoBehaviour
 			// whatever it was built with.
 			if ( userJson["Language"] != null && userJson["Language"] != string.Empty )
 			{
-				string deviceLang = userJson["Language"].AsString;
+				string savedLang = userJson["Language"].AsString;
 				
 				// The saved value is compared with SystemLanguage names, so the profile must store
 				// enum names, not codes like "zh-TW".
-				if (deviceLang == SystemLanguage.Chinese.ToString() || deviceLang == SystemLanguage.ChineseTraditional.ToString()) 
+				if (savedLang == SystemLanguage.Chinese.ToString() || savedLang == SystemLanguage.ChineseTraditional.ToString()) 
 				{
 					SwitchLanguage("zh-TW");
 				}
-				else if ( deviceLang == SystemLanguage.ChineseSimplified.ToString() )
+				else if ( savedLang == SystemLanguage.ChineseSimplified.ToString() )
 				{
 					SwitchLanguage("zh-CN");
 				}
