@@ -1838,8 +1838,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             // Moves on one record. Example: with 3 records and index now 3, 3 - 3 = 0, so the walk
             // ends and the loading panel is hidden.
             m_currrecordsIndex++;
-            int _currrecordsCount = m_records.Count;
-            if (_currrecordsCount - m_currrecordsIndex > 0) {
+            if (m_records.Count - m_currrecordsIndex > 0) {
                 _scan_record_id = m_records[m_currrecordsIndex]["id"];
                 SendMessage_302(_scan_record_id);
             } else {
@@ -1852,8 +1851,7 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
     }
     void ReceiveMessage_302(string _msg) {
         m_currrecordsIndex++;
-        int _currrecordsCount = m_records.Count;
-        if (_currrecordsCount - m_currrecordsIndex > 0) {
+        if (m_records.Count - m_currrecordsIndex > 0) {
             string _scan_record_id = m_records[m_currrecordsIndex]["id"];
             SendMessage_302(_scan_record_id);
         } else {
