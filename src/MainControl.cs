@@ -73,10 +73,10 @@ public class MainControl : SingletonMonoBehaviour<MainControl>
 
 		//debug tool
 		//秒數調過
-		GameObject _debugSMObj = GameObject.Find("ScanFinish Anime");
-		if(_debugSMObj != null)
+		GameObject _scanFinishAnime = GameObject.Find("ScanFinish Anime");
+		if(_scanFinishAnime != null)
 		{
-			_debugSMObj.GetComponent<UI_ScanSucceedAnime>().m_cdTime = 3f;
+			_scanFinishAnime.GetComponent<UI_ScanSucceedAnime>().m_cdTime = 3f;
 		}
 		OnDisable();
 	}
