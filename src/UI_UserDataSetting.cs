@@ -106,9 +106,9 @@ public class UI_UserDataSetting : SingletonMonoBehaviour<UI_UserDataSetting> {
         m_InputField_Name.text = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_UserName;
 		
 		// A default DateTime (year 1) means no birthday is stored.
-		System.DateTime tempBirthday=new System.DateTime();
+		System.DateTime noBirthday=new System.DateTime();
 		SingletonMonoBehaviour<DebugLog>.Instance.Print("生日： "+SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday);
-		if(SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday != tempBirthday){
+		if(SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday != noBirthday){
 			m_TextBirthday.text = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday.ToString("yyyy-MM-dd");
 			m_TextBirthday.gameObject.SetActive(true);
 			m_TextBirthdayHint.gameObject.SetActive(false);
