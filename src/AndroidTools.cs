@@ -9,7 +9,7 @@ public class AndroidTools : MonoBehaviour
 	static DateTime s_pickedDate;
 	// The user's birthday when the date was picked; once it changes (saved, or another profile
 	// loaded) the stored birthday counts again.
-	static DateTime? s_pickedOver;
+	static DateTime? s_birthdayWhenPicked;
 
 	/// <summary>
 	/// The picked date; until one is picked, the user's stored birthday, so saving a profile keeps it.
@@ -19,11 +19,11 @@ public class AndroidTools : MonoBehaviour
 		get
 		{
 			DateTime _birthday = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday;
-			return s_pickedOver == _birthday ? s_pickedDate : _birthday;
+			return s_birthdayWhenPicked == _birthday ? s_pickedDate : _birthday;
 		}
 		set
 		{
-			s_pickedOver = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday;
+			s_birthdayWhenPicked = SingletonMonoBehaviour<UserManager>.Instance.m_user.m_Birthday;
 			s_pickedDate = value;
 		}
 	}
