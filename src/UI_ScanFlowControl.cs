@@ -186,7 +186,7 @@ public class UI_ScanFlowControl : SingletonMonoBehaviour<UI_ScanFlowControl>
         SingletonMonoBehaviour<Gtool>.Instance.LogUI("app_scan_selectRoom");
     }
 
-    public void Step_01_CheckPoint(int uu)
+    public void Step_01_CheckPoint(int _i)
     {
         if (SingletonMonoBehaviour<BluetoothtLE_tool>.Instance.m_ScannerList.Count == 0)
         {

@@ -75,7 +75,7 @@ public class UI_SubtitleController : SingletonMonoBehaviour<UI_SubtitleControlle
     }
 
     //字幕播放完成~
-    public void CurrentSubtitleFinished(int _indexj)
+    public void CurrentSubtitleFinished(int _index)
     {
         // With no callback, the scan flow is told the voice ended for any line. A callback only
         // runs for the line that is still current.
@@ -83,7 +83,7 @@ public class UI_SubtitleController : SingletonMonoBehaviour<UI_SubtitleControlle
         {
             SingletonMonoBehaviour<UI_ScanFlowControl>.Instance.VoiceEnd();
         }
-        else if (_indexj == m_index)
+        else if (_index == m_index)
         {
             SingletonMonoBehaviour<DebugLog>.Instance.Print("有特定的CB，call吧~~ " + m_next, (int)DebugLog.InfoType.scanDebug);
             m_callback(m_next);
