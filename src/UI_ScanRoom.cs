@@ -64,7 +64,7 @@ public class UI_ScanRoom : SingletonMonoBehaviour<UI_ScanRoom>
         {
             // Later cards are copies of the second card and are placed under the same parent, so
             // they pick up its layout.
-            GameObject _roomUnit = Instantiate(m_roomTemp2) as GameObject;
+            GameObject _roomUnit = Instantiate(m_roomTemp2);
             _roomUnit.transform.parent = m_roomTemp2.transform.parent;
 
             _roomUnit.GetComponent<UI_ScanRoomUnit>().m_name.text = _name;
