@@ -43,10 +43,10 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
     private float m_Seat_Circumference_Value; //臀圍
 
     public UI_MeasurementUnit m_MeasurementUnit06;
-    private float m_Back_Shoulder_Width_0_Value; //左臂圍
+    private float m_Left_Upper_Arm_Circumference_Value; //左臂圍
 
     public UI_MeasurementUnit m_MeasurementUnit07;
-    private float m_Right_Thigh_Circumference_Value; //大腿圍
+    private float m_Left_Thigh_Circumference_Value; //大腿圍
 
     public UI_MeasurementUnit m_MeasurementUnit08;
     /* End  unit switch */
@@ -147,15 +147,15 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
         SingletonMonoBehaviour<ModelMeasureLines>.Instance.SetupPath(3, _Lines["Hip Circumference"].AsArray, 0);
         SingletonMonoBehaviour<DebugLog>.Instance.Print("臀圍: " + m_Seat_Circumference_Value);
 
-        m_Back_Shoulder_Width_0_Value = _Values["Left Upper Arm Circumference"].AsFloat;
-        m_MeasurementUnit06.SetValue(GetValue(m_Back_Shoulder_Width_0_Value));
+        m_Left_Upper_Arm_Circumference_Value = _Values["Left Upper Arm Circumference"].AsFloat;
+        m_MeasurementUnit06.SetValue(GetValue(m_Left_Upper_Arm_Circumference_Value));
         SingletonMonoBehaviour<ModelMeasureLines>.Instance.SetupPath(4, _Lines["Left Upper Arm Circumference"].AsArray, 1);
-        SingletonMonoBehaviour<DebugLog>.Instance.Print("左臂圍: " + m_Back_Shoulder_Width_0_Value);
+        SingletonMonoBehaviour<DebugLog>.Instance.Print("左臂圍: " + m_Left_Upper_Arm_Circumference_Value);
 
-        m_Right_Thigh_Circumference_Value = _Values["Left Thigh Circumference"].AsFloat;
-        m_MeasurementUnit07.SetValue(GetValue(m_Right_Thigh_Circumference_Value));
+        m_Left_Thigh_Circumference_Value = _Values["Left Thigh Circumference"].AsFloat;
+        m_MeasurementUnit07.SetValue(GetValue(m_Left_Thigh_Circumference_Value));
         SingletonMonoBehaviour<ModelMeasureLines>.Instance.SetupPath(5, _Lines["Left Thigh Circumference"].AsArray, 0);
-        SingletonMonoBehaviour<DebugLog>.Instance.Print("大腿圍: " + m_Right_Thigh_Circumference_Value);
+        SingletonMonoBehaviour<DebugLog>.Instance.Print("大腿圍: " + m_Left_Thigh_Circumference_Value);
 
         // Passing the stored unit (not -1) only refreshes the display and writes the unit back
         // without toggling.
@@ -233,8 +233,8 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
             m_MeasurementUnit02.SetValue(m_Chest_Circumference_Value);
             m_MeasurementUnit03.SetValue(m_Horizontal_Waist_Circumference_Value);
             m_MeasurementUnit05.SetValue(m_Seat_Circumference_Value);
-            m_MeasurementUnit06.SetValue(m_Back_Shoulder_Width_0_Value);
-            m_MeasurementUnit07.SetValue(m_Right_Thigh_Circumference_Value);
+            m_MeasurementUnit06.SetValue(m_Left_Upper_Arm_Circumference_Value);
+            m_MeasurementUnit07.SetValue(m_Left_Thigh_Circumference_Value);
         }
         else
         {
@@ -243,8 +243,8 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
             m_MeasurementUnit02.SetValue(m_Chest_Circumference_Value / 2.54f);
             m_MeasurementUnit03.SetValue(m_Horizontal_Waist_Circumference_Value / 2.54f);
             m_MeasurementUnit05.SetValue(m_Seat_Circumference_Value / 2.54f);
-            m_MeasurementUnit06.SetValue(m_Back_Shoulder_Width_0_Value / 2.54f);
-            m_MeasurementUnit07.SetValue(m_Right_Thigh_Circumference_Value / 2.54f);
+            m_MeasurementUnit06.SetValue(m_Left_Upper_Arm_Circumference_Value / 2.54f);
+            m_MeasurementUnit07.SetValue(m_Left_Thigh_Circumference_Value / 2.54f);
         }
     }
 
