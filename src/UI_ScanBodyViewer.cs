@@ -58,7 +58,7 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
     // Use this for initialization
     void Start()
     {
-        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch");
+        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == (int)USER_UNIT.CM ? ": cm" : ": inch");
     }
 
     // Update is called once per frame
@@ -179,7 +179,7 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
             else
                 SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit = (int)USER_UNIT.CM;
         }
-        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == 0 ? ": cm" : ": inch");
+        m_ScanMeasurementUnit.text = SmartLocalization.LanguageManager.Instance.GetTextValue("Lorsator.074_MyMeasurement_08") + (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == (int)USER_UNIT.CM ? ": cm" : ": inch");
 
         ResetAllValue();
 

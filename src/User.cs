@@ -266,6 +266,6 @@ public class User : MonoBehaviour
         m_Gender = 0;
         m_height = -1;
         m_weight = -1;
-        m_unit = 0;
+        m_unit = (int)USER_UNIT.CM;
     }
 }
