@@ -72,9 +72,9 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
     /// </summary>
     public void UnCliclOther()
     {
-        foreach (UI_MeasurementUnit Line in m_BtnMeasurementUnit)
+        foreach (UI_MeasurementUnit _unit in m_BtnMeasurementUnit)
         {
-            Line.UnclickMe();
+            _unit.UnclickMe();
         }
     }
 
@@ -206,20 +206,20 @@ public class UI_ScanBodyViewer : SingletonMonoBehaviour<UI_ScanBodyViewer>
     /// </summary>
     private float GetValue(float _value)
     {
-        float _value_cm = 0;
+        float _shownValue = 0;
 
         if (SingletonMonoBehaviour<UserManager>.Instance.m_user.m_unit == (int)USER_UNIT.CM)//user cm
         {
             //showing cm
-            _value_cm = _value;
+            _shownValue = _value;
         }
         else
         {
             //showing inch
-            _value_cm = _value / 2.54f;
+            _shownValue = _value / 2.54f;
         }
 
-        return _value_cm;
+        return _shownValue;
     }
 
     /// <summary>
