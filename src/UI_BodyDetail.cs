@@ -149,9 +149,9 @@ public class UI_BodyDetail : SingletonMonoBehaviour<UI_BodyDetail> {
 
         // Content height is the grid's offset from the top plus its minimum height, so every
         // measurement row fits.
-        float _measurementsPanel = Mathf.Abs(m_GridLayoutMeasurementsPart.GetComponent<RectTransform>().anchoredPosition.y) + m_GridLayoutMeasurementsPart.GetComponent<GridLayoutGroup>().minHeight;
-        float _widthy = m_ContentPanel.GetComponent<RectTransform>().sizeDelta.x;
-        m_ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(_widthy, _measurementsPanel);
+        float _contentHeight = Mathf.Abs(m_GridLayoutMeasurementsPart.GetComponent<RectTransform>().anchoredPosition.y) + m_GridLayoutMeasurementsPart.GetComponent<GridLayoutGroup>().minHeight;
+        float _width = m_ContentPanel.GetComponent<RectTransform>().sizeDelta.x;
+        m_ContentPanel.GetComponent<RectTransform>().sizeDelta = new Vector2(_width, _contentHeight);
         // 1 scrolls back to the top.
         m_DetailScrollRect.verticalNormalizedPosition = 1f;
     }
