@@ -62,9 +62,9 @@ public class ScanProgress : MonoBehaviour
         m_Arrow.transform.DOLocalMove(_endPos, m_duration, false).SetEase(Ease.OutQuint);
         //根據秒數把背景Fill圖
         float _percentage = m_cdPart.m_CurrentTime / 100;
-        float _temp = m_BodyCompletePic.fillAmount;
+        float _fromFill = m_BodyCompletePic.fillAmount;
         // Tweens from the fill value at this moment, so calls that overlap continue smoothly.
-        DOTween.To(() => _temp, (float x) => m_BodyCompletePic.fillAmount = x, _percentage, m_cdPart.m_duration).SetEase(Ease.OutQuint);
+        DOTween.To(() => _fromFill, (float x) => m_BodyCompletePic.fillAmount = x, _percentage, m_cdPart.m_duration).SetEase(Ease.OutQuint);
         // At 100 or more the countdown is hidden and the scan moves on to its next step.
         if (m_cdPart.m_CurrentTime >= 100)
         {
