@@ -59,14 +59,14 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
         Debug.Log("<color=#83CE8D>Start conver tgs file...</color>");
         
 
-        string x = new string(Encoding.ASCII.GetChars(cipherTextData, 0, 4));
-        if (x != FILE_TYPE)
+        string fileType = new string(Encoding.ASCII.GetChars(cipherTextData, 0, 4));
+        if (fileType != FILE_TYPE)
         {
             Debug.Log("Not TGS file...");
             return;
         }
 
-        Debug.Log("file type: " + x);
+        Debug.Log("file type: " + fileType);
 
         uint fileVersion = BitConverter.ToUInt16(cipherTextData, 4);
         if (fileVersion != CONVERTER_VERSION)
