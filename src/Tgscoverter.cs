@@ -145,14 +145,14 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
 
         while (counter < cipherTextData.Length)
         {
-            byte _1 = (byte)(cipherTextData[counter] ^ firstHead);
+            byte firstByte = (byte)(cipherTextData[counter] ^ firstHead);
 
             byte[] byteArrayInput;
 
 
             if (cipherTextData.Length >= counter + 2)
             {
-                byte _2 = (byte)(cipherTextData[counter] ^ cipherTextData[counter + 1]);
+                byte secondByte = (byte)(cipherTextData[counter] ^ cipherTextData[counter + 1]);
 
                 if (counter + AES_block <= cipherTextData.Length)
                 {
@@ -162,16 +162,16 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
                     }
 
                     byteArrayInput = new byte[AES_block];
-                    byteArrayInput[0] = _1;
-                    byteArrayInput[1] = _2;
+                    byteArrayInput[0] = firstByte;
+                    byteArrayInput[1] = secondByte;
                     Array.Copy(cipherTextData, counter + 2, byteArrayInput, 2, AES_block - 2);
                 }
                 else
                 {
                     int restLen = cipherTextData.Length - counter;
                     byteArrayInput = new byte[restLen];
-                    byteArrayInput[0] = _1;
-                    byteArrayInput[1] = _2;
+                    byteArrayInput[0] = firstByte;
+                    byteArrayInput[1] = secondByte;
                     Array.Copy(cipherTextData, counter + 2, byteArrayInput, 2, restLen - 2);
                 }
             }
@@ -180,7 +180,7 @@ public class Tgscoverter : SingletonMonoBehaviour<Tgscoverter>
                 Debug.Log("@@.....");
                 int restLen = cipherTextData.Length - counter + AES_block;
                 byteArrayInput = new byte[restLen];
-                byteArrayInput[0] = _1;
+                byteArrayInput[0] = firstByte;
             }
 
             byte[] decOut;
