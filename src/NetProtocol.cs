@@ -472,15 +472,15 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 }
 
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 // Being offline takes priority over any server code: the offline text is shown,
                 // with the code in front when one was found.
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
@@ -490,17 +490,17 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
                     AndroidNativeAlert.ShowAlert("提示", "不支援此号码格式", "OK");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
                     }
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -573,13 +573,13 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 }
 
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
@@ -589,17 +589,17 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
                     AndroidNativeAlert.ShowAlert("提示", "不支援此号码格式", "OK");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
                     }
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _ErrHintCode + "</color>", 0);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _errHint + "</color>", 0);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -753,13 +753,13 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 }
 
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
@@ -767,17 +767,17 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 } else if (_errCode == "40100") {
                     SingletonMonoBehaviour<UI_LoginFlowControl>.Instance.Email_or_PasswordError();
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
                     if (_errCode == string.Empty) {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errHint);
                     } else {
-                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _ErrHintCode);
+                        SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode + ": " + _errHint);
                     }
                     if (request.error != null && request.error != string.Empty) {
                         SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(request.error);
                     }
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -1227,20 +1227,20 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _errCode += "00";
                 }
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                 } else if (_errCode == "40303") {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerBusy");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerBusy");
                 } else if (_errCode == "40003") {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotActive");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotActive");
                 } else if (_errCode == "40302") {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable"));
             }
@@ -1264,22 +1264,22 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 _errorCode = _msg.Substring(_errCodeSTR_Index, _errCodeEnd_Index - _errCodeSTR_Index);
             }
 
-            string _ErrHintCode = string.Empty;
+            string _errHint = string.Empty;
             if (_errorCode == "40303") {
-                _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.078_error_ScannerBusy");
+                _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.078_error_ScannerBusy");
             } else if (_errorCode == "40003") {
-                _ErrHintCode = "掃描室尚未開通，請洽服務人員";
+                _errHint = "掃描室尚未開通，請洽服務人員";
             } else if (_errorCode == "40302") {
-                _ErrHintCode = "掃描機無回應，請稍後";
+                _errHint = "掃描機無回應，請稍後";
             } else {
-                _ErrHintCode = "掃描機無回應，請稍後";
+                _errHint = "掃描機無回應，請稍後";
             }
-            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>有error Hint =   " + _ErrHintCode + "</color>", 0);
+            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>有error Hint =   " + _errHint + "</color>", 0);
 
             // Native alerts are shown only on the device; in the editor the hint goes to the log
             // alone.
             if (!Application.isEditor) {
-                AndroidNativeAlert.ShowAlert(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_hint"), _ErrHintCode, "OK");
+                AndroidNativeAlert.ShowAlert(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_hint"), _errHint, "OK");
             }
             SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
             return;
@@ -1326,14 +1326,14 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _errCode += "00";
                 }
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -1391,16 +1391,16 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _errorCode = _errLog.Substring(_errCodeSTR_Index, _errCodeEnd_Index - _errCodeSTR_Index);
                 }
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                 } else if (_errorCode == "40004") {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerError");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -1464,14 +1464,14 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _errCode += "00";
                 }
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
             }
@@ -1630,16 +1630,16 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                     _errCode += "00";
                 }
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
                 } else if (_errCode == "40801") {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerAutoMeasurementError");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerAutoMeasurementError");
                 } else {
-                    _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
+                    _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ScannerIsNotAvailable");
                 }
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _ErrHintCode + "</color>", 0);
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + "(有error Hint =   " + _errHint + "</color>", 0);
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"
                 ));
@@ -1823,14 +1823,14 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 }
 
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 // When offline, the record walk below is skipped, so no further records are tried.
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
                     SingletonMonoBehaviour<MainControl>.Instance.LoadingPanel.SetActive(false);
                     return;
                 }
-                _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _ErrHintCode + "</color>", 0);
+                _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _errHint + "</color>", 0);
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
@@ -1917,12 +1917,12 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
                 }
 
 
-                string _ErrHintCode = string.Empty;
+                string _errHint = string.Empty;
                 if (Application.internetReachability == NetworkReachability.NotReachable) {
                     return;
                 }
-                _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
-                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _ErrHintCode + "</color>", 0);
+                _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+                SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _errHint + "</color>", 0);
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode);
             } else {
                 SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerConnectError"));
@@ -2151,17 +2151,17 @@ public class NetProtocol : SingletonMonoBehaviour<NetProtocol> {
             }
 
 
-            string _ErrHintCode = string.Empty;
+            string _errHint = string.Empty;
             if (Application.internetReachability == NetworkReachability.NotReachable) {
                 // Offline also marks NetReachability as down, and returns before any server code
                 // is shown.
                 SingletonMonoBehaviour<NetReachability>.Instance.m_netStatus = false;
-                _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
-                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_ErrHintCode);
+                _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.065_Error_01");
+                SingletonMonoBehaviour<ErrorPanel>.Instance.AddScannerError(_errHint);
                 return;
             }
-            _ErrHintCode = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
-            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _ErrHintCode + "</color>", 0);
+            _errHint = LanguageManager.Instance.GetTextValue("Cloudzet.077_error_ServerError");
+            SingletonMonoBehaviour<DebugLog>.Instance.Print("<color=#ff3300ff>(" + m_MsgIndex + ")有error Hint =   " + _errHint + "</color>", 0);
             // The code itself (for example "40400") is shown, not the localized hint, which only
             // goes to the log.
             SingletonMonoBehaviour<ErrorPanel>.Instance.AddError(_errCode);
